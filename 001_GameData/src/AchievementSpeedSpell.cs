@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class AchievementSpeedSpell : MonoBehaviour
+{
+    private const int Usages = 10;
+    public void OnSpellConsume()
+    {
+        if (GameData.Save.Current.Progress.speedUsed < Usages)
+        {
+            GameData.Save.Current.Progress.speedUsed++;
+            GameData.Save.Current.Store();
+        }
+        AchievementManager.ReportAchievement("speed", GameData.Save.Current.Progress.speedUsed >= Usages ? 1f : GameData.Save.Current.Progress.speedUsed / 10f);
+    }
+}

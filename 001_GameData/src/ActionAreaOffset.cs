@@ -1,0 +1,5 @@
+[System.Serializable]
+public class ActionAreaOffset {
+	public int x;
+	public int y;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum ActionOnCreatureDeathTarget
+{
+	Self = 0,
+	Killer = 1
+}

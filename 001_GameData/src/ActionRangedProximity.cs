@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ActionRangedProximity
+{
+	Allowed,
+	Melee,
+	Disallowed,
+}

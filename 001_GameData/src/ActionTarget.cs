@@ -1,0 +1,6 @@
+public struct ActionTarget
+{
+	public CreatureStack stack;
+	public int distanceToAct;
+	public FieldTile positionToAct;
+}

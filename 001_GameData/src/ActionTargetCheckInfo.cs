@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+public enum ActionTargetCheckInfo
+{
+	None,
+	Action,
+	MoveAndAction,
+	ActionHalf,
+	Hint,
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public sealed class CreatureAnimationAttribute : PropertyAttribute
+{
+    public readonly string property;
+
+    public CreatureAnimationAttribute()
+    {
+        this.property = null;
+    }
+
+    public CreatureAnimationAttribute(string property)
+    {
+        this.property = property;
+    }
+}

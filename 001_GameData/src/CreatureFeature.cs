@@ -1,0 +1,6 @@
+/* "Permanent enchantments". For lack of better word */
+
+
+public abstract class CreatureFeature : CreatureStackEffectBuilder
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum CreatureStackIndicationType
+{
+	None,
+	Count,
+	Boss
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct DamageData
+{
+	public float minValue;
+	public float maxValue;
+}

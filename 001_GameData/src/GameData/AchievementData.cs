@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GameData
+{
+	public struct AchievementData
+	{
+		public string id;
+		public float progress;
+	}
+}

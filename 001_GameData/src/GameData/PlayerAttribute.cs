@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameData
+{
+	public enum PlayerAttribute
+	{
+		Leadership, Attack, Endurance, Spirit, Knowledge
+	}
+}

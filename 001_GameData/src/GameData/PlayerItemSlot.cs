@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameData
+{
+	public enum PlayerItemSlot
+	{
+		Helmet, Weapon, Belt, Armor
+	}
+}

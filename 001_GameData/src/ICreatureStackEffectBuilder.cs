@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ICreatureStackEffectBuilder
+{
+	CreatureStackEffect CreateEffect();
+	CreatureStackEffectCookie CreateEffectCookie();
+}

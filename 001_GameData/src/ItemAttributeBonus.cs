@@ -1,0 +1,9 @@
+using System;
+using GameData;
+
+[Serializable]
+public class ItemAttributeBonus
+{
+	public PlayerAttribute	attribute;
+	public int				value;
+}

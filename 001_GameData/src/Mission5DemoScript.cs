@@ -1,0 +1,7 @@
+public class Mission5DemoScript : Script
+{
+	public void CompleteGame()
+	{
+		BattleScene.current.script.sceneToReturn = "demo_end";
+	}
+}

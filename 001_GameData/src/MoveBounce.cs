@@ -1,0 +1,51 @@
+/*
+ * Advances the object along its local right axis at speed per controller second and counts elapsed
+ * time; each frame it also builds a direction vector from the z rotation and mirrors its
+ * components against the left, right, top and bottom bounds.
+ */
+using UnityEngine;
+
+public class MoveBounce : Mover
+{
+	public float BounceBound;
+
+	 readonly float left;
+	 readonly float right;
+	 readonly float top;
+	 readonly float bottom;
+		
+	void Start()
+	{
+		totalElapsed = 0;
+	}
+	
+	
+	void Update ()
+	{
+		totalElapsed += time.dt;
+
+		var dir = new Vector2();
+		dir.x = Mathf.Cos(transform.eulerAngles.z);
+		dir.y = Mathf.Sin(transform.eulerAngles.z);
+
+		var coord = new Vector2();
+		coord.x = transform.position.x;
+		coord.y = transform.position.y;
+
+		// A component is mirrored only when it still points further past the bound, so one already
+		// heading back isn't flipped again.
+		if (coord.x < left && dir.x < 0)
+			dir.x = -dir.x;
+
+		if (coord.x > right && dir.x > 0)
+			dir.x = -dir.x;
+
+		if (coord.y < top && dir.y < 0)
+			dir.y = -dir.y;
+
+		if (coord.y > bottom && dir.y > 0)
+			dir.y = -dir.y;
+
+        transform.position += speed*time.dt*transform.right;
+	}
+}

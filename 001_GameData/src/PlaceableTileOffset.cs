@@ -1,0 +1,8 @@
+using System;
+
+
+[Serializable]
+public class PlaceableTileOffset {
+public int x;
+public int y;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace RalteNex.GameCenter
+{
+	public struct SteamAchievementData
+	{
+		public string id;
+		public float progress;
+	}
+}

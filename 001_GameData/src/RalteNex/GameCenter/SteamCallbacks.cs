@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace RalteNex.GameCenter
+{
+	public delegate void SteamRequestAchievementsCallback(SteamAchievementData[] achievments);
+
+}

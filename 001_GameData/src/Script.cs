@@ -1,0 +1,6 @@
+using UnityEngine;
+using RalteNex;
+
+
+public class Script : MonoBehaviour {
+}

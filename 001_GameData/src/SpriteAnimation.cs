@@ -1,0 +1,71 @@
+using System;
+using UnityEngine;
+using RalteNex;
+
+public class SpriteAnimation : PooledObject<SpriteAnimation, PPSpriteAnimationCookie>, IAnimation
+{
+	private PPSpriteAnimationCookie _cookie;
+	
+	public System.Action Finished;
+	
+	public static SpriteAnimation Acquire(PPSprite sprite)
+	{
+		var retainedCookie = sprite.GetCookie();
+		if (retainedCookie == null)
+			return null;
+		
+		return AcquireInternal(retainedCookie);
+	}
+	
+	protected override void Initialize(PPSpriteAnimationCookie data)
+	{
+		_cookie = data.Retain();
+	}
+	
+	protected override void Cleanup()
+	{
+		_cookie.Release();
+		_cookie = null;
+		Finished = null;
+	}
+	
+	public void SetAnimationSequence(AnimationSequence animationSequence)
+	{
+		Retain();
+	}
+	
+	public void ReleaseAnimationSequence(AnimationSequence animationSequence)
+	{
+		Release();
+	}
+	
+	public void SetOwner(CreatureStack stack) {}
+	public void SetTarget(FieldTile tile) {}
+	public void Play() {}
+	public void Stop() {}
+	
+	public bool isFinished
+	{
+		get
+		{
+			if (_cookie.isFinished)
+			{
+				if (Finished != null)
+				{
+					Finished.Invoke();
+					Finished = null;
+				}
+				return true;
+			}
+			return false;
+		}
+	}
+	
+	public string currentEvent
+	{
+		get
+		{
+			return _cookie.currentEvents.Count > 0 ? _cookie.currentEvents[0] : null;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class UnityBuiltinAnimationHelper : MonoBehaviour
+{
+	public UnityBuiltinAnimation animation;
+
+	public void ReportEvent(string name)
+	{
+		animation.Event(name);
+	}
+	
+	public void ReportFinished()
+	{
+		animation.Finished();
+	}
+}
