@@ -66,11 +66,11 @@ partial class AILogicState
             }
             if (IsAlly(stack))
             {
-                effectiveTotalPower += stack.count + stack.creature.metadata.leadership;
+                effectiveTotalPower += stack.count * stack.creature.metadata.leadership;
             }
             if (IsEnemy(stack))
             {
-                effectiveEnemyPower += stack.count + stack.creature.metadata.leadership;
+                effectiveEnemyPower += stack.count * stack.creature.metadata.leadership;
             }
         }
         if (effectiveEnemyPower > 2 * effectiveTotalPower)
@@ -113,7 +113,7 @@ partial class AILogicState
         ActionRanged ranged = _defaultAction as ActionRanged;
         if (!_escaped && ranged != null)
         {
-            if (ranged.proximity != ActionRanged.Proximity.Ignore || ranged.rangeAccurate > 0)
+            if (ranged.proximity != ActionRangedProximity.Allowed || ranged.rangeAccurate > 0)
             {
                 int range = Mathf.Max(ranged.rangeMin, ranged.rangeAccurate > 0 ? ranged.rangeAccurate : ranged.range);
                 FieldTile bestTile = null;
@@ -152,7 +152,7 @@ partial class AILogicState
                         FieldTile tile = field.GetTileAtIndex(x, y);
                         foreach (FieldTile at in tile)
                         {
-                            if (at.creature != null && ranged.proximity != ActionRanged.Proximity.Ignore && IsEnemy(at.creature))
+                            if (at.creature != null && ranged.proximity != ActionRangedProximity.Allowed && IsEnemy(at.creature))
                             {
                                 if (tile == _mover.tile)
                                 {

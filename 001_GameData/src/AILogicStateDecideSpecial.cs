@@ -50,7 +50,7 @@ partial class AILogicState
             foreach (ActionTarget at in heal.EnumerateCreatureTargets())
             {
                 float cost = 1f;
-                if (heal.mode == CreatureStackHealing.Heal)
+                if (heal.mode == CreatureStackHealing.HitPointsOnly)
                 {
                     cost = (float)Mathf.Min(at.stack.GetEffectiveAttributes().maxHitPoints - at.stack.hitPoints, value) / value;
                 }

@@ -117,8 +117,8 @@ public class ActionMelee : CreatureAction
             if ((targetType & ActionTargetType.FreeTile) != 0 && target.IsFreeFor(null)) return ActionTargetCheckInfo.Action;
             return ActionTargetCheckInfo.None;
         }
-        if (side != null && side == creature.player && (targetType & ActionTargetType.Ally) != 0) return dist == 0 ? ActionTargetCheckInfo.Action : ActionTargetCheckInfo.Move;
-        if (side != null && side != creature.player && (targetType & ActionTargetType.Enemy) != 0) return dist == 0 ? ActionTargetCheckInfo.Action : ActionTargetCheckInfo.Move;
+        if (side != null && side == creature.player && (targetType & ActionTargetType.Ally) != 0) return dist == 0 ? ActionTargetCheckInfo.Action : ActionTargetCheckInfo.MoveAndAction;
+        if (side != null && side != creature.player && (targetType & ActionTargetType.Enemy) != 0) return dist == 0 ? ActionTargetCheckInfo.Action : ActionTargetCheckInfo.MoveAndAction;
         return ActionTargetCheckInfo.None;
     }
 }

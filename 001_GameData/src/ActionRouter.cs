@@ -18,4 +18,40 @@ public class ActionRouter : ActionBase {
   public override int GetChargesLeft() {
     return receiver.GetChargesLeft();
   }
+
+  public override ActionTargetType GetTargetType() {
+    return receiver.GetTargetType();
+  }
+
+  public override ActionTargetCheckInfo CheckTarget(FieldTile target) {
+    return receiver.CheckTarget(target);
+  }
+
+  public override float GetCooldown() {
+    return receiver.GetCooldown();
+  }
+
+  public override bool Consume() {
+    return receiver.Consume();
+  }
+
+  public override void NewTurn() {
+    receiver.NewTurn();
+  }
+
+  public override bool CanRetaliate() {
+    return receiver.CanRetaliate();
+  }
+
+  public override bool CanProvokeRetaliation() {
+    return receiver.CanProvokeRetaliation();
+  }
+
+  public override float GetAverageDamage(CreatureStack enemy) {
+    return receiver.GetAverageDamage(enemy);
+  }
+
+  public override int GetDistanceToAct(FieldTile tile, out FieldTile from) {
+    return receiver.GetDistanceToAct(tile, out from);
+  }
 }

@@ -66,7 +66,7 @@ public class ActionSpawn : CreatureAction, IAnimation {
       map.map[target.tileX, target.tileY].marked = true;
       map.queue.Enqueue(target.index);
       FieldTile[,] field = SingletonBehaviour<BattleScene>.current.field.tiles;
-      while (map.queue.Count > 0) {
+      while (map.queue.Count > 0 && target == targetTile) {
         IntVector2 pos = map.queue.Dequeue();
         FieldTile tile = field[pos.x, pos.y];
         foreach (var itile in tile) {
@@ -76,6 +76,8 @@ public class ActionSpawn : CreatureAction, IAnimation {
             target = itile;
             break;
           }
+          map.map[itile.tileX, itile.tileY].marked = true;
+          map.queue.Enqueue(itile.index);
         }
       }
       SingletonBehaviour<BattleScene>.current.ReleaseUtilityMap(map);
@@ -88,7 +90,7 @@ public class ActionSpawn : CreatureAction, IAnimation {
     _opaque = _stack.creature.sprite;
     _opaque.opacity = 0;
     _finishedAnimating = false;
-    animationSequence.Play(this);
+    animationSequence.Play(this, null, null);
   }
 
   private void Awake() {

@@ -304,7 +304,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     /// <param name="a">First point</param>
     /// <param name="b">Second point</param>
     /// <param name="countImpassable">Should count impassable things as a way</param>
-    public int GetDistance(IntVector2 a, IntVector2 b, bool countImpassable)
+    public int GetDistance(IntVector2 a, IntVector2 b, bool countImpassable = false)
     {
         return GetDistance(a.x, a.y, b.x, b.y, countImpassable);
     }
@@ -917,7 +917,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     /// <param name="text">Message text</param>
     /// <param name="follow">If tile is linked to a creature then the message will follow it</param>
     /// <returns>Message object</returns>
-    public BattleTutorialMessage ShowTutorialMessage(FieldTile tile, string text, bool follow)
+    public BattleTutorialMessage ShowTutorialMessage(FieldTile tile, string text, bool follow = false)
     {
         var worldPos = tile.transform.position;
         if (tile.creature != null) {
@@ -938,14 +938,14 @@ public class BattleScene : SingletonBehaviour<BattleScene>
         return ShowTutorialMessage(tutorialMessagePrototype, worldPos, text, follow && tile.creature != null ? tile.creature.transform : null);
     }
 
-    public BattleTutorialMessage ShowTutorialMessageArrow(FieldTile tile, string text, bool follow)
+    public BattleTutorialMessage ShowTutorialMessageArrow(FieldTile tile, string text, bool follow = false)
     {
         var worldPos = tile.transform.position;
         worldPos = uiCamera.ScreenToWorldPoint(worldCamera.WorldToScreenPoint(worldPos));
         return ShowTutorialMessage(tutorialMessageArrowPrototype, worldPos, text, follow && tile.creature != null ? tile.creature.transform : null);
     }
 
-    public BattleTutorialMessage ShowTutorialMessage(BattleTutorialMessage prototype, Vector3 pos, string text, Transform follow)
+    public BattleTutorialMessage ShowTutorialMessage(BattleTutorialMessage prototype, Vector3 pos, string text, Transform follow = null)
     {
         pos.z = 10;
         var message = (BattleTutorialMessage)Instantiate(prototype, pos, Quaternion.identity);
@@ -1882,7 +1882,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
         return Mathf.Max(1, Mathf.FloorToInt(sum));
     }
 
-    void ClearAccents()
+    internal void ClearAccents()
     {
         for (var i = 0; i < field.tilesWidth; ++i) {
             for (var j = 0; j < field.tilesHeight; ++j) {

@@ -9,8 +9,8 @@ public enum BattleTileType
 	Move,
 	MoveLast,
 	Action,
-	Activate,
-	MoveActivate,
+	ActivatePlaceableNotPassable,
+	ActivatePlaceablePassable,
 }
 
 public struct BattleTile

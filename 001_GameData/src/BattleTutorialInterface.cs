@@ -2,18 +2,6 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Possible commands that use in BattleTutorial.
-/// </summary>
-public enum BattleTutorialCommand {
-    None,
-    Move,
-    Action,
-    Defense,
-    SelectSpecial,
-    EndTurn
-}
-
-/// <summary>
 /// BattleTutorialState is a combined a phase in battle cycle and state in tutorial logic. It processes given BattleScene phase,
 /// and may tell to skip phase or pause battle's execution.
 /// </summary>

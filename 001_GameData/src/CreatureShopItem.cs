@@ -38,7 +38,7 @@ public class CreatureShopItem : ShopItem
 
     public override bool CanBeBought()
     {
-        Player player = GameData.Save.Current.Player;
+        GameData.Player player = GameData.Save.Current.Player;
 
         int limit = player.GetAttributeValue(PlayerAttribute.Leadership) / creature.leadership;
 

@@ -359,7 +359,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         int currentTotalLife = Mathf.Max(0, count - 1) * maximumHealth + (hitPoints - r);
         int wantedTotalLife = currentTotalLife + value;
 
-        if (mode == CreatureStackHealing.Heal)
+        if (mode == CreatureStackHealing.HitPointsOnly)
         {
             wantedTotalLife = Mathf.Min(wantedTotalLife, count * maximumHealth);
         }
@@ -387,7 +387,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         }
         else
         {
-            SingletonBehaviour<BattleScene>.current.ShowHealing(this, prevHitPoints, hitPoints, animationSequence);
+            SingletonBehaviour<BattleScene>.current.ShowHealing(this, prevHitPoints, value, animationSequence);
         }
 
         indication.SetCreatureInfo(this);

@@ -18,28 +18,30 @@ public class FieldTile : MonoBehaviour
 	private static string[] accentMap = new []
 	{
 		string.Empty, //None
-		"_move_end", //Move
-		"_move_middle", //Attack
-		"_move_end", //Heal
-		"_move_middle", //MeleeAttack
-		"_move_middle", //RangedAttack
-		"_move_middle", //MagicAttack
-		"_move_middle", //Special 
-		"_move_middle" //Selected
+		"_move_end", //Selected
+		"_move_middle", //Move
+		"_move_end", //MoveLast
+		"_move_middle", //Enemy
+		"_move_middle", //EnemyHalf
+		"_move_middle", //Ally
+		"_move_middle", //Neutral
+		"_move_middle", //Obstacle
+		"_move_middle" //Skirmish
 	};
 
 	//Карта описывающая как по типу подбирать нужный спрайт для индикатора
 	private static string[] indicatorMap = new[]
 	{
 		string.Empty, //None
+		string.Empty, //Selected
 		string.Empty, //Move
-		string.Empty, //Attack
-		string.Empty, //Heal
-		"target_enemy", //MeleeAttack
-		"target_enemy_half", //RangedAttack
-		"target_ally", //MagicAttack
-		"target_any", //Special
-		"target_ally" //Selected
+		string.Empty, //MoveLast
+		"target_enemy", //Enemy
+		"target_enemy_half", //EnemyHalf
+		"target_ally", //Ally
+		"target_any", //Neutral
+		"target_ally", //Obstacle
+		string.Empty //Skirmish
 	};
 
 	//Карта описывающая как по типу подбирать нужный спрайт для границы
@@ -116,7 +118,7 @@ public class FieldTile : MonoBehaviour
 			_accent = value;
 			_sprite.Play(_sprite.startSprite + accentMap[(int) _accent]);
 			indicatorSprite.Play(indicatorMap[(int) _accent]);
-			SetPulse((int) _accent >= (int)FieldTileAccent.MeleeAttack && (int) _accent < (int)FieldTileAccent.Selected);
+			SetPulse((int) _accent >= (int)FieldTileAccent.Enemy && (int) _accent < (int)FieldTileAccent.Obstacle);
 		}
 	}
 

@@ -10,5 +10,6 @@ public enum FieldTileAccent
 	EnemyHalf,
 	Ally,
 	Neutral,
-	Obstacle
+	Obstacle,
+	Skirmish
 }

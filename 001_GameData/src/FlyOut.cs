@@ -22,7 +22,7 @@ public class FlyOut : MonoBehaviour
     void Start()
     {
         _transform = transform;
-        _time = TimeManager.current.GetController(TimeManager.Controller.Background1);
+        _time = TimeManager.current.GetController((int)TimeGroupEnum.Background1);
     }
 
     void Update()

@@ -32,9 +32,9 @@ public class GolemDefenseEffect : CreatureStackEffectBuilder
 		}
 
         /// <summary>
-        /// When className is empty this falls back to DefenseEffect.Id, not this class's Id.
+        /// When className is empty this falls back to this class's Id, as the cookie's id does.
         /// </summary>
-        public override string id => builder.className.IfEmpty(DefenseEffect.Id);
+        public override string id => builder.className.IfEmpty(Id);
     
         public override void Activate()
 		{

@@ -54,7 +54,7 @@ public class HeroPopupSlot : MonoBehaviour
 		RefreshNew(Save.Current.Player);
 	}
 	
-	void RefreshNew(Player player)
+	void RefreshNew(GameData.Player player)
 	{
 		bool hasItem = false;
 		foreach (var pi in player.Items)

@@ -12,7 +12,7 @@ public class LevelUpPopupAttribute : MonoBehaviour
 	public PlayerAttribute	attribute { get; private set; }
 	public int increment { get; private set; }
 
-	public void Configure(Player player, PlayerAttribute attr, int increment)
+	public void Configure(GameData.Player player, PlayerAttribute attr, int increment)
 	{
 		attribute = attr;
 		this.increment = increment;

@@ -36,7 +36,7 @@ public class MainMenuScreen : MonoBehaviour
 		var cam = AutoSingletonBehaviour<PPGraphicsCore>.current.camera;
 		var u = Mathf.Min(cam.aspect * 768f / 1364f, 1f);
 		background.uvArea = new Rect(0.5f * (1f - u), 0f, u, 1f);
-		background.backgroundSize = new Vector2(2f * cam.orthographicSize * cam.aspect, 2f * cam.orthographicSize);
+		background.size = new Vector2(2f * cam.orthographicSize * cam.aspect, 2f * cam.orthographicSize);
 		background.enabled = true;
 		
 		difficulties.gameObject.SetActive(true);

@@ -52,6 +52,14 @@ public partial class MoveHypotrochoid : Mover
 		}
 	}
 
+	void GetTransform(float t, out Vector3 pos, out float angle)
+	{
+		// t runs from Phase, where the gizmo marks the start; the angle is the tangent heading in degrees.
+		pos = this.GetPositionAt(Phase + t, this.r1r2, this.r1r2r2, this.transform.position.z);
+		Vector3 heading = this.GetRotationAt(Phase + t, this.r1r2, this.r1r2r2) * Vector3.right;
+		angle = Mathf.Atan2(heading.y, heading.x) * Mathf.Rad2Deg;
+	}
+
 	Vector3 GetPositionAt(float t, float r1r2, float r1r2r2, float z)
 	{
 		float cosRT = r1r2 * Mathf.Cos(t);

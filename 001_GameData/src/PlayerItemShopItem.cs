@@ -30,7 +30,7 @@ public class PlayerItemShopItem : ShopItem
 
     public override System.Collections.IEnumerator Buy()
     {
-        Player player = GameData.Save.Current.Player;
+        GameData.Player player = GameData.Save.Current.Player;
         if (player.Items.Exists(x => x != null && x.Item != null && x.Item == item))
         {
             // nothing

@@ -3,5 +3,6 @@ using UnityEngine;
 public enum ShopItemIconPosition
 {
 	Center,
-	Bottom
+	Bottom,
+	TopRightSkipPriceLabel
 }

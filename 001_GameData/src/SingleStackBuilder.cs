@@ -12,7 +12,7 @@ public override bool Configure() {
 public override Creature ConfigureStack(CreatureStack stack) {
 	Creature creature = GetComponent<Creature>();
 	stack.count = 1;
-	stack.indicationType = creature.metadata.isBoss ? CreatureStackIndicationType.Mark : CreatureStackIndicationType.Number;
+	stack.indicationType = creature.metadata.isBoss ? CreatureStackIndicationType.Boss : CreatureStackIndicationType.Count;
 	stack.showHealthBar = !creature.metadata.isBoss;
 	stack.scriptData[SingleUnitKey] = null;
 	Destroy(this);

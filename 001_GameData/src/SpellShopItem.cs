@@ -35,7 +35,7 @@ public class SpellShopItem : ShopItem
 
     public override System.Collections.IEnumerator Buy()
     {
-        Player player = GameData.Save.Current.Player;
+        GameData.Player player = GameData.Save.Current.Player;
         foreach(PlayerSpell item in player.Spells)
         {
             if (item != null && item.Spell != null && item.Spell.className == spell.className)

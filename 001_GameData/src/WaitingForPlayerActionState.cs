@@ -94,7 +94,7 @@ public class WaitingForPlayerActionState : BattleStateBase {
 					break;
 				}
 				if (_openRage) {
-					var popup = (RagePopup)Instantiate(scene.ragePopupPrototype);
+					var popup = (RagePopup)UnityEngine.Object.Instantiate(scene.ragePopupPrototype);
 					popup.spells = scene.currentPlayer.availableSpells;
 					popup.maxRage = scene.currentPlayer.maxRage;
 					popup.currentRage = scene.currentPlayer.rage;
@@ -110,9 +110,9 @@ public class WaitingForPlayerActionState : BattleStateBase {
 						}
 					}
 					if (scene.skipPhase) {
-						Destroy(popup.gameObject);
+						UnityEngine.Object.Destroy(popup.gameObject);
 						scene.ragePopup = null;
-						_waitForRage = true;
+						_waitForRage = false;
 					}
 				}
 				
@@ -328,12 +328,12 @@ public class WaitingForPlayerActionState : BattleStateBase {
 	void TouchTile(ref bool exit, FieldTile tile) {
 		var tt = scene.map[tile.tileX, tile.tileY].type;
 		if (_allowMovement) {
-			if (tt == BattleTileType.Move || tt == BattleTileType.MoveLast || tt == BattleTileType.MoveActivate) { // move
+			if (tt == BattleTileType.Move || tt == BattleTileType.MoveLast || tt == BattleTileType.ActivatePlaceablePassable) { // move
 				scene.playerAction = BattleScenePlayerAction.Move;
 				scene.targetTile = tile;
 				exit = true;
 			}
-			else if (tt == BattleTileType.Activate) { // activate tile
+			else if (tt == BattleTileType.ActivatePlaceableNotPassable) { // activate tile
 				IntVector2 aidx;
 				int dist = scene.GetDistance(scene.currentStack.tile.index, tile.index, out aidx, false);
 				if (dist > 1) { // move, then activate
@@ -419,7 +419,7 @@ public class WaitingForPlayerActionState : BattleStateBase {
 				else if ((_allowMovement || _meleeAction) && scene.map[i, j].type == BattleTileType.Move) {
 					tile.accent = _allowMovement ? FieldTileAccent.Move : FieldTileAccent.Skirmish;
 				}
-				else if (_allowMovement && (scene.map[i, j].type == BattleTileType.Activate || scene.map[i, j].type == BattleTileType.MoveActivate)) {
+				else if (_allowMovement && (scene.map[i, j].type == BattleTileType.ActivatePlaceableNotPassable || scene.map[i, j].type == BattleTileType.ActivatePlaceablePassable)) {
 					tile.accent = FieldTileAccent.Obstacle;
 				}
 				else {
@@ -450,7 +450,7 @@ public class WaitingForPlayerActionState : BattleStateBase {
 						scene.map[i, j].type = BattleTileType.Action;
 						break;
 					case ActionTargetType.Enemy:
-						tile.accent = c == ActionTargetCheckInfo.ActionHalf ? FieldTileAccent.Disadvantage : FieldTileAccent.Enemy;
+						tile.accent = c == ActionTargetCheckInfo.ActionHalf ? FieldTileAccent.EnemyHalf : FieldTileAccent.Enemy;
 						scene.map[i, j].type = BattleTileType.Action;
 						break;
 					case ActionTargetType.FreeTile:

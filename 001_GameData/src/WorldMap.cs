@@ -102,7 +102,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 		return (Chat)Instantiate(chatPrototype, new Vector3(0, 0, 35), Quaternion.identity);
 	}
 
-	public YieldInstruction ShowReward(string text, PPSpriteBundle spriteBundle, string sprite, string comment)
+	public YieldInstruction ShowReward(string text, PPSpriteBundle spriteBundle, string sprite, string comment = null)
 	{
 		var popup = (RewardPopup)Instantiate(rewardPopupPrototype);
 		popup.SetText(text);

@@ -710,7 +710,7 @@ public class WorldMapScript : MonoBehaviour
 		
 		yield return chat.Close();
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.KnowledgeAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Knowledge]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS2.KnowledgeGet.4"), attributeRewardsBundle, "altar_knowledge");
@@ -816,7 +816,7 @@ public class WorldMapScript : MonoBehaviour
 			
 		yield return chat.Close();
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.PowerAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Attack]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS2.AltarPowerGet.2"), attributeRewardsBundle, "altar_attack");
@@ -1134,7 +1134,7 @@ public class WorldMapScript : MonoBehaviour
 		yield return chat.Close();
 		
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.SpiritAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Spirit]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS3.SpiritAltarAfterGolems.2"), attributeRewardsBundle, "altar_spirit");
@@ -1242,7 +1242,7 @@ public class WorldMapScript : MonoBehaviour
 		yield return chat.SpeakLeft("face_hero_knight", RalteNex.Localization.GetMessage("ChatS3.FireGolemAltarDefence.1"));
 		yield return chat.Close();
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.SpiritAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Spirit]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS3.FireGolemAltarDefence.2"), attributeRewardsBundle, "altar_spirit");
@@ -1271,7 +1271,7 @@ public class WorldMapScript : MonoBehaviour
 		yield return chat.SpeakLeft("face_hero_knight", RalteNex.Localization.GetMessage("ChatS3.AltarKnowledgeInSnow.1"));
 		yield return chat.Close();
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.KnowledgeAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Knowledge]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS3.AltarKnowledgeInSnow.2"), attributeRewardsBundle, "altar_knowledge");
@@ -1387,7 +1387,7 @@ public class WorldMapScript : MonoBehaviour
 		yield return chat.SpeakRight("face_hero_knight", RalteNex.Localization.GetMessage("ChatS3.SpiritAltarOnWolvesPath.1"));
 		yield return chat.Close();
 		
-		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.SpiritAltar]++;
+		GameData.Save.Current.Player.AttributeBonuses[GameData.PlayerAttribute.Spirit]++;
 		GameData.Save.Current.Store();
 		
 		yield return map.ShowReward(RalteNex.Localization.GetMessage("ChatS3.SpiritAltarOnWolvesPath.2"), attributeRewardsBundle, "altar_spirit");

@@ -25,7 +25,7 @@ public class WorldMapXPBar : MonoBehaviour
 
 	void HandleXPChanged(object sender, System.EventArgs e)
 	{
-		Player player = Save.Current.Player;
+		GameData.Player player = Save.Current.Player;
 		
 		levelText.text = player.Level.ToString();
 		xpText.text = player.XP.ToString() + "/" + Tables.Levels[player.Level].XP;

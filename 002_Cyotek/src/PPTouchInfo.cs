@@ -52,14 +52,14 @@ public class PPTouchInfo
 	}
 
 	/// <summary>
-	/// Will set this myself to the Exclusive field when you retain it.
+	/// Marks the new handle it returns as the Exclusive one, so every other handle reads Canceled.
 	/// </summary>
 	/// <returns>The exclusive.</returns>
 	public PPTouchInfo RetainExclusive()
 	{
 		if (IsRetainedExclusive) return null;
 		PPTouchInfo t = Init(this);
-		t.Data.Exclusive = this;
+		t.Data.Exclusive = t;
 		return t;
 	}
 

@@ -1,6 +1,6 @@
 /*
  * Builds per-group game clocks on top of Unity's frame delta. TimeManager keeps TimeControllers in
- * a list indexed by TimeGroup values. Each Update it clears their processed flags, then runs
+ * a list indexed by TimeGroupEnum values. Each Update it clears their processed flags, then runs
  * Process, which folds local pause and scale, effect factors and the parent's result into
  * IsPaused, TimeScale, dt and total. A parent is processed on demand before its child, so list
  * order does not matter. WaitFor and Animate hand out pooled enumerators that advance by a
@@ -46,7 +46,7 @@ public class TimeManager : AutoSingletonBehaviour<TimeManager>
 	TimeController defaultController;
 	public TimeController DefaultController
 	{
-		get { return defaultController ?? (defaultController = GetController(TimeGroup.Master)); }
+		get { return defaultController ?? (defaultController = GetController((int)TimeGroupEnum.Master)); }
 	}
 	
 	/// <summary>
@@ -323,9 +323,10 @@ public class TimeControllerEffect
 	public float TimeScale;
 }
 
-public class TimeGroup
+public enum TimeGroupEnum
 {
-	public const int Master = 0;	// dedicado aos efeitos que afetam grande parte do aplicativo, e tambem para logicas que precisam de delay mas nao sao afetadas pelas GUIs
-	public const int Gui = 1;		// Efeitos de GUI dentro do edit, mapa de navegacao
-	public const int Game = 2;		// deslocamento dos numeros e waves dentro do jogo (sem acelerolacao)
+	Master = 0,	// dedicado aos efeitos que afetam grande parte do aplicativo, e tambem para logicas que precisam de delay mas nao sao afetadas pelas GUIs
+	Gui = 1,		// Efeitos de GUI dentro do edit, mapa de navegacao
+	Game = 2,		// deslocamento dos numeros e waves dentro do jogo (sem acelerolacao)
+	Background1 = 3,
 }

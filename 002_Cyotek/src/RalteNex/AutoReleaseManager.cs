@@ -10,7 +10,7 @@ namespace RalteNex
 {
     public class AutoReleaseManager : AutoSingletonBehaviour<AutoReleaseManager>
     {
-        List<IPooledObject> _list;
+        List<IPooledObject> _list = new List<IPooledObject>(20);
 
         public override void DoAwake()
         {

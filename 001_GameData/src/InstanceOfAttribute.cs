@@ -1,0 +1,16 @@
+/*
+ * Marks an object field that must hold something of the given type (for example an interface a
+ * component implements); the inspector checks what is dropped there.
+ */
+using System;
+using UnityEngine;
+
+public class InstanceOfAttribute : PropertyAttribute
+{
+	public readonly Type type;
+
+	public InstanceOfAttribute(Type type)
+	{
+		this.type = type;
+	}
+}

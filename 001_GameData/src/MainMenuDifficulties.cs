@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MainMenuDifficulties : MonoBehaviour
+{
+	public PPOpacityController opacityController;
+	public PPSpriteButton[] buttons;
+}

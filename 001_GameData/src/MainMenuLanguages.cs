@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MainMenuLanguages : MonoBehaviour
+{
+	public PPOpacityController opacityController;
+}

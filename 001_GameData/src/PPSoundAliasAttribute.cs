@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a string field that holds a PPSoundManager sound alias.
+/// </summary>
+public class PPSoundAliasAttribute : PropertyAttribute {}

@@ -1,0 +1,10 @@
+/*
+ * State of a texture handle held by PPTextureManager.
+ */
+public enum PPTextureState
+{
+	Unknown,
+	Loading,
+	Loaded,
+	Error
+}

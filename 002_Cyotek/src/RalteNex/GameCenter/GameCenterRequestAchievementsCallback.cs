@@ -1,0 +1,4 @@
+namespace RalteNex.GameCenter
+{
+	public delegate void GameCenterRequestAchievementsCallback(string[] achievements);
+}

@@ -1,0 +1,90 @@
+// Issue 2: the framework's first-commit classes run on the engine and Steam stand-ins.
+using System.Collections;
+using RalteNex;
+using RalteNex.GameCenter;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class FoundationTests : GameTest
+{
+	class Counter : MonoBehaviour
+	{
+		public int frames;
+		public IEnumerator Wait(TimeController time)
+		{
+			yield return time.WaitFor(1f);
+			frames = Time.frameCount;
+		}
+	}
+
+	[Fact]
+	public void TimeControllerWaitsByItsScaledTimeAndHoldsWhilePaused()
+	{
+		var parent = TimeManager.current.GetController((int)TimeGroupEnum.Master);
+		var child = TimeManager.current.GetController((int)TimeGroupEnum.Game);
+		child.parent = parent;
+		child.localTimeScale = 2f;
+		var counter = new GameObject("counter").AddComponent<Counter>();
+		counter.StartCoroutine(counter.Wait(child));
+		EngineHost.RunSeconds(0.4f);
+		parent.localIsPaused = true;
+		EngineHost.RunSeconds(1f);
+		Assert.Equal(0, counter.frames);
+		Assert.Equal(0f, child.dt);
+		parent.localIsPaused = false;
+		EngineHost.RunSeconds(0.2f);
+		Assert.NotEqual(0, counter.frames);
+		Assert.Equal(1.2f, child.total, 2);
+	}
+
+	class Single : SingletonBehaviour<Single> { }
+	class AutoSingle : AutoSingletonBehaviour<AutoSingle> { }
+
+	[Fact]
+	public void SingletonsFindCreateAndKeepOneInstance()
+	{
+		Assert.Null(Single.current);
+		var single = new GameObject("single").AddComponent<Single>();
+		Assert.Same(single, Single.current);
+		var auto = AutoSingle.current;
+		Assert.NotNull(auto);
+		var second = new GameObject("second").AddComponent<AutoSingle>();
+		EngineHost.Step();
+		Assert.True(second == null);
+		Assert.Same(auto, AutoSingle.current);
+		Object.Destroy(single.gameObject);
+		EngineHost.Step();
+		Assert.Null(Single.current);
+	}
+
+	class Pooled : PooledObject<Pooled, int>
+	{
+		public int data = -1;
+		public static Pooled Acquire(int data) { return AcquireInternal(data); }
+		protected override void Initialize(int data) { this.data = data; }
+		protected override void Cleanup() { data = -1; }
+	}
+
+	[Fact]
+	public void AutoReleaseManagerReleasesPooledObjectsAtTheNextFrame()
+	{
+		EngineHost.Step();
+		var pooled = Pooled.Acquire(5).AutoRelease();
+		Assert.Equal(5, pooled.data);
+		EngineHost.Step();
+		Assert.Equal(-1, pooled.data);
+		Assert.Same(pooled, Pooled.Acquire(6));
+	}
+
+	[Fact]
+	public void SteamAchievementIsStoredThroughTheSteamStandIn()
+	{
+		Assert.True(SteamManager.current.isAvailable);
+		var manager = SteamAchievementsManager.current;
+		manager.ReportAchievement("social", 1f);
+		EngineHost.RunSeconds(2f);
+		Assert.True(manager.isInitialized);
+		Assert.Contains(SteamStandIn.StoredAchievements, a => a.Key == "social" && a.Value);
+	}
+}
