@@ -23,48 +23,48 @@ namespace GameData
 		public int currentSlot
 		{
 			get { return slot; }
-			set { slot = Mathf.Clamp(value, 0, SlotCount - 1); }
+			set { slot = Mathf.Clamp( value, 0, SlotCount - 1 ); }
 		}
 
-		public static string MakeSlotName(string name, int slot)
+		public static string MakeSlotName( string name, int slot )
 		{
 			return name + "_" + slot;
 		}
 
-		public void Save(string name, ElementaryType data)
+		public void Save( string name, ElementaryType data )
 		{
-			var path = GetPath(name);
-			if (data == null)
+			var path = GetPath( name );
+			if( data == null )
 			{
-				if (File.Exists(path))
-					File.Delete(path);
+				if( File.Exists( path ) )
+					File.Delete( path );
 				return;
 			}
 			var writer = new JsonWriter() { PrettyPrint = true };
-			data.WriteJson(writer);
-			Directory.CreateDirectory(Application.persistentDataPath);
-			File.WriteAllText(path, writer.ToString());
+			data.WriteJson( writer );
+			Directory.CreateDirectory( Application.persistentDataPath );
+			File.WriteAllText( path, writer.ToString() );
 		}
 
-		public ElementaryType Load(string name)
+		public ElementaryType Load( string name )
 		{
-			var path = GetPath(name);
-			return File.Exists(path) ? ElementaryType.ReadJson(new JsonReader(File.ReadAllText(path))) : null;
+			var path = GetPath( name );
+			return File.Exists( path ) ? ElementaryType.ReadJson( new JsonReader( File.ReadAllText( path ) ) ) : null;
 		}
 
-		public void Save(IPersistentData data)
+		public void Save( IPersistentData data )
 		{
-			Save(GetName(data), data.ToElementary());
+			Save( GetName( data ), data.ToElementary() );
 		}
 
 		/// <summary>
 		/// Fills data from its record; data with a slot is filled again by ReloadSlotData.
 		/// </summary>
-		public void Load(IPersistentData data)
+		public void Load( IPersistentData data )
 		{
-			if (data.HasSlot && !slotData.Contains(data))
-				slotData.Add(data);
-			data.FromElementary(Load(GetName(data)));
+			if( data.HasSlot && !slotData.Contains( data ) )
+				slotData.Add( data );
+			data.FromElementary( Load( GetName( data ) ) );
 		}
 
 		/// <summary>
@@ -72,18 +72,18 @@ namespace GameData
 		/// </summary>
 		public void ReloadSlotData()
 		{
-			foreach (var data in slotData)
-				data.FromElementary(Load(GetName(data)));
+			foreach( var data in slotData )
+				data.FromElementary( Load( GetName( data ) ) );
 		}
 
-		private string GetName(IPersistentData data)
+		private string GetName( IPersistentData data )
 		{
-			return data.HasSlot ? MakeSlotName(data.DataId, slot) : data.DataId;
+			return data.HasSlot ? MakeSlotName( data.DataId, slot ) : data.DataId;
 		}
 
-		private static string GetPath(string name)
+		private static string GetPath( string name )
 		{
-			return Path.Combine(Application.persistentDataPath, name + ".json");
+			return Path.Combine( Application.persistentDataPath, name + ".json" );
 		}
 	}
 }
