@@ -5,10 +5,15 @@ public partial class GameHost
 	static void RegisterScenes()
 	{
 		RegisterMenuScenes();
+		RegisterWorldMapScenes();
+		RegisterBattleScenes();
 	}
 
 	static void RegisterPrefabs()
 	{
+		RegisterContent();
 		RegisterMenuPrefabs();
+		RegisterWorldMapPrefabs();
+		RegisterBattlePrefabs();
 	}
 }
