@@ -123,10 +123,11 @@ public static class Build
 		}, x, y, z);
 	}
 
-	/// <summary>An engine text mesh with its PPTextMesh.</summary>
+	/// <summary>An engine text mesh (with its renderer, off while the text is faded out) and its PPTextMesh.</summary>
 	public static PPTextMesh Text(string name, Transform parent, string text = "", PPOpacityController opacity = null, float x = 0f, float y = 0f, float z = 0f)
 	{
 		var go = Obj(name, parent, x, y, z);
+		go.AddComponent<MeshRenderer>();
 		go.AddComponent<TextMesh>().text = text;
 		var mesh = go.AddComponent<PPTextMesh>();
 		mesh.opacityController = opacity;

@@ -1,7 +1,7 @@
 /*
  * A full image on a quad of size, centered on the object, shown with material (or with a plain
  * material over texture) and faded by opacity. The quad is built at Start, so size is set before
- * the component is enabled.
+ * the component is enabled. Opacity is kept within 0 to 1, so a fade that adds to it ends at exactly 1.
  */
 using UnityEngine;
 
@@ -44,7 +44,7 @@ public class PPBackground : MonoBehaviour, IPPOpaque
 	public float opacity
 	{
 		get { return _opacity; }
-		set { _opacity = value; UpdateOpacity(); }
+		set { _opacity = Mathf.Clamp01(value); UpdateOpacity(); }
 	}
 
 	protected virtual Rect uvRect

@@ -473,8 +473,8 @@ namespace UnityEngine
 							try { DestroyNow(go); }
 							catch (Exception e) { Debug.LogException(e); }
 						}
-					foreach (var go in GameObjects.ToArray()) go.m_Destroyed = true;
 				}
+				foreach (var go in GameObjects.ToArray()) go.m_Destroyed = true;
 			}
 			finally { AssetDepth = 0; }
 			GameObjects.Clear();

@@ -200,7 +200,7 @@ namespace UnityEngine
 		{
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
-				string path = Uri.UnescapeDataString(url.Substring(7));
+				string path = Uri.UnescapeDataString(url.Substring(7).Split('?')[0]); // a query is no part of the file's path
 				if (path.Length > 2 && path[0] == '/' && path[2] == ':') path = path.Substring(1); // file:///C:/...
 				if (File.Exists(path)) m_Bytes = File.ReadAllBytes(path);
 				else error = "Couldn't open file " + path;
