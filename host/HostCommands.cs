@@ -177,5 +177,9 @@ public partial class GameHost
 			output.WriteLine("  text " + text.Key + ": " + text.Value.Replace("\n", "\\n"));
 		}
 		output.WriteLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.name)));
+		if (EngineHost.GuiTexts.Count > 0)
+		{
+			output.WriteLine("  gui: " + string.Join(" | ", EngineHost.GuiTexts).Replace("\n", "\\n"));
+		}
 	}
 }

@@ -245,6 +245,8 @@ public class MenuTests : GameTest
 		Assert.Contains(EngineHost.Log.Skip(from), e => e.Message == Display.main.ToString());
 
 		FromStart("mouse_test");
+		Run("tap 300 718");
+		Assert.Contains("(300.0, 718.0, 0.0)", EngineHost.GuiTexts[0]);
 		NoErrors();
 	}
 }

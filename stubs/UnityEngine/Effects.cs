@@ -227,8 +227,15 @@ namespace UnityEngine
 		public static Color color { get; set; } = UnityEngine.Color.white;
 		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
+		internal static readonly List<string> s_Texts = new List<string>();
+		public static void Label(Rect position, string text) { s_Texts.Add(text); }
+		/// <summary>True in the frame the mouse button is released over it (GUI rects count y from the top).</summary>
+		public static bool Button(Rect position, string text)
+		{
+			s_Texts.Add(text);
+			var m = Input.mousePosition;
+			return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
+		}
 		public static void Box(Rect position, string text) { }
 		public static void DrawTexture(Rect position, Texture image) { }
 	}

@@ -390,6 +390,9 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (var mb in scripts)
 				if (mb.m_Started && mb.m_EnabledInEngine && !mb.m_Destroyed) CallMessage(mb, "LateUpdate");
+			GUI.s_Texts.Clear();
+			foreach (var mb in scripts)
+				if (mb.m_Started && mb.m_EnabledInEngine && !mb.m_Destroyed) CallMessage(mb, "OnGUI");
 			RunCoroutines(true);
 
 			ProcessDestroys();

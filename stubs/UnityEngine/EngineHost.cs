@@ -59,6 +59,8 @@ namespace UnityEngine
 		public static bool QuitRequested { get; set; }
 		internal static readonly List<string> s_OpenedUrls = new List<string>();
 		/// <summary>Every URL passed to Application.OpenURL, in order.</summary>
+		/// <summary>The texts OnGUI drew in the last frame (labels and buttons).</summary>
+		public static IReadOnlyList<string> GuiTexts { get { return GUI.s_Texts; } }
 		public static IReadOnlyList<string> OpenedUrls { get { return s_OpenedUrls; } }
 
 		internal static void Write(LogType type, object message, Object context)

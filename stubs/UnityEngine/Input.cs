@@ -78,6 +78,14 @@ namespace UnityEngine
 			Enqueue("touch" + finger, () =>
 			{
 				int i = s_Touches.FindIndex(t => t.fingerId == finger);
+				if (finger == 0 && simulateMouseWithTouches) // the first finger also drives the mouse, as on a touch device
+				{
+					s_MousePosition = p;
+					bool held = phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
+					s_MouseDown[0] = held && !s_MouseHeld[0];
+					s_MouseUp[0] = !held && s_MouseHeld[0];
+					s_MouseHeld[0] = held;
+				}
 				if (phase == TouchPhase.Began)
 				{
 					var t = new Touch { fingerId = finger, position = p, rawPosition = p, phase = TouchPhase.Began, tapCount = 1, deltaTime = Time.deltaTime };
