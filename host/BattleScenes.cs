@@ -19,7 +19,7 @@ public partial class GameHost
 			m.Enemy("Wolf", 2, 9, 4);
 			m.Placeable<Obstacle>("Rock", 5, 3);
 			m.Chest<Chest>(5, 1, 30);
-			m.Chest<Loot>(4, 5, 20);
+			m.Chest<Loot>(2, 0, 20);
 		});
 		BattleMission.Register("mission1", m =>
 		{
@@ -87,6 +87,20 @@ public partial class GameHost
 			m.Enemy("Witch", 2, 10, 5);
 			m.Placeable<Obstacle>("Rock", 5, 4);
 			m.Script<Mission5DemoScript>(s => s.onWin = "CompleteGame");
+		});
+		BattleMission.Register("mission_specials", m =>
+		{
+			m.Slots();
+			m.Ally("Arbalester", 3, 0, 0);
+			m.Ally("Shaman", 3, 1, 1);
+			m.Ally("Druid", 3, 1, 2);
+			m.Ally("Troll", 2, 1, 3);
+			m.Ally("Mage", 2, 1, 4);
+			m.Ally("Necromancer", 2, 1, 5);
+			m.Enemy("Pyro", 2, 7, 1);
+			m.Enemy("Bandit", 4, 7, 3);
+			m.Enemy("Skeleton", 6, 7, 5);
+			m.Placeable<Obstacle>("Rock", 5, 6);
 		});
 		BattleMission.Register("mission_chat", m =>
 		{

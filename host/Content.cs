@@ -53,7 +53,7 @@ public partial class GameHost
 			bash.range = 1;
 			bash.cooldown = 2;
 			bash.damage = Damage(2, 3);
-			bash.effect = Effect<StunEffect>(c, "Stun", e => e.turns = 1);
+			bash.effect = Effect<StunEffect>(c, "Stun", e => e.turns = 2);
 		});
 		NewCreature("Arbalester", 5, 70, 3, 1.5f, 16, 3, 7, 10, 0, c =>
 		{
@@ -129,15 +129,6 @@ public partial class GameHost
 		NewCreature("Shaman", 5, 60, 2, 1.3f, 20, 4, 10, 0, 20, c =>
 		{
 			Melee(c, 2, 3);
-			var heal = Special<ActionHeal>(c, "Heal", ActionTargetType.Ally);
-			heal.value = 4;
-			heal.mode = CreatureStackHealing.HitPointsOnly;
-			heal.cooldown = 1;
-			var blessing = Special<ActionBuffRandom>(c, "Blessing", ActionTargetType.Ally);
-			blessing.targetSide = ActionTargetSide.Ally;
-			blessing.maxTargets = 2;
-			blessing.cooldown = 2;
-			blessing.effects = new[] { new ActionEffect { effect = Effect<AttackEffect>(c, "AttackBonus", e => { e.bonus = 0.3f; e.turns = 2; }) } };
 			var fire = Special<ActionArea>(c, "FireCircle", ActionTargetType.AnyTile);
 			fire.range = 5;
 			fire.cooldown = 3;
@@ -145,6 +136,27 @@ public partial class GameHost
 			fire.affectedTargets = ActionTargetType.Enemy;
 			fire.tiles = Around();
 			fire.effects = new[] { new ActionEffect { effect = Effect<BurnEffect>(c, "Burn", e => { e.damage = Damage(2, 4, ActionDamageType.Magical); e.turns = 2; }) } };
+			var heal = Special<ActionHeal>(c, "Heal", ActionTargetType.Ally);
+			heal.value = 4;
+			heal.mode = CreatureStackHealing.HitPointsOnly;
+			heal.cooldown = 1;
+		});
+		NewCreature("Druid", 4, 50, 1, 1.2f, 16, 4, 10, 0, 20, c =>
+		{
+			Melee(c, 2, 3);
+			var blessing = Special<ActionBuffRandom>(c, "Blessing", ActionTargetType.Ally);
+			blessing.targetSide = ActionTargetSide.Ally;
+			blessing.maxTargets = 2;
+			blessing.cooldown = 2;
+			blessing.effects = new[] { new ActionEffect { effect = Effect<DefenseEffect>(c, "Bark", e => { e.physicalDefenseBuff = 15f; e.magicalDefenseBuff = 15f; e.turns = 2; e.activateBeforeTurn = true; e.indication = CreatureStackEffectIndication.Positive; }) } };
+		});
+		NewCreature("Troll", 6, 70, 3, 1.4f, 40, 3, 6, 20, 0, c =>
+		{
+			Melee(c, 5, 8);
+			var stomp = Special<ActionWave>(c, "Stomp", ActionTargetType.Ally);
+			stomp.range = 0;
+			stomp.cooldown = 2;
+			stomp.damage = Damage(3, 5);
 		});
 		NewCreature("Witch", 5, 60, 3, 1.4f, 18, 3, 11, 0, 30, c =>
 		{
@@ -170,6 +182,18 @@ public partial class GameHost
 			burn.cooldown = 2;
 			burn.damage = Damage(2, 3, ActionDamageType.Magical);
 			burn.effect = Effect<BurnEffect>(c, "Burn", e => { e.damage = Damage(2, 3, ActionDamageType.Magical); e.turns = 2; });
+			// when he falls, he explodes at his killer: a death script routed to an action of his own
+			var blast = c.gameObject.AddComponent<ActionBuff>();
+			blast.targetType = ActionTargetType.Enemy;
+			blast.damage = Damage(5, 8, ActionDamageType.Magical);
+			blast.effect = burn.effect;
+			var router = c.gameObject.AddComponent<ActionRouter>();
+			router.receiver = blast;
+			router.ownerSource = ActionInputSource.Owner;
+			router.targetSource = ActionInputSource.Target;
+			var onDeath = c.gameObject.AddComponent<ActionOnCreatureDeath>();
+			onDeath.action = router;
+			onDeath.target = ActionOnCreatureDeathTarget.Killer;
 		});
 		NewCreature("Golem", 20, 300, 5, 2f, 150, 2, 5, 40, 10, c =>
 		{
@@ -180,10 +204,6 @@ public partial class GameHost
 			skin.range = 0;
 			skin.cooldown = 3;
 			skin.effect = Effect<GolemDefenseEffect>(c, "GolemDefense", e => { e.factor = 1.5f; e.speedPenalty = 1; e.turns = 2; e.indication = CreatureStackEffectIndication.Positive; });
-			var stomp = Special<ActionWave>(c, "Stomp", ActionTargetType.Ally);
-			stomp.range = 0;
-			stomp.cooldown = 2;
-			stomp.damage = Damage(8, 12);
 		});
 
 		// The hero's spells

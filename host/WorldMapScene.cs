@@ -3,9 +3,10 @@
 // popups and the chat (UILayer). Nodes and their events, shop items and scripts carry the names the story
 // handlers of WorldMapScript look up; the events reach those handlers by their onFire/onComplete/onBuy names.
 //
-//   1 (intro chat, then a signpost) - 1_1 (peasants join) - 2 (battle: wolves) - 3 (den) - 4 (market) - 6 (treasure, altar)
-//                                                                                           3 - 5 (smith: a free item)
-// The battle blocks the way on until won; the win opens 4, 5 and the den's message, buying peasants opens 6.
+//   1 (intro chat, then a signpost) - 1_1 (peasants join) - 2 (battle: wolves) - 3 (den) - 4 (market) - 6
+//                                                                                3 - 5 (smith: a free item)
+// The battle blocks the way on until won; the win opens 4, 5 and the den's message; buying peasants at the market
+// opens 6 (a treasure, then an altar).
 using System;
 using UnityEngine;
 

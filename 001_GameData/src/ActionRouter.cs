@@ -8,11 +8,24 @@ public class ActionRouter : ActionBase {
   public ActionInputSource targetSource;
 
   public override IEnumerator Logic(FieldTile target) {
-    return null;
+    return Route(target).Logic(RouteTarget(target));
   }
 
   public override bool IsAvailable() {
-    return false;
+    return receiver.IsAvailable();
+  }
+
+  // The receiver acts for the stack ownerSource names (this action's owner, or the target's stack) at the tile
+  // targetSource names (the owner's tile, or the target).
+  ActionBase Route(FieldTile target) {
+    var stack = ownerSource == ActionInputSource.Target ? (target != null ? target.creature : null) : ownerSource == ActionInputSource.Owner ? owner : null;
+    if (stack != null)
+      receiver.SetOwner(stack);
+    return receiver;
+  }
+
+  FieldTile RouteTarget(FieldTile target) {
+    return targetSource == ActionInputSource.Owner && owner != null ? owner.tile : target;
   }
 
   public override int GetChargesLeft() {
@@ -24,7 +37,7 @@ public class ActionRouter : ActionBase {
   }
 
   public override ActionTargetCheckInfo CheckTarget(FieldTile target) {
-    return receiver.CheckTarget(target);
+    return Route(target).CheckTarget(RouteTarget(target));
   }
 
   public override float GetCooldown() {

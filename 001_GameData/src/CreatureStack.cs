@@ -375,7 +375,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         }
 
         int prevHitPoints = hitPoints;
-        hitPoints = Mathf.Min(hitPoints + value, maximumHealth) + r;
+        hitPoints = wantedTotalLife - (wantedTotalLife - 1) / maximumHealth * maximumHealth + r;
 
         int prevCount = count;
         // Rounds up: a total of 40 gives 39 / 10 + 1 = 4 creatures. A count change shows the
