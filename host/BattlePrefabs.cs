@@ -370,11 +370,11 @@ public class IndicatorClip : MonoBehaviour
 
 	void Update()
 	{
-		_time += Time.deltaTime;
-		if (_time >= 0.5f)
+		if (_time < 0.5f && _time + Time.deltaTime >= 0.5f)
 		{
 			SendMessage("ReleaseAnimation");
 		}
+		_time += Time.deltaTime;
 		if (_time >= 1f)
 		{
 			SendMessage("Finish");

@@ -107,7 +107,7 @@ public partial class GameHost
 			m.Slots();
 			m.Ally("Footman", 4, 1, 3);
 			m.Enemy("Bandit", 5, 9, 2);
-			m.Enemy("ArcherBandit", 3, 10, 4);
+			m.Enemy("ArcherBandit", 3, 9, 4);
 			m.Script<ChatTest>(s => s.onStart = "StartMission");
 		});
 		BattleMission.Register("mission_debug", m =>
