@@ -8,11 +8,9 @@ using Xunit;
 
 public abstract class BattleTest : GameTest
 {
-	/// <summary>A fresh save (slot 0 of this test's data folder) at normal difficulty with <paramref name="army"/> in its slots.</summary>
+	/// <summary>The fresh save (slot 0 of this test's data folder) at normal difficulty with <paramref name="army"/> in its slots.</summary>
 	protected static void NewSave(params (string creature, int count)[] army)
 	{
-		GameData.SaveManager.current.currentSlot = 0;
-		GameData.SaveManager.current.ReloadSlotData();
 		GameData.Save.Current.Progress.difficulty = 1;
 		foreach (var (creature, count) in army)
 		{

@@ -2,6 +2,8 @@
 // scenes with the same commands a player types.
 using System;
 using System.IO;
+using System.Reflection;
+using GameData;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +18,17 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Host = new GameHost(DataFolder);
+		FreshStart();
+	}
+
+	/// <summary>What a new launch starts with; the game keeps these in statics, and the tests share one process:
+	/// slot 0 and the achievements record of this data folder, not yet reported to Steam.</summary>
+	protected static void FreshStart()
+	{
+		typeof(AchievementManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		SaveManager.current.currentSlot = 0;
+		SaveManager.current.ReloadSlotData();
+		SaveManager.current.Load(Achievements.Current);
 	}
 
 	/// <summary>Starts the game at <paramref name="scene"/> as the start program does.</summary>

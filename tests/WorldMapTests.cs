@@ -10,18 +10,6 @@ using Xunit;
 /// <summary>Runs the game from the main menu to the map and reads what the map and the save hold.</summary>
 public abstract class WorldMapTest : GameTest
 {
-	protected WorldMapTest()
-	{
-		FreshStart();
-	}
-
-	/// <summary>What a new launch starts with: the achievements record of this data folder, not yet reported.</summary>
-	protected static void FreshStart()
-	{
-		typeof(AchievementManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		GlobalSingletonBehaviour<SaveManager>.current.Load(Achievements.Current);
-	}
-
 	/// <summary>Ends the program and launches it again at the main menu on the same data folder.</summary>
 	protected void Restart()
 	{
