@@ -1,58 +1,15 @@
 // The battle's prototypes (indicators, stack indication, hit and count animations, popups) and the BattleScene
 // object with its buttons, built in code as a battle scene file and its prefabs would hold them: only the objects
 // and fields the scripts look up, blank art. World objects are on layer 0, the HUD and popups on the UI layer.
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using RalteNex;
 using UnityEngine;
 
 using static WorldMapPrefabs;
 
-public partial class GameHost
-{
-	static void RegisterBattlePrefabs()
-	{
-		BattlePrefabs.Clear();
-	}
-}
-
 public static class BattlePrefabs
 {
-	static readonly Dictionary<string, UnityEngine.Object> cache = new Dictionary<string, UnityEngine.Object>();
 	static PPSpriteBundle bars;
-
-	public static void Clear()
-	{
-		cache.Clear();
-	}
-
-	/// <summary>A prototype built once per host as an asset whose root is on <paramref name="layer"/>.</summary>
-	static T Prefab<T>(string name, int layer, Func<Transform, T> build) where T : UnityEngine.Object
-	{
-		if (cache.TryGetValue(name, out var cached) && cached != null)
-		{
-			return (T)cached;
-		}
-		var prefab = EngineHost.BuildAsset(() => build(new GameObject(name) { layer = layer }.transform));
-		cache[name] = prefab;
-		return prefab;
-	}
-
-	static T Popup<T>(string name, Action<T, Transform, PPOpacityController> build) where T : Popup
-	{
-		return Prefab(name, UILayer, t => PopupOn<T>(t, build));
-	}
-
-	static T PopupOn<T>(Transform t, Action<T, Transform, PPOpacityController> build) where T : Popup
-	{
-		var oc = t.gameObject.AddComponent<PPOpacityController>();
-		Build.Sprite("Background", t, "popup_background", oc);
-		var popup = t.gameObject.AddComponent<T>();
-		Build.Set(popup, "opacityController", oc);
-		build(popup, t, oc);
-		return popup;
-	}
 
 	/// <summary>Bars and fills whose width the code reads: 64 units wide.</summary>
 	static PPSpriteBundle Bars
@@ -65,41 +22,34 @@ public static class BattlePrefabs
 		return Build.Sprite<PPCroppedSprite>(name, parent, sprite, oc, Bars, x, y);
 	}
 
-	static TextMesh Text(string name, Transform parent, PPOpacityController oc, float x, float y)
-	{
-		return Build.Text(name, parent, "", oc, x, y).textMesh;
-	}
-
 	public static GameObject Tile()
 	{
-		return Prefab("Tile", 0, t =>
+		return Build.Prefab("Tile", t =>
 		{
 			var tile = t.gameObject.AddComponent<FieldTile>();
-			var sprite = t.gameObject.AddComponent<PPSprite>();
-			sprite.spriteBundle = Build.Blank;
-			sprite.startSprite = "tile";
+			Build.SpriteOn<PPSprite>(t.gameObject, "tile");
 			tile.accentSprite = Build.Sprite("Accent", t, "");
 			tile.borderSprite = Build.Sprite("Border", t, "");
 			tile.indicatorSprite = Build.Sprite("Indicator", t, "");
 			tile.selected = Build.Add<ParticleReference>("Selected", t);
 			return t.gameObject;
-		});
+		}, 0);
 	}
 
 	public static GameObject Indicator(string name)
 	{
-		return Prefab(name, 0, t =>
+		return Build.Prefab(name, t =>
 		{
 			t.gameObject.AddComponent<FieldTileIndicator>();
 			t.gameObject.AddComponent<IndicatorClip>();
 			Build.Label("Label", t);
 			return t.gameObject;
-		});
+		}, 0);
 	}
 
 	public static GameObject StackIndication()
 	{
-		return Prefab("StackIndication", 0, t =>
+		return Build.Prefab("StackIndication", t =>
 		{
 			var i = t.gameObject.AddComponent<CreatureStackIndication>();
 			i.creatureCountOpacity = Build.Opacity("Count", t);
@@ -119,12 +69,12 @@ public static class BattlePrefabs
 			Build.Sprite("HelpMark", i.helpVisual.transform, "help", i.helpVisual, null, 0f, 50f);
 			i.helpButton = Build.Button("HelpButton", i.helpVisual.transform, 0f, 40f, 70f, 100f, i.helpVisual, b => b.IsEnabled = false);
 			return t.gameObject;
-		});
+		}, 0);
 	}
 
 	public static CreatureCountAnimation CountAnimation()
 	{
-		return Prefab("CountAnimation", 0, t =>
+		return Build.Prefab("CountAnimation", t =>
 		{
 			var a = t.gameObject.AddComponent<CreatureCountAnimation>();
 			a.countTopOpacity = Build.Opacity("Top", t, 0f, null, 30f, 20f);
@@ -134,12 +84,12 @@ public static class BattlePrefabs
 			a.countBottomBackground = Build.Sprite("Background", a.countBottomOpacity.transform, "fight_units_blue", a.countBottomOpacity);
 			a.countBottomText = Build.Text("Text", a.countBottomOpacity.transform, "", a.countBottomOpacity);
 			return a;
-		});
+		}, 0);
 	}
 
 	public static CreatureHitAnimation HitAnimation()
 	{
-		return Prefab("HitAnimation", 0, t =>
+		return Build.Prefab("HitAnimation", t =>
 		{
 			var a = t.gameObject.AddComponent<CreatureHitAnimation>();
 			a.opacity = Build.Opacity("Opacity", t, 0f);
@@ -148,64 +98,34 @@ public static class BattlePrefabs
 			a.middle = Bar("Middle", a.scaler, "bar_middle", a.opacity);
 			a.top = Bar("Top", a.scaler, "bar_top", a.opacity);
 			return a;
-		});
-	}
-
-	static Tooltip Tooltip()
-	{
-		return Prefab("BattleTooltip", UILayer, t =>
-		{
-			var oc = t.gameObject.AddComponent<PPOpacityController>();
-			var sprite = t.gameObject.AddComponent<PPSprite>();
-			sprite.spriteBundle = Build.Blank;
-			sprite.startSprite = "tooltip";
-			sprite.opacityController = oc;
-			var tip = t.gameObject.AddComponent<Tooltip>();
-			Build.Set(tip, "opacityController", oc);
-			Build.Set(tip, "textMesh", Build.Text("Text", t, "", oc));
-			return tip;
-		});
+		}, 0);
 	}
 
 	/// <summary>The full unit info: the short popup's parts, the creature's numbers and a tooltip button for each.</summary>
 	public static UnitInfoFullPopup UnitInfoFullPopup()
 	{
-		return Popup<UnitInfoFullPopup>("UnitInfoFullPopup", (p, t, oc) =>
+		return Build.Popup<UnitInfoFullPopup>("UnitInfoFullPopup", (p, t, oc) =>
 		{
-			Build.Set(p, "_okButton", Build.SpriteButton("Ok", t, 0f, -300f, 160f, 60f, oc));
-			Build.Set(p, "_creatureIcon", Build.Sprite("Icon", t, "", oc, null, -250f, 150f));
-			Build.Set(p, "_titleText", Text("Title", t, oc, 0f, 300f));
-			Build.Set(p, "_descriptionText", Text("Description", t, oc, 100f, 200f));
-			Build.Set(p, "_specialText", Build.Text("Special", t, "", oc, 100f, 120f));
-			Build.Set(p, "_stars", Build.Obj("Stars", t, -250f, 250f).transform);
-			Build.Set(p, "_starsSpacing", 30f);
-			Build.Set(p, "_starPrototype", WorldMarker("Star"));
-			var ability = Build.Opacity("Ability", t, 0f, oc, -250f, -200f);
-			Build.Set(p, "_ablilityOpacity", ability);
-			Build.Set(p, "_abilityBackground", Build.Sprite("AbilityBackground", ability.transform, "ability_locked", ability));
-			Build.Set(p, "_abilityIcon", Build.Sprite("AbilityIcon", ability.transform, "", ability));
-			Build.Set(p, "_abilityButton", Build.SpriteButton("AbilityHint", ability.transform, 0f, 0f, 80f, 80f, ability));
-			Build.Set(p, "_unlockedAbilityBackground", "ability_unlocked");
-			Build.Set(p, "_infoPopupPrototype", InfoPopupPrefab());
+			UnitInfoFields(p, t, oc);
 			var names = new[] { "Damage", "HitPoints", "PhysicalDefense", "MagicalDefense", "Speed", "Initiative" };
 			for (var i = 0; i < names.Length; i++)
 			{
-				Build.Set(p, "_" + new[] { "damage", "hp", "physDef", "magDef", "speed", "initiative" }[i] + "Text", Text(names[i], t, oc, 150f, 40f - 50f * i));
+				Build.Set(p, "_" + new[] { "damage", "hp", "physDef", "magDef", "speed", "initiative" }[i] + "Text", Build.TextMesh(names[i], t, "", oc, 150f, 40f - 50f * i));
 			}
 			Build.Set(p, "_attributeButtons", names.Select((n, i) => (PPButtonBase)Build.SpriteButton(n + "Hint", t, 50f, 40f - 50f * i, 200f, 40f, oc, b => b.Tag = "UnitInfo." + n)).ToArray());
-			Build.Set(p, "_tooltipPrototype", Tooltip());
+			Build.Set(p, "_tooltipPrototype", TooltipPrefab("BattleTooltip"));
 		});
 	}
 
 	static RagePopupSpell RageSpell()
 	{
-		return Prefab("RagePopupSpell", UILayer, t =>
+		return Build.Prefab("RagePopupSpell", t =>
 		{
 			var s = t.gameObject.AddComponent<RagePopupSpell>();
 			var oc = s.opacityController = t.gameObject.AddComponent<PPOpacityController>();
 			s.icon = Build.Sprite("Icon", t, "", oc);
-			s.title = Text("Title", t, oc, 0f, -60f);
-			s.cost = Text("Cost", t, oc, 40f, 40f);
+			s.title = Build.TextMesh("Title", t, "", oc, 0f, -60f);
+			s.cost = Build.TextMesh("Cost", t, "", oc, 40f, 40f);
 			s.button = Build.SpriteButton("Spell", t, 0f, 0f, 120f, 120f, oc, b => b.ComponentReference = s);
 			s.helpButton = Build.SpriteButton("SpellHelp", t, 50f, -50f, 40f, 40f, oc, b => b.ComponentReference = s);
 			return s;
@@ -214,26 +134,26 @@ public static class BattlePrefabs
 
 	public static RagePopup RagePopup()
 	{
-		return Popup<RagePopup>("RagePopup", (p, t, oc) =>
+		return Build.Popup<RagePopup>("RagePopup", (p, t, oc) =>
 		{
 			Build.Set(p, "_spellPrototype", RageSpell());
-			Build.Set(p, "_spellLockedPrototype", Prefab("SpellLocked", UILayer, s => Build.Sprite("SpellLocked", s, "spell_locked")));
+			Build.Set(p, "_spellLockedPrototype", Build.Prefab("SpellLocked", s => Build.Sprite("SpellLocked", s, "spell_locked")));
 			Build.Set(p, "_infoPopupPrototype", InfoPopupPrefab());
 			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 400f, 250f, 60f, 60f, oc));
-			Build.Set(p, "_spellContainers", Enumerable.Range(0, 5).Select(i => Build.Obj("Spell" + (i + 1), t, -320f + 160f * i, 0f).transform).ToArray());
-			Build.Set(p, "_rageValue", Text("Rage", t, oc, 0f, 200f));
+			Build.Set(p, "_spellContainers", Build.Places("Spell", t, 5, i => new Vector2(-320f + 160f * i, 0f)));
+			Build.Set(p, "_rageValue", Build.TextMesh("Rage", t, "", oc, 0f, 200f));
 		});
 	}
 
 	static BattleEndPopupSlot EndSlot()
 	{
-		return Prefab("BattleEndPopupSlot", UILayer, t =>
+		return Build.Prefab("BattleEndPopupSlot", t =>
 		{
 			var s = t.gameObject.AddComponent<BattleEndPopupSlot>();
 			s.opacityController = t.gameObject.AddComponent<PPOpacityController>();
 			s.unit = Build.Sprite("Unit", t, "", s.opacityController);
 			s.icon = Build.Sprite("Icon", t, "skull", s.opacityController, null, 30f, -30f);
-			s.shadingText = Text("Count", t, s.opacityController, 0f, -40f);
+			s.shadingText = Build.TextMesh("Count", t, "", s.opacityController, 0f, -40f);
 			return s;
 		});
 	}
@@ -243,25 +163,21 @@ public static class BattlePrefabs
 	{
 		var root = Build.Obj("BattleEndPopup", parent);
 		root.SetActive(false);
-		return PopupOn<BattleEndPopup>(root.transform, (p, t, oc) =>
+		return Build.PopupOn<BattleEndPopup>(root.transform, "background", (p, t, oc) =>
 		{
 			p.bundleFor5 = p.bundleFor7 = Bars;
 			p.okButton = Build.SpriteButton("OK", t, 0f, -300f, 160f, 60f, oc);
-			p.titleText = Text("Title", t, oc, 0f, 300f);
+			p.titleText = Build.TextMesh("Title", t, "", oc, 0f, 300f);
 			p.levelText = Build.Text("Level", t, "", oc, -200f, 220f);
 			p.newLevelText = Build.Text("NewLevel", t, "", oc, -200f, 220f);
 			p.newLevelText.opacity = 0f;
 			p.xpText = Build.Text("XP", t, "", oc, 200f, 220f);
 			p.xpFill = Bar("XPFill", t, "xp_fill", oc, 0f, 220f);
-			p.goldText = Text("Gold", t, oc, 0f, -200f);
-			Transform[] Slots(string name, int count, float x)
-			{
-				return Enumerable.Range(0, count).Select(i => Build.Obj(name + (i + 1), t, x, 150f - 50f * i).transform).ToArray();
-			}
-			p.leftSlots5 = Slots("Left5_", 5, -250f);
-			p.rightSlots5 = Slots("Right5_", 5, 250f);
-			p.leftSlots7 = Slots("Left7_", 7, -250f);
-			p.rightSlots7 = Slots("Right7_", 7, 250f);
+			p.goldText = Build.TextMesh("Gold", t, "", oc, 0f, -200f);
+			p.leftSlots5 = Build.Places("Left5_", t, 5, i => new Vector2(-250f, 150f - 50f * i));
+			p.rightSlots5 = Build.Places("Right5_", t, 5, i => new Vector2(250f, 150f - 50f * i));
+			p.leftSlots7 = Build.Places("Left7_", t, 7, i => new Vector2(-250f, 150f - 50f * i));
+			p.rightSlots7 = Build.Places("Right7_", t, 7, i => new Vector2(250f, 150f - 50f * i));
 			p.slotPrototype = EndSlot();
 			p.recoveryOpacity = Build.Opacity("Recovery", t, 0f, oc, 0f, -240f);
 			p.recoveryText = Build.Text("RecoveryText", p.recoveryOpacity.transform, "", p.recoveryOpacity);
@@ -270,19 +186,11 @@ public static class BattlePrefabs
 		});
 	}
 
-	/// <summary>A HUD button with its own touch layer, so the UI camera reads its touches.</summary>
-	static T HudButton<T>(string name, Transform parent, float x, float y, float w, float h, PPOpacityController oc = null, Action<T> init = null) where T : PPSpriteButton
-	{
-		var button = Build.SpriteButton(name, parent, x, y, w, h, oc, init);
-		button.gameObject.AddComponent<TouchLayerArea>().TouchArea = button.TouchArea;
-		return button;
-	}
-
 	/// <summary>The BattleScene object of a mission: the scene script, its HUD, its popups and prototypes.</summary>
 	public static GameObject BattleSceneObject()
 	{
 		var root = Build.Obj("BattleScene", null, 0f, 0f, 30f);
-		root.layer = UILayer;
+		root.layer = Build.UILayer;
 		var t = root.transform;
 		var scene = root.AddComponent<BattleScene>();
 
@@ -318,7 +226,7 @@ public static class BattlePrefabs
 		scene.tutorialMessagePrototype = scene.tutorialMessageArrowPrototype = TutorialMessagePrefab();
 		scene.uiSpriteBundle = scene.abilitiesSpriteBundle = Build.Blank;
 
-		scene.specialButton = HudButton<ActionButton>("Special", t, -300f, -330f, 100f, 100f, null, b =>
+		scene.specialButton = Build.HudButton<ActionButton>("Special", t, -300f, -330f, 100f, 100f, null, b =>
 		{
 			b.innerContent = Build.Opacity("Content", b.transform);
 			b.icon = Build.Sprite("Icon", b.innerContent.transform, "", b.innerContent);
@@ -333,19 +241,19 @@ public static class BattlePrefabs
 			b.frameLockedSprite = "frame_locked";
 			b.disabledSprite = "special_disabled";
 		});
-		scene.waitButton = HudButton<PPSpriteButton>("Wait", t, -150f, -330f, 100f, 100f);
-		scene.defenseButton = HudButton<PPSpriteButton>("Defend", t, 0f, -330f, 100f, 100f);
+		scene.waitButton = Build.HudButton<PPSpriteButton>("Wait", t, -150f, -330f, 100f, 100f);
+		scene.defenseButton = Build.HudButton<PPSpriteButton>("Defend", t, 0f, -330f, 100f, 100f);
 		var rage = Build.Opacity("RageOpacity", t, 0f);
-		scene.rageButton = HudButton<RageButton>("Rage", rage.transform, 300f, -330f, 100f, 100f, rage, b =>
+		scene.rageButton = Build.HudButton<RageButton>("Rage", rage.transform, 300f, -330f, 100f, 100f, rage, b =>
 		{
 			b.mainOpacityController = rage;
-			b.counterText = Text("RageCount", b.transform, rage, 0f, -40f);
+			b.counterText = Build.TextMesh("RageCount", b.transform, "", rage, 0f, -40f);
 			b.waiter = Build.Opacity("Waiter", b.transform, 0f, rage);
 			Build.Sprite("WaiterIcon", b.waiter.transform, "rage_waiter", b.waiter);
 			b.generateRageAnimation = Build.Add<RageCounterAnimation>("RageCounter", b.transform);
 		});
-		scene.helpButton = HudButton<HelpButton>("Help", t, -450f, 330f, 80f, 80f);
-		scene.exitButton = HudButton<PPSpriteButton>("Exit", t, 450f, 330f, 80f, 80f);
+		scene.helpButton = Build.HudButton<HelpButton>("Help", t, -450f, 330f, 80f, 80f);
+		scene.exitButton = Build.HudButton<PPSpriteButton>("Exit", t, 450f, 330f, 80f, 80f);
 		scene.helpIconButtons = new[] { scene.specialButton.transform, scene.waitButton.transform, scene.defenseButton.transform, scene.rageButton.transform }
 			.Select((b, i) =>
 			{

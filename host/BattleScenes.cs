@@ -5,8 +5,6 @@
 using System;
 using UnityEngine;
 
-using static WorldMapPrefabs;
-
 public partial class GameHost
 {
 	static void RegisterBattleScenes()
@@ -135,16 +133,7 @@ public class BattleMission
 
 	BattleMission()
 	{
-		var worldCamera = Build.MainCamera();
-		worldCamera.cullingMask = 1;
-		var uiCamera = Build.Add<Camera>("UI Camera", null, c =>
-		{
-			c.orthographic = true;
-			c.orthographicSize = 384f;
-			c.cullingMask = 1 << UILayer;
-		}, 0f, 0f, -100f);
-		uiCamera.gameObject.layer = UILayer;
-
+		Build.WorldAndUICameras();
 		builder = Build.Add<BattleSceneBuilder>("Battle");
 		builder.battleSceneObject = BattlePrefabs.BattleSceneObject();
 		field = Build.Add<Field>("Field", builder.transform, f =>
@@ -195,10 +184,17 @@ public class BattleMission
 		}
 	}
 
-	Creature Stack(string creature, int count, GameObject army, int column, int row)
+	/// <summary>An instance of the creature's prefab at (column, row) of <paramref name="army"/>.</summary>
+	GameObject Unit(string creature, GameObject army, int column, int row)
 	{
 		var go = Place((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Creatures/" + creature)), army.transform, column, row);
 		go.name = creature;
+		return go;
+	}
+
+	Creature Stack(string creature, int count, GameObject army, int column, int row)
+	{
+		var go = Unit(creature, army, column, row);
 		go.AddComponent<CreatureStackBuilder>().count = count;
 		return go.GetComponent<Creature>();
 	}
@@ -217,8 +213,7 @@ public class BattleMission
 	/// <summary>A single unit of the CPU's army (a boss shows a boss mark and no health bar).</summary>
 	public Creature Boss(string creature, int column, int row)
 	{
-		var go = Place((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Creatures/" + creature)), builder.rightArmy.transform, column, row);
-		go.name = creature;
+		var go = Unit(creature, builder.rightArmy, column, row);
 		go.AddComponent<SingleStackBuilder>();
 		return go.GetComponent<Creature>();
 	}

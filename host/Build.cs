@@ -1,6 +1,7 @@
 // The start's building blocks for scenes and prefabs made in code, as an editor would lay them out: objects,
 // cameras, blank sprites and sprite bundles, buttons, labels and opacity controllers. Art is blank.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RalteNex;
@@ -29,18 +30,35 @@ public static class Build
 		return c;
 	}
 
+	/// <summary>The layer of screen-fixed objects (HUD, popups, chat), drawn by the scene's UI camera.</summary>
+	public const int UILayer = 5;
+
 	/// <summary>The scene's main camera (orthographic, the design view) and the graphics core that sizes it.</summary>
 	public static Camera MainCamera(float z = -100f)
 	{
-		var cam = Add<Camera>("Main Camera", null, c =>
-		{
-			c.orthographic = true;
-			c.orthographicSize = 384f;
-			c.cullingMask = ~0;
-		}, 0f, 0f, z);
+		var cam = DesignCamera("Main Camera", ~0, z);
 		cam.gameObject.tag = "MainCamera";
 		Add<PPGraphicsCore>("PPGraphicsCore", null, g => g.camera = cam);
 		return cam;
+	}
+
+	/// <summary>The main camera drawing the world (layer 0) and a UI camera drawing the UI layer; returns the first.</summary>
+	public static Camera WorldAndUICameras()
+	{
+		var worldCamera = MainCamera();
+		worldCamera.cullingMask = 1;
+		DesignCamera("UI Camera", 1 << UILayer, -100f).gameObject.layer = UILayer;
+		return worldCamera;
+	}
+
+	static Camera DesignCamera(string name, int cullingMask, float z)
+	{
+		return Add<Camera>(name, null, c =>
+		{
+			c.orthographic = true;
+			c.orthographicSize = 384f;
+			c.cullingMask = cullingMask;
+		}, 0f, 0f, z);
 	}
 
 	/// <summary>A blank sprite bundle: the names listed (name, frames, fps) play as blank frames at their fps;
@@ -70,12 +88,17 @@ public static class Build
 
 	public static T Sprite<T>(string name, Transform parent, string startSprite = null, PPOpacityController opacity = null, PPSpriteBundle bundle = null, float x = 0f, float y = 0f, float z = 0f) where T : PPSprite
 	{
-		return Add<T>(name, parent, s =>
-		{
-			s.spriteBundle = bundle ?? Blank;
-			s.startSprite = startSprite ?? name;
-			s.opacityController = opacity;
-		}, x, y, z);
+		return SpriteOn<T>(Obj(name, parent, x, y, z), startSprite ?? name, opacity, bundle);
+	}
+
+	/// <summary>A sprite on <paramref name="go"/> itself (<see cref="Sprite"/> adds one on a new object).</summary>
+	public static T SpriteOn<T>(GameObject go, string startSprite, PPOpacityController opacity = null, PPSpriteBundle bundle = null) where T : PPSprite
+	{
+		var sprite = go.AddComponent<T>();
+		sprite.spriteBundle = bundle ?? Blank;
+		sprite.startSprite = startSprite;
+		sprite.opacityController = opacity;
+		return sprite;
 	}
 
 	public static PPSprite Sprite(string name, Transform parent, string startSprite = null, PPOpacityController opacity = null, PPSpriteBundle bundle = null, float x = 0f, float y = 0f, float z = 0f)
@@ -87,10 +110,7 @@ public static class Build
 	public static T SpriteButton<T>(string name, Transform parent, float x, float y, float w = 100f, float h = 60f, PPOpacityController opacity = null, Action<T> init = null) where T : PPSpriteButton
 	{
 		var go = Obj(name, parent, x, y);
-		var sprite = go.AddComponent<PPSprite>();
-		sprite.spriteBundle = Blank;
-		sprite.startSprite = name;
-		sprite.opacityController = opacity;
+		SpriteOn<PPSprite>(go, name, opacity);
 		var button = go.AddComponent<T>();
 		button.TouchArea = new Rect(-w / 2f, -h / 2f, w, h);
 		button.OpacityController = opacity;
@@ -101,6 +121,14 @@ public static class Build
 	public static PPSpriteButton SpriteButton(string name, Transform parent, float x, float y, float w = 100f, float h = 60f, PPOpacityController opacity = null, Action<PPSpriteButton> init = null)
 	{
 		return SpriteButton<PPSpriteButton>(name, parent, x, y, w, h, opacity, init);
+	}
+
+	/// <summary>A HUD button with its own touch layer, so the UI camera reads its touches.</summary>
+	public static T HudButton<T>(string name, Transform parent, float x, float y, float w, float h, PPOpacityController opacity = null, Action<T> init = null) where T : PPSpriteButton
+	{
+		var button = SpriteButton(name, parent, x, y, w, h, opacity, init);
+		button.gameObject.AddComponent<TouchLayerArea>().TouchArea = button.TouchArea;
+		return button;
 	}
 
 	/// <summary>A plain touch button (no visual states).</summary>
@@ -132,6 +160,12 @@ public static class Build
 		var mesh = go.AddComponent<PPTextMesh>();
 		mesh.opacityController = opacity;
 		return mesh;
+	}
+
+	/// <summary>The engine text mesh of a new <see cref="Text"/> (for the scripts' TextMesh fields).</summary>
+	public static TextMesh TextMesh(string name, Transform parent, string text = "", PPOpacityController opacity = null, float x = 0f, float y = 0f, float z = 0f)
+	{
+		return Text(name, parent, text, opacity, x, y, z).textMesh;
 	}
 
 	/// <summary>A bitmap-font label with the blank font.</summary>
@@ -177,6 +211,56 @@ public static class Build
 		bundle.name = path;
 		bundle.textures = new[] { new PPTextureBundleItem { path = path } };
 		return bundle;
+	}
+
+	/// <summary>Empty objects named name1, name2 ... under <paramref name="parent"/>, the i-th at <paramref name="at"/>(i).</summary>
+	public static Transform[] Places(string name, Transform parent, int count, Func<int, Vector2> at)
+	{
+		var places = new Transform[count];
+		for (var i = 0; i < count; i++)
+		{
+			var p = at(i);
+			places[i] = Obj(name + (i + 1), parent, p.x, p.y).transform;
+		}
+		return places;
+	}
+
+	static readonly Dictionary<string, UnityEngine.Object> prefabs = new Dictionary<string, UnityEngine.Object>();
+
+	/// <summary>Forgets the prefabs of the last host (a new host builds its own).</summary>
+	public static void ClearPrefabs()
+	{
+		prefabs.Clear();
+	}
+
+	/// <summary>A prototype built once per host as an asset whose root is on <paramref name="layer"/>.</summary>
+	public static T Prefab<T>(string name, Func<Transform, T> build, int layer = UILayer) where T : UnityEngine.Object
+	{
+		if (prefabs.TryGetValue(name, out var cached) && cached != null)
+		{
+			return (T)cached;
+		}
+		var prefab = EngineHost.BuildAsset(() => build(new GameObject(name) { layer = layer }.transform));
+		prefabs[name] = prefab;
+		return prefab;
+	}
+
+	/// <summary>A popup (or a panel that fades as one) built once per host: see <see cref="PopupOn"/>.</summary>
+	public static T Popup<T>(string name, Action<T, Transform, PPOpacityController> build, int layer = UILayer, string sprite = "background") where T : MonoBehaviour
+	{
+		return Prefab(name, t => PopupOn(t, sprite, build), layer);
+	}
+
+	/// <summary>Makes <paramref name="t"/> a popup: an opacity controller and a blank sprite on it, then the popup script
+	/// with its opacityController set; <paramref name="build"/> adds the content.</summary>
+	public static T PopupOn<T>(Transform t, string sprite, Action<T, Transform, PPOpacityController> build) where T : MonoBehaviour
+	{
+		var opacity = t.gameObject.AddComponent<PPOpacityController>();
+		SpriteOn<PPSprite>(t.gameObject, sprite, opacity);
+		var popup = t.gameObject.AddComponent<T>();
+		Set(popup, "opacityController", opacity);
+		build(popup, t, opacity);
+		return popup;
 	}
 
 	/// <summary>Sets a field by name (private serialized fields of the game's scripts, as the editor would).</summary>

@@ -1,4 +1,4 @@
-// Prefab builders for the menus' popups, the cross-promo banners and the comics' chats (the engine's part:
+// Prefab builders for the menus' popups, the cross-promo banners and the comics' narrator chat (the engine's part:
 // objects and the fields the scripts look up, blank art).
 using System;
 using System.IO;
@@ -10,39 +10,31 @@ public partial class GameHost
 {
 	static void RegisterMenuPrefabs()
 	{
-		EngineHost.RegisterResource("AlertPopup", () =>
+		EngineHost.RegisterResource("AlertPopup", () => Build.Popup<AlertPopup>("AlertPopup", (p, t, oc) =>
 		{
-			var popup = Popup<AlertPopup>("AlertPopup", out var opacity);
-			Build.Set(popup, "_okButton", Build.SpriteButton("OK", popup.transform, 0f, -100f, 160f, 60f, opacity));
-			Build.Set(popup, "_messageLabel", Build.Text("Message", popup.transform, "", opacity, 0f, 50f).textMesh);
-			return popup.gameObject;
-		});
-		EngineHost.RegisterResource("PromptPopup", () =>
+			Build.Set(p, "_okButton", Build.SpriteButton("OK", t, 0f, -100f, 160f, 60f, oc));
+			Build.Set(p, "_messageLabel", Build.TextMesh("Message", t, "", oc, 0f, 50f));
+		}, 0).gameObject);
+		EngineHost.RegisterResource("PromptPopup", () => Build.Popup<PromptPopup>("PromptPopup", (p, t, oc) =>
 		{
-			var popup = Popup<PromptPopup>("PromptPopup", out var opacity);
-			Build.Set(popup, "_yesButton", Build.SpriteButton("Yes", popup.transform, -120f, -100f, 160f, 60f, opacity));
-			Build.Set(popup, "_noButton", Build.SpriteButton("No", popup.transform, 120f, -100f, 160f, 60f, opacity));
-			Build.Set(popup, "_messageLabel", Build.Text("Message", popup.transform, "", opacity, 0f, 50f).textMesh);
-			return popup.gameObject;
-		});
-		EngineHost.RegisterResource("CreditsPopup", () =>
+			Build.Set(p, "_yesButton", Build.SpriteButton("Yes", t, -120f, -100f, 160f, 60f, oc));
+			Build.Set(p, "_noButton", Build.SpriteButton("No", t, 120f, -100f, 160f, 60f, oc));
+			Build.Set(p, "_messageLabel", Build.TextMesh("Message", t, "", oc, 0f, 50f));
+		}, 0).gameObject);
+		EngineHost.RegisterResource("CreditsPopup", () => Build.Popup<CreditsPopup>("CreditsPopup", (p, t, oc) =>
 		{
-			var popup = Popup<CreditsPopup>("CreditsPopup", out var opacity);
-			Build.Text("Title", popup.transform, "Credits", opacity, 0f, 200f);
-			Build.Set(popup, "_closeButton", Build.SpriteButton("Close", popup.transform, 350f, 250f, 60f, 60f, opacity));
-			return popup.gameObject;
-		});
-		EngineHost.RegisterResource("SettingsPopup", () =>
+			Build.Text("Title", t, "Credits", oc, 0f, 200f);
+			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 350f, 250f, 60f, 60f, oc));
+		}, 0).gameObject);
+		EngineHost.RegisterResource("SettingsPopup", () => Build.Popup<SettingsPopup>("SettingsPopup", (p, t, oc) =>
 		{
-			var popup = Popup<SettingsPopup>("SettingsPopup", out var opacity);
-			Build.Set(popup, "_closeButton", Build.SpriteButton("Close", popup.transform, 250f, 200f, 60f, 60f, opacity));
-			Build.Set(popup, "_volumeButton", Build.SpriteButton("Volume", popup.transform, 0f, 80f, 240f, 60f, opacity));
-			Build.Set(popup, "_difficultyButton", Build.SpriteButton("Difficulty", popup.transform, 0f, 0f, 240f, 60f, opacity));
-			Build.Set(popup, "_mainMenuButton", Build.SpriteButton("MainMenu", popup.transform, 0f, -80f, 240f, 60f, opacity));
-			Build.Set(popup, "_volumePopup", VolumePopup().GetComponent<SettingsVolumePopup>());
-			Build.Set(popup, "_difficultyPopup", DifficultyPopup());
-			return popup.gameObject;
-		});
+			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 250f, 200f, 60f, 60f, oc));
+			Build.Set(p, "_volumeButton", Build.SpriteButton("Volume", t, 0f, 80f, 240f, 60f, oc));
+			Build.Set(p, "_difficultyButton", Build.SpriteButton("Difficulty", t, 0f, 0f, 240f, 60f, oc));
+			Build.Set(p, "_mainMenuButton", Build.SpriteButton("MainMenu", t, 0f, -80f, 240f, 60f, oc));
+			Build.Set(p, "_volumePopup", VolumePopup());
+			Build.Set(p, "_difficultyPopup", DifficultyPopup());
+		}, 0).gameObject);
 		// The cross-promo banners' images (served as the game's image cache would): blank, one per name the
 		// local manifest gives.
 		var manifest = new Uri(CrossPromoUrl());
@@ -56,23 +48,16 @@ public partial class GameHost
 		}
 	}
 
-	/// <summary>A popup prefab's root: the popup script and the opacity controller its parts fade with.</summary>
-	static T Popup<T>(string name, out PPOpacityController opacity) where T : Popup
+	/// <summary>The volume popup's prototype (inactive), opened from the settings popup and the main menu.</summary>
+	static SettingsVolumePopup VolumePopup()
 	{
-		var popup = Build.Add<T>(name);
-		opacity = Build.Opacity("Opacity", popup.transform);
-		Build.Set(popup, "opacityController", opacity);
-		return popup;
-	}
-
-	static GameObject VolumePopup()
-	{
-		var popup = Popup<SettingsVolumePopup>("SettingsVolumePopup", out var opacity);
-		Build.Set(popup, "_closeButton", Build.SpriteButton("Close", popup.transform, 300f, 150f, 60f, 60f, opacity));
-		Build.Set(popup, "_musicControl", VolumeControl("Music", popup.transform, opacity, 50f));
-		Build.Set(popup, "_soundControl", VolumeControl("Sound", popup.transform, opacity, -50f));
-		popup.gameObject.SetActive(false);
-		return popup.gameObject;
+		return Build.Popup<SettingsVolumePopup>("SettingsVolumePopup", (p, t, oc) =>
+		{
+			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 300f, 150f, 60f, 60f, oc));
+			Build.Set(p, "_musicControl", VolumeControl("Music", t, oc, 50f));
+			Build.Set(p, "_soundControl", VolumeControl("Sound", t, oc, -50f));
+			t.gameObject.SetActive(false);
+		}, 0);
 	}
 
 	static SettingsVolumeControl VolumeControl(string name, Transform parent, PPOpacityController opacity, float y)
@@ -89,46 +74,48 @@ public partial class GameHost
 
 	static SettingsDifficultyPopup DifficultyPopup()
 	{
-		var popup = Popup<SettingsDifficultyPopup>("SettingsDifficultyPopup", out var opacity);
-		Build.Set(popup, "_closeButton", Build.SpriteButton("Close", popup.transform, 300f, 150f, 60f, 60f, opacity));
-		var names = new[] { "Easy", "Normal", "Hard" };
-		Build.Set(popup, "_difficultyButtons", names.Select((n, i) => (PPButtonBase)Build.SpriteButton(n, popup.transform, -250f + 250f * i, 0f, 200f, 100f, opacity, b => b.Index = i)).ToArray());
-		var ticks = names.Select((n, i) => Build.Sprite("Tick", popup.transform.GetChild(i + 2), "tick", opacity)).ToArray();
-		foreach (var tick in ticks)
+		return Build.Popup<SettingsDifficultyPopup>("SettingsDifficultyPopup", (p, t, oc) =>
 		{
-			tick.opacity = 0f;
-		}
-		Build.Set(popup, "_difficultyTicks", ticks);
-		popup.gameObject.SetActive(false);
-		return popup;
+			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 300f, 150f, 60f, 60f, oc));
+			var buttons = new[] { "Easy", "Normal", "Hard" }.Select((n, i) => (PPButtonBase)Build.SpriteButton(n, t, -250f + 250f * i, 0f, 200f, 100f, oc, b => b.Index = i)).ToArray();
+			Build.Set(p, "_difficultyButtons", buttons);
+			var ticks = buttons.Select(b => Build.Sprite("Tick", b.transform, "tick", oc)).ToArray();
+			foreach (var tick in ticks)
+			{
+				tick.opacity = 0f;
+			}
+			Build.Set(p, "_difficultyTicks", ticks);
+			t.gameObject.SetActive(false);
+		}, 0);
 	}
 
-	static GameObject CrossPromoPopup()
+	static CrossPromoPopup CrossPromoPopup()
 	{
-		var popup = Popup<CrossPromoPopup>("CrossPromoPopup", out var opacity);
-		Build.Set(popup, "_closeButton", Build.SpriteButton("Close", popup.transform, 420f, 300f, 60f, 60f, opacity));
-		Build.Set(popup, "_bigBannerContainer", Build.Obj("BigBanners", popup.transform, 0f, 60f).transform);
-		Build.Set(popup, "_bigBannerPrototype", Banner("BigBanner", popup.transform));
-		Build.Set(popup, "_bigBannerSize", new Vector2(600f, 300f));
-		Build.Set(popup, "_bigBannerSpacing", 700f);
-		Build.Set(popup, "_bigBannerSwitchOffset", 100f);
-		var slider = popup.gameObject.AddComponent<PanelSlider>();
-		slider.touchArea = new Rect(-300f, -90f, 600f, 300f);
-		slider.enabled = false;
-		Build.Set(popup, "_bigBannerSlider", slider);
-		var dot = Build.Sprite("Dot", popup.transform, "dot", opacity);
-		dot.gameObject.SetActive(false);
-		Build.Set(popup, "_bigBannerDotPrototype", dot);
-		Build.Set(popup, "_bigBannerDotSpacing", 24f);
-		Build.Set(popup, "_bigBannerDotContainer", Build.Obj("Dots", popup.transform, 0f, -110f).transform);
-		Build.Set(popup, "_bigBannerDotCurrentSprite", "dot_current");
-		Build.Set(popup, "_smallBannerMaxCount", 3);
-		Build.Set(popup, "_smallBannerPrototype", Banner("SmallBanner", popup.transform));
-		Build.Set(popup, "_smallBannerSize", new Vector2(200f, 100f));
-		Build.Set(popup, "_smallBannerSpacing", 240f);
-		Build.Set(popup, "_smallBannerContainer", Build.Obj("SmallBanners", popup.transform, 0f, -220f).transform);
-		popup.gameObject.SetActive(false);
-		return popup.gameObject;
+		return Build.Popup<CrossPromoPopup>("CrossPromoPopup", (p, t, oc) =>
+		{
+			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 420f, 300f, 60f, 60f, oc));
+			Build.Set(p, "_bigBannerContainer", Build.Obj("BigBanners", t, 0f, 60f).transform);
+			Build.Set(p, "_bigBannerPrototype", Banner("BigBanner", t));
+			Build.Set(p, "_bigBannerSize", new Vector2(600f, 300f));
+			Build.Set(p, "_bigBannerSpacing", 700f);
+			Build.Set(p, "_bigBannerSwitchOffset", 100f);
+			var slider = t.gameObject.AddComponent<PanelSlider>();
+			slider.touchArea = new Rect(-300f, -90f, 600f, 300f);
+			slider.enabled = false;
+			Build.Set(p, "_bigBannerSlider", slider);
+			var dot = Build.Sprite("Dot", t, "dot", oc);
+			dot.gameObject.SetActive(false);
+			Build.Set(p, "_bigBannerDotPrototype", dot);
+			Build.Set(p, "_bigBannerDotSpacing", 24f);
+			Build.Set(p, "_bigBannerDotContainer", Build.Obj("Dots", t, 0f, -110f).transform);
+			Build.Set(p, "_bigBannerDotCurrentSprite", "dot_current");
+			Build.Set(p, "_smallBannerMaxCount", 3);
+			Build.Set(p, "_smallBannerPrototype", Banner("SmallBanner", t));
+			Build.Set(p, "_smallBannerSize", new Vector2(200f, 100f));
+			Build.Set(p, "_smallBannerSpacing", 240f);
+			Build.Set(p, "_smallBannerContainer", Build.Obj("SmallBanners", t, 0f, -220f).transform);
+			t.gameObject.SetActive(false);
+		}, 0);
 	}
 
 	/// <summary>A banner display prototype (inactive): the banner image, its loading sprite and its button.</summary>
@@ -153,51 +140,10 @@ public partial class GameHost
 			chat.gameObject.AddComponent<TouchLayerArea>().FullScreen = true;
 			chat.opacityController = Build.Opacity("Opacity", chat.transform);
 			chat.background = Build.Sprite("Background", chat.transform, null, chat.opacityController);
-			chat.chatMessagePrototype = MessageEmpty();
+			chat.chatMessagePrototype = WorldMapPrefabs.ChatMessagePrefab<ChatMessageEmpty>("ChatMessageEmpty");
 			chat.typeSpeed = 40f;
 			chat.startOffset = -250f;
 			return chat;
 		});
-	}
-
-	/// <summary>The speakers' chat (portraits left and right, unrolling background) as a prefab.</summary>
-	static Chat ChatPrototype()
-	{
-		return EngineHost.BuildAsset(() =>
-		{
-			var chat = Build.Add<Chat>("Chat");
-			chat.gameObject.AddComponent<TouchLayerArea>().FullScreen = true;
-			chat.opacityController = Build.Opacity("Opacity", chat.transform);
-			chat.background = Build.Sprite<PPCroppedSprite>("Background", chat.transform, null, chat.opacityController);
-			chat.leftRoll = Build.Sprite("LeftRoll", chat.transform, null, chat.opacityController, null, -400f).transform;
-			chat.rightRoll = Build.Sprite("RightRoll", chat.transform, null, chat.opacityController, null, 400f).transform;
-			chat.rollStartOffset = 40f;
-			chat.typeSpeed = 40f;
-			chat.startOffset = -250f;
-			chat.chatMessageEmptyPrototype = MessageEmpty();
-			var message = Build.Add<ChatMessage>("ChatMessage");
-			Message(message);
-			message.bubble = Build.Sprite("Bubble", message.transform, null, message.opacityController);
-			message.portrait = Build.Sprite("Portrait", message.transform, null, message.opacityController, null, -330f);
-			message.portraitTransform = message.portrait.transform;
-			message.invertTransforms = new[] { message.portraitTransform };
-			chat.chatMessagePrototype = message;
-			return chat;
-		});
-	}
-
-	static ChatMessageEmpty MessageEmpty()
-	{
-		var message = Build.Add<ChatMessageEmpty>("ChatMessageEmpty");
-		Message(message);
-		return message;
-	}
-
-	static void Message(ChatMessageBase message)
-	{
-		message.opacityController = Build.Opacity("Opacity", message.transform, 0f);
-		message.text = Build.Text("Text", message.transform, "", message.opacityController).textMesh;
-		message.fastForward = Build.Sprite("FastForward", message.transform, null, message.opacityController, null, 350f, -40f);
-		Build.Set(message, "wrapLength", 50);
 	}
 }

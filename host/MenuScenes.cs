@@ -21,12 +21,7 @@ public partial class GameHost
 			var screen = Build.Add<StartScreen>("StartScreen");
 			for (var i = 0; i < StartLevels.Length; i++)
 			{
-				Build.SpriteButton("Level", screen.transform, -375f + 250f * (i % 4), 250f - 100f * (i / 4), 200f, 60f, null, b =>
-				{
-					b.Tag = StartLevels[i];
-					b.SendMessageOnTap = true;
-				});
-				Build.Text("Name", screen.transform.GetChild(i), StartLevels[i]);
+				LevelButton(screen.transform, i, 250f, 100f, 60f, StartLevels[i]).SendMessageOnTap = true;
 			}
 		});
 		EngineHost.RegisterScene(MainMenuScreen.sceneName, BuildMainMenu);
@@ -46,7 +41,7 @@ public partial class GameHost
 			Build.MainCamera();
 			Build.Add<ComicsScreen2>("ComicsScreen", null, c =>
 			{
-				c.chatPrototype = ChatPrototype();
+				c.chatPrototype = WorldMapPrefabs.ChatPrefab();
 				c.bigChatPrototype = ChatComicsPrototype();
 				c.frame1 = Build.Texture("Comics/end_1");
 				c.frame2 = Build.Texture("Comics/end_2");
@@ -74,24 +69,11 @@ public partial class GameHost
 			var levels = StartLevels.Where(l => l != "mainmenu_sound").Select(l => (l, -1)).Concat(BattleMissions().Select((m, i) => (m, i))).ToArray();
 			for (var i = 0; i < levels.Length; i++)
 			{
-				var button = Build.SpriteButton("Level", screen.levels, -375f + 250f * (i % 4), 300f - 70f * (i / 4), 200f, 50f, null, b =>
-				{
-					b.Tag = levels[i].Item1;
-					b.Index = levels[i].Item2;
-				});
-				Build.Text("Name", button.transform, levels[i].Item1);
+				LevelButton(screen.levels, i, 300f, 70f, 50f, levels[i].Item1).Index = levels[i].Item2;
 			}
 		});
-		EngineHost.RegisterScene("mouse_test", () =>
-		{
-			Build.MainCamera();
-			Build.Add<MouseTest>("MouseTest");
-		});
-		EngineHost.RegisterScene("png_load_test", () =>
-		{
-			Build.MainCamera();
-			Build.Add<PngLoadTest>("PngLoadTest");
-		});
+		RegisterScreen<MouseTest>("mouse_test");
+		RegisterScreen<PngLoadTest>("png_load_test");
 		EngineHost.RegisterScene("prefab_active_test", () =>
 		{
 			Build.MainCamera();
@@ -99,17 +81,31 @@ public partial class GameHost
 			prefab.gameObject.SetActive(false);
 			Build.Add<PrefabActiveTest2>("PrefabActiveTest2", null, t => t.start = prefab.gameObject);
 		});
-		EngineHost.RegisterScene("test_displays", () =>
-		{
-			Build.MainCamera();
-			Build.Add<TestDisplays>("TestDisplays");
-		});
+		RegisterScreen<TestDisplays>("test_displays");
 		EngineHost.RegisterScene("test_texture_loading", () =>
 		{
 			Build.MainCamera();
 			var bg = Build.Add<PPBackground>("Background", null, b => b.size = new Vector2(512f, 512f), 0f, 0f, 50f);
 			Build.Add<TestTextureLoading>("TestTextureLoading", null, t => t.bg = bg);
 		});
+	}
+
+	/// <summary>A scene of the main camera and one script (on an object named as its class).</summary>
+	static void RegisterScreen<T>(string scene) where T : MonoBehaviour
+	{
+		EngineHost.RegisterScene(scene, () =>
+		{
+			Build.MainCamera();
+			Build.Add<T>(typeof(T).Name);
+		});
+	}
+
+	/// <summary>The i-th "Level" button of a scene list (four a row) that carries the scene's name and shows it.</summary>
+	static PPSpriteButton LevelButton(Transform parent, int i, float top, float step, float height, string scene)
+	{
+		var button = Build.SpriteButton("Level", parent, -375f + 250f * (i % 4), top - step * (i / 4), 200f, height, null, b => b.Tag = scene);
+		Build.Text("Name", button.transform, scene);
+		return button;
 	}
 
 	/// <summary>The battle scenes (the others registered), for the sound menu's list.</summary>
@@ -176,8 +172,8 @@ public partial class GameHost
 		menu.crossPromoNewsNormal = Build.Add<OpacityPulse>("NewsNormal", menu.crossPromoTransform, p => Pulse(p, Build.Sprite("NewsNormal", p.transform)));
 		menu.crossPromoNewsMail = Build.Add<OpacityPulse>("NewsMail", menu.crossPromoTransform, p => Pulse(p, Build.Sprite("NewsMail", p.transform)));
 		menu.crossPromoNewsMail.enabled = false;
-		menu.volumePopup = EngineHost.BuildAsset(() => VolumePopup()).GetComponent<SettingsVolumePopup>();
-		menu.crossPromoPopup = EngineHost.BuildAsset(() => CrossPromoPopup()).GetComponent<CrossPromoPopup>();
+		menu.volumePopup = VolumePopup();
+		menu.crossPromoPopup = CrossPromoPopup();
 	}
 
 	static void Pulse(OpacityPulse pulse, PPSprite sprite)

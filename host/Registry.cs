@@ -11,9 +11,8 @@ public partial class GameHost
 
 	static void RegisterPrefabs()
 	{
+		Build.ClearPrefabs();
 		RegisterContent();
 		RegisterMenuPrefabs();
-		RegisterWorldMapPrefabs();
-		RegisterBattlePrefabs();
 	}
 }

@@ -2,98 +2,20 @@
 // prefab assets (once per host, on the UI layer the UI camera draws), with only the objects and fields the
 // scripts look up and blank art.
 using System;
-using System.Collections.Generic;
 using GameData;
 using UnityEngine;
 
-public partial class GameHost
-{
-	static void RegisterWorldMapPrefabs()
-	{
-		WorldMapPrefabs.Clear();
-	}
-}
-
 public static class WorldMapPrefabs
 {
-	/// <summary>The layer of screen-fixed objects (HUD, popups, chat), drawn by the scene's UI camera.</summary>
-	public const int UILayer = 5;
-
-	static readonly Dictionary<string, UnityEngine.Object> worldMapPrefabs = new Dictionary<string, UnityEngine.Object>();
-
-	public static void Clear()
-	{
-		worldMapPrefabs.Clear();
-	}
-
-	/// <summary>A prototype built once per host as an asset whose root is on <paramref name="layer"/>.</summary>
-	static T Prefab<T>(string name, Func<Transform, T> build, int layer = UILayer) where T : Component
-	{
-		if (worldMapPrefabs.TryGetValue(name, out var cached) && cached != null)
-		{
-			return (T)cached;
-		}
-		var prefab = EngineHost.BuildAsset(() =>
-		{
-			var root = new GameObject(name) { layer = layer };
-			return build(root.transform);
-		});
-		worldMapPrefabs[name] = prefab;
-		return prefab;
-	}
-
-	/// <summary>A popup: opacity controller and blank background on the root, the popup script, its content.</summary>
-	static T PopupPrefab<T>(string name, Action<T, Transform, PPOpacityController> build) where T : Popup
-	{
-		return Prefab(name, t =>
-		{
-			var oc = t.gameObject.AddComponent<PPOpacityController>();
-			Background(t, oc);
-			var popup = t.gameObject.AddComponent<T>();
-			Build.Set(popup, "opacityController", oc);
-			build(popup, t, oc);
-			return popup;
-		});
-	}
-
-	static PPSprite Background(Transform t, PPOpacityController oc, string sprite = "background")
-	{
-		var s = t.gameObject.AddComponent<PPSprite>();
-		s.spriteBundle = Build.Blank;
-		s.startSprite = sprite;
-		s.opacityController = oc;
-		return s;
-	}
-
-	static TextMesh Label(string name, Transform parent, PPOpacityController oc, float x, float y, string text = "")
-	{
-		return Build.Text(name, parent, text, oc, x, y).textMesh;
-	}
-
-	static Transform[] Places(string name, Transform parent, int count, Func<int, Vector2> at)
-	{
-		var places = new Transform[count];
-		for (var i = 0; i < count; i++)
-		{
-			var p = at(i);
-			places[i] = Build.Obj(name + (i + 1), parent, p.x, p.y).transform;
-		}
-		return places;
-	}
-
 	public static GameObject WorldMarker(string name)
 	{
-		return Prefab(name, t => Background(t, null, name), 0).gameObject;
+		return Build.Prefab(name, t => Build.SpriteOn<PPSprite>(t.gameObject, name), 0).gameObject;
 	}
 
 	public static BattleTutorialMessageArrow TutorialMessagePrefab()
 	{
-		return Prefab("TutorialMessage", t =>
+		return Build.Popup<BattleTutorialMessageArrow>("TutorialMessage", (msg, t, oc) =>
 		{
-			var oc = t.gameObject.AddComponent<PPOpacityController>();
-			Background(t, oc, "tutorial_message");
-			var msg = t.gameObject.AddComponent<BattleTutorialMessageArrow>();
-			Build.Set(msg, "opacityController", oc);
 			Build.Set(msg, "textMesh", Build.Text("Text", t, "", oc, 0f, 60f));
 			var arrow = Build.Sprite("Arrow", t, "arrow", oc);
 			var pulse = arrow.gameObject.AddComponent<PositionPulse>();
@@ -103,19 +25,18 @@ public static class WorldMapPrefabs
 			pulse.opacityController = oc;
 			Build.Set(msg, "arrow", arrow);
 			Build.Set(msg, "arrowPulse", pulse);
-			return msg;
-		});
+		}, sprite: "tutorial_message");
 	}
 
 	public static RewardPopup RewardPopupPrefab()
 	{
-		return PopupPrefab<RewardPopup>("RewardPopup", (p, t, oc) =>
+		return Build.Popup<RewardPopup>("RewardPopup", (p, t, oc) =>
 		{
-			p.text = Label("Text", t, oc, 0f, 150f);
+			p.text = Build.TextMesh("Text", t, "", oc, 0f, 150f);
 			p.image = Build.Sprite("Image", t, "", oc);
 			p.imageCenterOffset = -20f;
 			p.imageTextOpacityController = Build.Opacity("ImageText", t, 0f, oc);
-			p.imageText = Label("Count", p.imageTextOpacityController.transform, p.imageTextOpacityController, 60f, -60f);
+			p.imageText = Build.TextMesh("Count", p.imageTextOpacityController.transform, "", p.imageTextOpacityController, 60f, -60f);
 			p.hintSprite = Build.Sprite("HintIcon", t, "hint", oc, null, 120f, 60f);
 			p.hintSprite.opacity = 0f;
 			p.hintButton = Build.SpriteButton("Hint", t, 120f, 60f, 60f, 60f, oc, b => b.IsEnabled = false);
@@ -125,17 +46,17 @@ public static class WorldMapPrefabs
 
 	public static LevelUpPopup LevelUpPopupPrefab()
 	{
-		return PopupPrefab<LevelUpPopup>("LevelUpPopup", (p, t, oc) =>
+		return Build.Popup<LevelUpPopup>("LevelUpPopup", (p, t, oc) =>
 		{
-			p.level = Label("Level", t, oc, 0f, 250f);
-			p.leadership = Label("Leadership", t, oc, 0f, 200f);
+			p.level = Build.TextMesh("Level", t, "", oc, 0f, 250f);
+			p.leadership = Build.TextMesh("Leadership", t, "", oc, 0f, 200f);
 			LevelUpPopupAttribute Ability(string name, float x)
 			{
 				var a = Build.SpriteButton(name, t, x, -20f, 260f, 300f, oc).gameObject.AddComponent<LevelUpPopupAttribute>();
-				a.title = Label("Title", a.transform, oc, 0f, 110f);
-				a.value = Label("Value", a.transform, oc, 0f, 60f);
+				a.title = Build.TextMesh("Title", a.transform, "", oc, 0f, 110f);
+				a.value = Build.TextMesh("Value", a.transform, "", oc, 0f, 60f);
 				a.icon = Build.Sprite("Icon", a.transform, "", oc);
-				a.description = Label("Description", a.transform, oc, 0f, -90f);
+				a.description = Build.TextMesh("Description", a.transform, "", oc, 0f, -90f);
 				return a;
 			}
 			p.ability1 = Ability("Ability1", -160f);
@@ -145,7 +66,7 @@ public static class WorldMapPrefabs
 
 	static void InfoFields(InfoPopup p, Transform t, PPOpacityController oc)
 	{
-		Build.Set(p, "_title", Label("Title", t, oc, 0f, 200f));
+		Build.Set(p, "_title", Build.TextMesh("Title", t, "", oc, 0f, 200f));
 		Build.Set(p, "_description", Build.Text("Description", t, "", oc, 0f, 0f));
 		Build.Set(p, "_image", Build.Sprite("Image", t, "", oc, null, 0f, 120f));
 		Build.Set(p, "_okButton", Build.SpriteButton("Ok", t, 0f, -200f, 160f, 60f, oc));
@@ -153,12 +74,12 @@ public static class WorldMapPrefabs
 
 	public static InfoPopup InfoPopupPrefab()
 	{
-		return PopupPrefab<InfoPopup>("InfoPopup", InfoFields);
+		return Build.Popup<InfoPopup>("InfoPopup", InfoFields);
 	}
 
 	static HeroItemsPopupAttribute ItemAttributePrefab()
 	{
-		return Prefab("ItemAttribute", t =>
+		return Build.Prefab("ItemAttribute", t =>
 		{
 			var oc = t.gameObject.AddComponent<PPOpacityController>();
 			var a = t.gameObject.AddComponent<HeroItemsPopupAttribute>();
@@ -171,7 +92,7 @@ public static class WorldMapPrefabs
 
 	public static ItemInfoPopup ItemInfoPopupPrefab()
 	{
-		return PopupPrefab<ItemInfoPopup>("ItemInfoPopup", (p, t, oc) =>
+		return Build.Popup<ItemInfoPopup>("ItemInfoPopup", (p, t, oc) =>
 		{
 			InfoFields(p, t, oc);
 			Build.Set(p, "_attributePrototype", ItemAttributePrefab());
@@ -182,33 +103,36 @@ public static class WorldMapPrefabs
 
 	public static UnitInfoShortPopup UnitInfoShortPopupPrefab()
 	{
-		return PopupPrefab<UnitInfoShortPopup>("UnitInfoShortPopup", (p, t, oc) =>
-		{
-			Build.Set(p, "_okButton", Build.SpriteButton("Ok", t, 0f, -250f, 160f, 60f, oc));
-			Build.Set(p, "_creatureIcon", Build.Sprite("Icon", t, "", oc, null, -250f, 100f));
-			Build.Set(p, "_titleText", Label("Title", t, oc, 0f, 250f));
-			Build.Set(p, "_descriptionText", Label("Description", t, oc, 100f, 100f));
-			Build.Set(p, "_specialText", Build.Text("Special", t, "", oc, 100f, -50f));
-			Build.Set(p, "_stars", Build.Obj("Stars", t, -250f, 200f).transform);
-			Build.Set(p, "_starsSpacing", 30f);
-			Build.Set(p, "_starPrototype", WorldMarker("Star"));
-			var ability = Build.Opacity("Ability", t, 0f, oc, -250f, -100f);
-			Build.Set(p, "_ablilityOpacity", ability);
-			Build.Set(p, "_abilityBackground", Build.Sprite("AbilityBackground", ability.transform, "ability_locked", ability));
-			Build.Set(p, "_abilityIcon", Build.Sprite("AbilityIcon", ability.transform, "", ability));
-			Build.Set(p, "_abilityButton", Build.SpriteButton("AbilityHint", ability.transform, 0f, 0f, 80f, 80f, ability));
-			Build.Set(p, "_unlockedAbilityBackground", "ability_unlocked");
-			Build.Set(p, "_infoPopupPrototype", InfoPopupPrefab());
-		});
+		return Build.Popup<UnitInfoShortPopup>("UnitInfoShortPopup", UnitInfoFields);
 	}
 
-	static T ChatMessagePrefab<T>(string name) where T : ChatMessageBase
+	/// <summary>The unit info's parts (the full popup adds the creature's numbers).</summary>
+	public static void UnitInfoFields(UnitInfoShortPopup p, Transform t, PPOpacityController oc)
 	{
-		return Prefab(name, t =>
+		Build.Set(p, "_okButton", Build.SpriteButton("Ok", t, 0f, -300f, 160f, 60f, oc));
+		Build.Set(p, "_creatureIcon", Build.Sprite("Icon", t, "", oc, null, -250f, 150f));
+		Build.Set(p, "_titleText", Build.TextMesh("Title", t, "", oc, 0f, 300f));
+		Build.Set(p, "_descriptionText", Build.TextMesh("Description", t, "", oc, 100f, 200f));
+		Build.Set(p, "_specialText", Build.Text("Special", t, "", oc, 100f, 120f));
+		Build.Set(p, "_stars", Build.Obj("Stars", t, -250f, 250f).transform);
+		Build.Set(p, "_starsSpacing", 30f);
+		Build.Set(p, "_starPrototype", WorldMarker("Star"));
+		var ability = Build.Opacity("Ability", t, 0f, oc, -250f, -200f);
+		Build.Set(p, "_ablilityOpacity", ability);
+		Build.Set(p, "_abilityBackground", Build.Sprite("AbilityBackground", ability.transform, "ability_locked", ability));
+		Build.Set(p, "_abilityIcon", Build.Sprite("AbilityIcon", ability.transform, "", ability));
+		Build.Set(p, "_abilityButton", Build.SpriteButton("AbilityHint", ability.transform, 0f, 0f, 80f, 80f, ability));
+		Build.Set(p, "_unlockedAbilityBackground", "ability_unlocked");
+		Build.Set(p, "_infoPopupPrototype", InfoPopupPrefab());
+	}
+
+	public static T ChatMessagePrefab<T>(string name) where T : ChatMessageBase
+	{
+		return Build.Prefab(name, t =>
 		{
 			var m = t.gameObject.AddComponent<T>();
 			var oc = m.opacityController = t.gameObject.AddComponent<PPOpacityController>();
-			m.text = Label("Text", t, oc, 60f, 0f);
+			m.text = Build.TextMesh("Text", t, "", oc, 60f, 0f);
 			m.fastForward = Build.Sprite("FastForward", t, "fast_forward", oc, null, 380f, -60f);
 			if (m is ChatMessage message)
 			{
@@ -228,7 +152,7 @@ public static class WorldMapPrefabs
 
 	public static Chat ChatPrefab()
 	{
-		return Prefab("Chat", t =>
+		return Build.Prefab("Chat", t =>
 		{
 			t.gameObject.AddComponent<TouchLayerArea>().FullScreen = true;
 			var chat = t.gameObject.AddComponent<Chat>();
@@ -247,19 +171,19 @@ public static class WorldMapPrefabs
 
 	static ShopPopupItemSlot ShopSlotPrefab()
 	{
-		return Prefab("ShopSlot", t =>
+		return Build.Prefab("ShopSlot", t =>
 		{
 			var s = t.gameObject.AddComponent<ShopPopupItemSlot>();
 			var oc = s.opacityController = t.gameObject.AddComponent<PPOpacityController>();
 			s.image = Build.Sprite("Image", t, "", oc, null, 0f, 40f);
 			s.doneSprite = Build.Sprite("Done", t, "done", oc, null, 0f, 40f);
 			s.coinSprite = Build.Sprite("Coin", t, "coin", oc, null, -40f, -110f);
-			s.priceText = Label("Price", t, oc, 20f, -110f);
+			s.priceText = Build.TextMesh("Price", t, "", oc, 20f, -110f);
 			s.buyButton = Build.SpriteButton("Buy", t, 0f, -180f, 150f, 60f, oc);
 			s.amountLabels = Build.Opacity("Amount", t, 0f, oc);
-			s.amountText = Label("AmountText", s.amountLabels.transform, s.amountLabels, 60f, 140f);
+			s.amountText = Build.TextMesh("AmountText", s.amountLabels.transform, "", s.amountLabels, 60f, 140f);
 			s.unitLabels = Build.Opacity("Units", t, 0f, oc);
-			s.unitText = Label("UnitText", s.unitLabels.transform, s.unitLabels, 0f, -60f);
+			s.unitText = Build.TextMesh("UnitText", s.unitLabels.transform, "", s.unitLabels, 0f, -60f);
 			s.hintSprite = Build.Sprite("HintIcon", t, "hint", oc, null, -60f, 140f);
 			s.hintButton = Build.SpriteButton("Hint", t, -60f, 140f, 50f, 50f, oc);
 			return s;
@@ -268,37 +192,30 @@ public static class WorldMapPrefabs
 
 	public static ShopPopup ShopPopupPrefab()
 	{
-		return PopupPrefab<ShopPopup>("ShopPopup", (p, t, oc) =>
+		return Build.Popup<ShopPopup>("ShopPopup", (p, t, oc) =>
 		{
 			p.slots = Build.Obj("Slots", t).transform;
 			p.slotPrototype = ShopSlotPrefab();
 			p.slotsSpacing = 200f;
 			p.closeButton = Build.SpriteButton("Close", t, 440f, 280f, 60f, 60f, oc);
-			p.goldText = Label("Gold", t, oc, 0f, 280f);
+			p.goldText = Build.TextMesh("Gold", t, "", oc, 0f, 280f);
 			p.tutorialMessagePrototype = TutorialMessagePrefab();
 		});
 	}
 
-	static Tooltip TooltipPrefab()
+	/// <summary>A tooltip prototype (the battle's and the hero screen's differ only in name).</summary>
+	public static Tooltip TooltipPrefab(string name)
 	{
-		return Prefab("Tooltip", t =>
-		{
-			var oc = t.gameObject.AddComponent<PPOpacityController>();
-			Background(t, oc, "tooltip");
-			var tip = t.gameObject.AddComponent<Tooltip>();
-			Build.Set(tip, "opacityController", oc);
-			Build.Set(tip, "textMesh", Build.Text("Text", t, "", oc));
-			return tip;
-		});
+		return Build.Popup<Tooltip>(name, (tip, t, oc) => Build.Set(tip, "textMesh", Build.Text("Text", t, "", oc)), sprite: "tooltip");
 	}
 
 	static HeroPopupSlot HeroSlotPrefab()
 	{
-		return Prefab("HeroSlot", t =>
+		return Build.Prefab("HeroSlot", t =>
 		{
 			var s = t.gameObject.AddComponent<HeroPopupSlot>();
 			var oc = s.opacityController = t.gameObject.AddComponent<PPOpacityController>();
-			s.buttonImage = Background(t, oc, "button_glass");
+			s.buttonImage = Build.SpriteOn<PPSprite>(t.gameObject, "button_glass", oc);
 			s.button = t.gameObject.AddComponent<PPSpriteButton>();
 			s.button.TouchArea = new Rect(-50f, -50f, 100f, 100f);
 			s.button.OpacityController = oc;
@@ -310,7 +227,7 @@ public static class WorldMapPrefabs
 
 	static HeroItemsPopupItem HeroItemPrefab()
 	{
-		return Prefab("HeroItem", t =>
+		return Build.Prefab("HeroItem", t =>
 		{
 			var i = t.gameObject.AddComponent<HeroItemsPopupItem>();
 			var oc = i.opacityController = t.gameObject.AddComponent<PPOpacityController>();
@@ -328,17 +245,17 @@ public static class WorldMapPrefabs
 			i.itemButton = Build.SpriteButton("Equip", t, 0f, 0f, 400f, 80f, oc, b => b.ComponentReference = i);
 			i.iconButton = Build.SpriteButton("Icon", t, -250f, 0f, 80f, 80f, oc);
 			i.sellButton = Build.SpriteButton("Sell", t, 260f, 0f, 100f, 60f, oc, b => b.ComponentReference = i);
-			i.sellCostText = Label("SellCost", i.sellButton.transform, oc, 0f, 0f);
+			i.sellCostText = Build.TextMesh("SellCost", i.sellButton.transform, "", oc, 0f, 0f);
 			return i;
 		});
 	}
 
 	static HeroItemsPopup HeroItemsPopupPrefab()
 	{
-		return PopupPrefab<HeroItemsPopup>("HeroItemsPopup", (p, t, oc) =>
+		return Build.Popup<HeroItemsPopup>("HeroItemsPopup", (p, t, oc) =>
 		{
 			p.itemPrototype = HeroItemPrefab();
-			p.itemContainers = Places("Item", t, 4, i => new Vector2(0f, 180f - 100f * i));
+			p.itemContainers = Build.Places("Item", t, 4, i => new Vector2(0f, 180f - 100f * i));
 			p.okButton = Build.SpriteButton("Ok", t, 0f, -260f, 160f, 60f, oc);
 		});
 	}
@@ -346,14 +263,10 @@ public static class WorldMapPrefabs
 	/// <summary>The hero and army screens (each opens the other).</summary>
 	public static HeroPopup HeroPopupPrefab()
 	{
-		if (worldMapPrefabs.TryGetValue("HeroPopup", out var cached) && cached != null)
+		return Build.Popup<HeroPopup>("HeroPopup", (p, t, oc) =>
 		{
-			return (HeroPopup)cached;
-		}
-		var hero = PopupPrefab<HeroPopup>("HeroPopup", (p, t, oc) =>
-		{
-			p.level = Label("Level", t, oc, -250f, 280f);
-			p.xp = Label("XP", t, oc, -250f, 240f);
+			p.level = Build.TextMesh("Level", t, "", oc, -250f, 280f);
+			p.xp = Build.TextMesh("XP", t, "", oc, -250f, 240f);
 			p.xpFill = Build.Sprite<PPCroppedSprite>("XPFill", t, "xp_fill", oc, null, -250f, 210f);
 			p.attributesContainer = Build.Obj("Attributes", t, -300f, 0f).transform;
 			var attributes = (PlayerAttribute[])Enum.GetValues(typeof(PlayerAttribute));
@@ -372,15 +285,20 @@ public static class WorldMapPrefabs
 				p.slotContainers[i] = Build.Obj(((PlayerItemSlot)i).ToString(), t, 100f + 150f * (i % 2), 100f - 150f * (i / 2)).transform;
 			}
 			p.itemsPopupPrototype = HeroItemsPopupPrefab();
-			p.tooltipPrototype = TooltipPrefab();
+			p.tooltipPrototype = TooltipPrefab("Tooltip");
 			p.okButton = Build.SpriteButton("Ok", t, 0f, -280f, 160f, 60f, oc);
 			p.armyButton = Build.SpriteButton("Army", t, 300f, -280f, 160f, 60f, oc);
+			p.armyPopupPrototype = ArmyPopupPrefab(p);
 		});
-		hero.armyPopupPrototype = PopupPrefab<ArmyPopup>("ArmyPopup", (p, t, oc) =>
+	}
+
+	static ArmyPopup ArmyPopupPrefab(HeroPopup hero)
+	{
+		return Build.Popup<ArmyPopup>("ArmyPopup", (p, t, oc) =>
 		{
 			p.heroPopupPrototype = hero;
 			p.tutorialMessagePrototype = TutorialMessagePrefab();
-			p.smallSlotPrototype = Prefab("ArmySlot", s =>
+			p.smallSlotPrototype = Build.Prefab("ArmySlot", s =>
 			{
 				var u = s.gameObject.AddComponent<ArmyPopupUnitSmall>();
 				var uoc = u.opacityController = s.gameObject.AddComponent<PPOpacityController>();
@@ -389,25 +307,24 @@ public static class WorldMapPrefabs
 				u.button = Build.SpriteButton("Remove", s, 0f, 0f, 120f, 120f, uoc);
 				return u;
 			});
-			p.bigSlotPrototype = Prefab("ArmyUnit", s =>
+			p.bigSlotPrototype = Build.Prefab("ArmyUnit", s =>
 			{
 				var u = s.gameObject.AddComponent<ArmyPopupUnitBig>();
 				var uoc = u.opacityController = s.gameObject.AddComponent<PPOpacityController>();
 				u.icon = Build.Sprite("Icon", s, "", uoc);
 				u.star = Build.Sprite("Star", s, "star_1", uoc, null, -50f, 50f);
-				u.count = Label("Count", s, uoc, 0f, -60f);
+				u.count = Build.TextMesh("Count", s, "", uoc, 0f, -60f);
 				u.button = Build.SpriteButton("Select", s, 0f, -20f, 150f, 120f, uoc);
 				u.helpButton = Build.SpriteButton("Help", s, 0f, 70f, 40f, 40f, uoc);
 				return u;
 			});
-			p.bigSlotLockedPrototype = Prefab("ArmyLocked", s => Background(s, null, "slot_locked"));
-			p.smallSlots = Places("Slot", t, GameData.Player.SlotCount, i => new Vector2(-300f + 150f * i, 220f));
-			p.bigSlots = Places("Unit", t, 8, i => new Vector2(-300f + 200f * (i % 4), 20f - 200f * (i / 4)));
-			p.starCount = Label("Stars", t, oc, 420f, 220f);
+			p.bigSlotLockedPrototype = Build.Prefab("ArmyLocked", s => Build.SpriteOn<PPSprite>(s.gameObject, "slot_locked"));
+			p.smallSlots = Build.Places("Slot", t, GameData.Player.SlotCount, i => new Vector2(-300f + 150f * i, 220f));
+			p.bigSlots = Build.Places("Unit", t, 8, i => new Vector2(-300f + 200f * (i % 4), 20f - 200f * (i / 4)));
+			p.starCount = Build.TextMesh("Stars", t, "", oc, 420f, 220f);
 			p.starSprite = "star";
 			p.okButton = Build.SpriteButton("Ok", t, 0f, -320f, 160f, 60f, oc);
 			p.heroButton = Build.SpriteButton("Hero", t, -400f, -320f, 160f, 60f, oc);
 		});
-		return hero;
 	}
 }

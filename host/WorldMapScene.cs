@@ -27,15 +27,7 @@ public static class WorldMapScene
 
 	public static void Create()
 	{
-		var worldCamera = Build.MainCamera();
-		worldCamera.cullingMask = 1;
-		var uiCamera = Build.Add<Camera>("UI Camera", null, c =>
-		{
-			c.orthographic = true;
-			c.orthographicSize = 384f;
-			c.cullingMask = 1 << UILayer;
-		}, 0f, 0f, -100f);
-		uiCamera.gameObject.layer = UILayer;
+		var worldCamera = Build.WorldAndUICameras();
 
 		var go = Build.Obj("WorldMap");
 		var map = go.AddComponent<WorldMap>();
@@ -58,8 +50,7 @@ public static class WorldMapScene
 		Node AddNode(string name, float x, float y, bool enabled)
 		{
 			var n = Build.Obj(name, nodes.transform, x, y);
-			var sprite = n.AddComponent<PPSprite>();
-			sprite.spriteBundle = Build.Blank;
+			Build.SpriteOn<PPSprite>(n, null);
 			n.AddComponent<PPButton>().TouchArea = new Rect(-40f, -40f, 80f, 80f);
 			var node = n.AddComponent<Node>();
 			node.startEnabled = enabled;
@@ -155,21 +146,15 @@ public static class WorldMapScene
 		AddEvent<CustomEvent>(n6, "Altar", e => e.onFire = "ChatS3AltarKnowledgeInSnow");
 
 		var hud = Build.Obj("HUD", null, 0f, 0f, 30f);
-		hud.layer = UILayer;
-		PPSpriteButton HudButton(string name, float x)
-		{
-			var b = Build.SpriteButton(name, hud.transform, x, 320f, 100f, 100f);
-			b.gameObject.AddComponent<TouchLayerArea>().TouchArea = b.TouchArea;
-			return b;
-		}
-		map.heroMenuButton = HudButton("HeroButton", -440f);
+		hud.layer = Build.UILayer;
+		map.heroMenuButton = Build.HudButton<PPSpriteButton>("HeroButton", hud.transform, -440f, 320f, 100f, 100f);
 		map.heroMenuButton.gameObject.AddComponent<HeroIcon>().particle = Build.Add<ParticleReference>("Notify", map.heroMenuButton.transform);
-		map.settingsMenuButton = HudButton("SettingsButton", 440f);
-		Build.Add<WorldMapGoldBar>("GoldBar", hud.transform, g => g.goldText = Build.Text("Gold", g.transform).textMesh, 200f, 330f);
+		map.settingsMenuButton = Build.HudButton<PPSpriteButton>("SettingsButton", hud.transform, 440f, 320f, 100f, 100f);
+		Build.Add<WorldMapGoldBar>("GoldBar", hud.transform, g => g.goldText = Build.TextMesh("Gold", g.transform), 200f, 330f);
 		Build.Add<WorldMapXPBar>("XPBar", hud.transform, b =>
 		{
-			b.levelText = Build.Text("Level", b.transform, "", null, -60f).textMesh;
-			b.xpText = Build.Text("XP", b.transform).textMesh;
+			b.levelText = Build.TextMesh("Level", b.transform, "", null, -60f);
+			b.xpText = Build.TextMesh("XP", b.transform);
 			b.xpFill = Build.Sprite<PPCroppedSprite>("XPFill", b.transform, "xp_fill", null, null, 0f, -20f);
 		}, -200f, 330f);
 

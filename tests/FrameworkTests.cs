@@ -160,7 +160,7 @@ public class FrameworkTests : GameTest
 			Assert.Equal(-1.5f, font.GetKerning('A', 'V'));
 			Assert.Equal(0f, font.GetKerning('V', 'A'));
 			Assert.Equal(new[] { "a_0.png", "a_1.png" }, font.Pages.Select(p => p.FileName));
-			Assert.Equal(new[] { 20f, 15f, 32f }, new[] { font.LineHeight, font.BaseHeight, font.FontSize });
+			Assert.Equal(new[] { 20f, 32f }, new[] { font.LineHeight, font.FontSize });
 			Assert.Equal(new Vector2(256f, 128f), font.TextureSize);
 		}
 
@@ -219,22 +219,16 @@ public class FrameworkTests : GameTest
 	}
 
 	[Fact]
-	public void SoundManagerSharesSoundsByAliasPlaysThemAndKeepsVolumes()
+	public void SoundManagerSharesSoundsByAliasAndKeepsVolumes()
 	{
 		var sounds = PPSoundManager.current;
 		var click = sounds.RequestSound("click");
 		var again = new PPAudioClipAlias { alias = "click" }.RequestSound();
 		Assert.Same(click, again);
-		Build.MainCamera();
-		var button = Build.Button("Ok", null, 0f, 0f, init: b => b.TapSound.alias = "click");
-		Tap(0f, 0f);
-		Assert.Equal(1, click.plays);
 		sounds.ReleaseSound(again);
 		sounds.ReleaseSound(click);
 		Assert.NotSame(click, sounds.RequestSound("click"));
 
-		sounds.PlayMusic("Music/Title", true);
-		Assert.Equal("Music/Title", sounds.music);
 		sounds.musicVolume = 0.25f;
 		sounds.soundVolume = 2f;
 		new GameHost(DataFolder);

@@ -233,7 +233,7 @@ public class MenuTests : GameTest
 		Assert.All(sprites, r => Assert.Equal(64, r.sharedMaterial.mainTexture.width));
 
 		FromStart("test_texture_loading");
-		Assert.Equal(64, UnityEngine.Object.FindObjectOfType<TestTextureLoading>().bg.texture.width);
+		Assert.Equal(64, UnityEngine.Object.FindObjectOfType<TestTextureLoading>().bg.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.width);
 
 		var from = EngineHost.Log.Count;
 		FromStart("prefab_active_test");

@@ -7,10 +7,7 @@ using UnityEngine;
 
 public class InstanceOfAttribute : PropertyAttribute
 {
-	public readonly Type type;
-
 	public InstanceOfAttribute(Type type)
 	{
-		this.type = type;
 	}
 }

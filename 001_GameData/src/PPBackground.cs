@@ -13,23 +13,16 @@ public class PPBackground : MonoBehaviour, IPPOpaque
 	[SerializeField]
 	private float _opacity = 1f;
 
-	private Material _material;
 	private Material _ownMaterial;
 	private PPSpriteMesh _mesh;
 
 	public Material material
 	{
-		get { return _material; }
-		set
-		{
-			_material = value;
-			GetComponent<MeshRenderer>().sharedMaterial = value;
-		}
+		set { GetComponent<MeshRenderer>().sharedMaterial = value; }
 	}
 
 	public Texture texture
 	{
-		get { return _material != null ? _material.mainTexture : null; }
 		set
 		{
 			if (_ownMaterial == null)

@@ -25,7 +25,6 @@ public class PPTextMesh : MonoBehaviour, IPPOpaque, IPPOpacityControllable
 
 	public string text
 	{
-		get { return textMesh.text; }
 		set { textMesh.text = value; }
 	}
 

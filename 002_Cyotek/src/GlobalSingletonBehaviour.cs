@@ -14,7 +14,6 @@ public class GlobalSingletonBehaviour<T> : MonoBehaviour where T : GlobalSinglet
 	public static T current
 	{
 		get { return _current != null ? _current : Load(); }
-		set { _current = value; }
 	}
 
 	static T Load()

@@ -1,6 +1,6 @@
 /*
  * One sound handed out by PPSoundManager under its alias, counted by its holders. There is no
- * audio device, so playing it only counts plays.
+ * audio device, so it is never heard.
  */
 public class PPSound
 {
@@ -11,9 +11,7 @@ public class PPSound
 		this.alias = alias;
 	}
 
-	public int retainCount { get; private set; }
-
-	public int plays { get; internal set; }
+	private int retainCount;
 
 	internal PPSound Retain()
 	{

@@ -1,8 +1,8 @@
 /*
  * Hands out one PPSound per alias: RequestSound raises its count and ReleaseSound lowers it, and a
  * sound nobody holds is forgotten. No audio device exists here, so nothing streams (isLoading is
- * false), playing a sound counts a play and the music playing is kept by name. The music and
- * sound volumes (0 to 1) persist in PlayerPrefs.
+ * false) and playing a sound or music does nothing. The music and sound volumes (0 to 1) persist
+ * in PlayerPrefs.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,8 +13,6 @@ public class PPSoundManager : GlobalSingletonBehaviour<PPSoundManager>
 	const string SoundVolumeKey = "SoundVolume";
 
 	readonly Dictionary<string, PPSound> _sounds = new Dictionary<string, PPSound>();
-
-	public string music { get; private set; }
 
 	public bool isLoading
 	{
@@ -57,26 +55,17 @@ public class PPSoundManager : GlobalSingletonBehaviour<PPSoundManager>
 
 	public void PlaySound(PPSound sound)
 	{
-		if (sound != null)
-			sound.plays++;
 	}
 
 	public void PlaySound(PPAudioClipAlias alias)
 	{
-		if (alias == null)
-			return;
-		var sound = RequestSound(alias.alias);
-		PlaySound(sound);
-		ReleaseSound(sound);
 	}
 
 	public void PlayMusic(string path, bool loop)
 	{
-		music = path;
 	}
 
 	public void StopMusic()
 	{
-		music = null;
 	}
 }

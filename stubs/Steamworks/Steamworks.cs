@@ -8,42 +8,24 @@ namespace Steamworks
 {
 	public enum EResult
 	{
-		k_EResultOK = 1, k_EResultFail = 2, k_EResultNoConnection = 3, k_EResultInvalidParam = 8, k_EResultTimeout = 16
+		k_EResultOK = 1
 	}
 
-	public struct AppId_t : IEquatable<AppId_t>
+	public struct AppId_t
 	{
 		public uint m_AppId;
 		public AppId_t(uint value) { m_AppId = value; }
-		public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-		public static explicit operator uint(AppId_t that) { return that.m_AppId; }
-		public static bool operator ==(AppId_t x, AppId_t y) { return x.m_AppId == y.m_AppId; }
-		public static bool operator !=(AppId_t x, AppId_t y) { return x.m_AppId != y.m_AppId; }
-		public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
-		public override bool Equals(object other) { return other is AppId_t a && Equals(a); }
-		public override int GetHashCode() { return m_AppId.GetHashCode(); }
-		public override string ToString() { return m_AppId.ToString(); }
 	}
 
-	public struct CGameID : IEquatable<CGameID>
+	public struct CGameID
 	{
 		public ulong m_GameID;
-		public CGameID(ulong GameID) { m_GameID = GameID; }
 		public CGameID(AppId_t nAppID) { m_GameID = nAppID.m_AppId & 0xFFFFFFUL; }
-		public AppId_t AppID() { return new AppId_t((uint)(m_GameID & 0xFFFFFFUL)); }
 		public static explicit operator ulong(CGameID that) { return that.m_GameID; }
-		public static explicit operator CGameID(ulong value) { return new CGameID(value); }
-		public static bool operator ==(CGameID x, CGameID y) { return x.m_GameID == y.m_GameID; }
-		public static bool operator !=(CGameID x, CGameID y) { return x.m_GameID != y.m_GameID; }
-		public bool Equals(CGameID other) { return m_GameID == other.m_GameID; }
-		public override bool Equals(object other) { return other is CGameID g && Equals(g); }
-		public override int GetHashCode() { return m_GameID.GetHashCode(); }
-		public override string ToString() { return m_GameID.ToString(); }
 	}
 
 	public struct UserStatsReceived_t
 	{
-		public const int k_iCallback = 1101;
 		public ulong m_nGameID;
 		public EResult m_eResult;
 	}
@@ -59,20 +41,19 @@ namespace Steamworks
 		event DispatchDelegate m_Func;
 		bool m_Registered;
 
-		public Callback(DispatchDelegate func) { m_Func = func; Register(func); }
-		public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(func); }
-
-		public void Register(DispatchDelegate func)
+		public Callback(DispatchDelegate func)
 		{
 			m_Func = func;
-			if (!m_Registered) { SteamStandIn.s_Handlers.Add(this); m_Registered = true; }
+			SteamStandIn.s_Handlers.Add(this);
+			m_Registered = true;
 		}
-		public void Unregister()
+		public static Callback<T> Create(DispatchDelegate func) { return new Callback<T>(func); }
+
+		public void Dispose()
 		{
 			SteamStandIn.s_Handlers.Remove(this);
 			m_Registered = false;
 		}
-		public void Dispose() { Unregister(); }
 
 		Type ICallbackHandler.DataType { get { return typeof(T); } }
 		void ICallbackHandler.Dispatch(object data) { if (m_Registered) m_Func?.Invoke((T)data); }
@@ -85,14 +66,13 @@ namespace Steamworks
 		/// <summary>Folder of SteamAchievements.txt; default as the engine stand-in's data folder.</summary>
 		public static string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "game-standin-data");
 		/// <summary>App id (environment variable STEAM_APPID, default 480).</summary>
-		public static uint AppId { get; set; } = uint.TryParse(Environment.GetEnvironmentVariable("STEAM_APPID"), out var id) ? id : 480u;
+		internal static uint AppId { get; set; } = uint.TryParse(Environment.GetEnvironmentVariable("STEAM_APPID"), out var id) ? id : 480u;
 		/// <summary>Game language (environment variable STEAM_LANGUAGE, default "english").</summary>
 		public static string Language { get; set; } = Environment.GetEnvironmentVariable("STEAM_LANGUAGE") is string l && l.Length > 0 ? l : "english";
 
-		public static bool Initialized { get; internal set; }
+		internal static bool Initialized { get; set; }
 		internal static readonly List<ICallbackHandler> s_Handlers = new List<ICallbackHandler>();
 		internal static readonly Queue<object> s_Queue = new Queue<object>();
-		internal static SteamAPIWarningMessageHook_t s_WarningHook;
 
 		static List<KeyValuePair<string, bool>> s_Achievements;
 		static string s_LoadedFrom;
@@ -147,7 +127,6 @@ namespace Steamworks
 			Initialized = false;
 			s_Handlers.Clear();
 			s_Queue.Clear();
-			s_WarningHook = null;
 			s_Achievements = null;
 		}
 	}
@@ -158,7 +137,6 @@ namespace Steamworks
 		public static bool RestartAppIfNecessary(AppId_t unOwnAppID) { return false; }
 		public static bool Init() { SteamStandIn.Initialized = true; return true; }
 		public static void Shutdown() { SteamStandIn.Initialized = false; SteamStandIn.s_Queue.Clear(); }
-		public static bool IsSteamRunning() { return SteamStandIn.Initialized; }
 
 		/// <summary>Delivers queued callbacks to the handlers registered for their type.</summary>
 		public static void RunCallbacks()
@@ -176,7 +154,7 @@ namespace Steamworks
 
 	public static class SteamClient
 	{
-		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { SteamStandIn.Check(); SteamStandIn.s_WarningHook = pFunction; }
+		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction) { SteamStandIn.Check(); }
 	}
 
 	public static class SteamApps
@@ -209,7 +187,6 @@ namespace Steamworks
 		}
 
 		public static bool SetAchievement(string pchName) { return Set(pchName, true); }
-		public static bool ClearAchievement(string pchName) { return Set(pchName, false); }
 
 		static bool Set(string name, bool achieved)
 		{

@@ -15,16 +15,15 @@ namespace UnityEngine
 		internal static readonly List<Component> Components = new List<Component>();
 		internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
 		internal static readonly List<Object> PendingDestroy = new List<Object>();
-		internal static readonly List<KeyValuePair<double, Object>> DelayedDestroy = new List<KeyValuePair<double, Object>>();
 		internal static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
 		internal static readonly List<string> SceneOrder = new List<string>();
 		internal static string PendingScene;
 		internal static int LoadingDepth, AssetDepth;
 
 		// time (double for exact accumulation; Time exposes floats)
-		internal static double Time, UnscaledTime, RealTime;
+		internal static double Time, RealTime;
 		internal static int FrameCount;
-		internal static float FrameStep = 1f / 30f, TimeScale = 1f, DeltaTime = 1f / 30f;
+		internal static float FrameStep = 1f / 30f;
 
 		internal static int NextInstanceId() { return ++s_NextId; }
 		internal static bool InAssetScope { get { return AssetDepth > 0; } }
@@ -53,7 +52,7 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
 					if (req != null && !req.IsAbstract && go.GetComponent(req) == null) AddComponent(go, req);
 			var c = CreateComponent(go, type, true);
 			if (IsLive(go)) Activate(c);
@@ -174,25 +173,22 @@ namespace UnityEngine
 		}
 
 		// ---------------------------------------------------------------- destruction
-		internal static void Destroy(Object obj, float t, bool immediate, bool allowAssets = false)
+		internal static void Destroy(Object obj, bool immediate)
 		{
 			if ((object)obj == null || obj.m_Destroyed) return;
 			if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); return; }
 			GameObject owner = obj as GameObject ?? (obj as Component)?.m_GameObject;
-			if ((object)owner != null && owner.m_IsAsset && !allowAssets && !InAssetScope)
+			if ((object)owner != null && owner.m_IsAsset && !InAssetScope)
 			{
 				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
 				return;
 			}
 			if (immediate) DestroyNow(obj);
-			else if (t > 0f) DelayedDestroy.Add(new KeyValuePair<double, Object>(Time + t, obj));
 			else if (!PendingDestroy.Exists(o => ReferenceEquals(o, obj))) PendingDestroy.Add(obj);
 		}
 
 		internal static void ProcessDestroys()
 		{
-			for (int i = DelayedDestroy.Count - 1; i >= 0; i--)
-				if (Time + 1e-6 >= DelayedDestroy[i].Key) { PendingDestroy.Add(DelayedDestroy[i].Value); DelayedDestroy.RemoveAt(i); }
 			while (PendingDestroy.Count > 0)
 			{
 				var batch = PendingDestroy.ToArray();
@@ -249,11 +245,7 @@ namespace UnityEngine
 		{
 			c.m_Destroyed = true;
 			c.m_EnabledInEngine = false;
-			if (c is MonoBehaviour mb)
-			{
-				mb.StopAllCoroutines();
-				CancelInvoke(mb, null);
-			}
+			if (c is MonoBehaviour mb) mb.StopAllCoroutines();
 		}
 
 		// ---------------------------------------------------------------- reflection: messages
@@ -339,42 +331,11 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
-		// ---------------------------------------------------------------- Invoke
-		sealed class InvokeEntry { public MonoBehaviour Owner; public string Method; public double At; public float Repeat; }
-		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, At = Time + time, Repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			s_Invokes.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Invokes.Exists(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-		}
-		static void RunInvokes()
-		{
-			foreach (var e in s_Invokes.ToArray())
-			{
-				if (!s_Invokes.Contains(e) || Time + 1e-6 < e.At) continue;
-				if (e.Owner.m_Destroyed) { s_Invokes.Remove(e); continue; }
-				if (e.Repeat > 0f) e.At += e.Repeat; else s_Invokes.Remove(e);
-				var m = FindMethod(e.Owner.GetType(), e.Method, null, false);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
-				else Invoke(e.Owner, m, null);
-			}
-		}
-
 		// ---------------------------------------------------------------- frame loop
 		internal static void Step()
 		{
 			FrameCount++;
-			DeltaTime = FrameStep * TimeScale;
-			Time += DeltaTime;
-			UnscaledTime += FrameStep;
+			Time += FrameStep;
 			RealTime += FrameStep;
 			Input.BeginFrame();
 
@@ -386,7 +347,6 @@ namespace UnityEngine
 				if (!mb.m_Started && mb.m_EnabledInEngine && !mb.m_Destroyed) RunStart(mb);
 			foreach (var mb in scripts)
 				if (mb.m_Started && mb.m_EnabledInEngine && !mb.m_Destroyed) CallMessage(mb, "Update");
-			RunInvokes();
 			RunCoroutines(false);
 			foreach (var mb in scripts)
 				if (mb.m_Started && mb.m_EnabledInEngine && !mb.m_Destroyed) CallMessage(mb, "LateUpdate");
@@ -453,7 +413,6 @@ namespace UnityEngine
 			foreach (var go in GameObjects.ToArray())
 				if (!go.m_Destroyed && !go.m_IsAsset && !go.m_Keep && (object)go.m_Transform.m_Parent == null) DestroyNow(go);
 			Application.s_LoadedLevelName = name;
-			Application.s_LoadedLevel = SceneOrder.FindIndex(s => string.Equals(s, name, StringComparison.OrdinalIgnoreCase));
 			BeginLoading();
 			try { builder(); }
 			catch (Exception e) { Debug.LogException(e); }
@@ -484,8 +443,6 @@ namespace UnityEngine
 			Components.Clear();
 			Coroutines.Clear();
 			PendingDestroy.Clear();
-			DelayedDestroy.Clear();
-			s_Invokes.Clear();
 			PendingScene = null;
 		}
 	}

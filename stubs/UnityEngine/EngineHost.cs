@@ -10,11 +10,9 @@ namespace UnityEngine
 	{
 		public LogType Type { get; }
 		public string Message { get; }
-		public string StackTrace { get; }
-		public Exception Exception { get; }
-		internal LogEntry(LogType type, string message, string stackTrace, Exception exception)
+		internal LogEntry(LogType type, string message)
 		{
-			Type = type; Message = message; StackTrace = stackTrace; Exception = exception;
+			Type = type; Message = message;
 		}
 		public override string ToString() { return Type + ": " + Message; }
 	}
@@ -29,38 +27,19 @@ namespace UnityEngine
 
 		/// <summary>Application.persistentDataPath; PlayerPrefs.txt lives here.</summary>
 		public static string DataFolder { get; set; } = DefaultDataFolder;
-		/// <summary>Application.dataPath.</summary>
-		public static string ContentFolder { get; set; } = AppContext.BaseDirectory;
-		/// <summary>Application.streamingAssetsPath (default ContentFolder/StreamingAssets).</summary>
-		public static string StreamingAssetsFolder { get; set; }
-
-		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
-		public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
-		public static string Version { get; set; } = "1.0";
-		public static string ProductName { get; set; } = "Game";
-		public static string CompanyName { get; set; } = "";
-		public static string BundleIdentifier { get; set; } = "";
-
-		/// <summary>Seconds per frame (Time.deltaTime at timeScale 1); default 1/30.</summary>
-		public static float FrameTime
-		{
-			get { return Engine.FrameStep; }
-			set { Engine.FrameStep = value; Engine.DeltaTime = value * Engine.TimeScale; }
-		}
 
 		/// <summary>Also write each log entry to stderr (default true).</summary>
 		public static bool EchoLog { get; set; } = true;
 		public static event Action<LogEntry> LogReceived;
 		static readonly List<LogEntry> s_Log = new List<LogEntry>();
 		public static IReadOnlyList<LogEntry> Log { get { return s_Log; } }
-		public static void ClearLog() { s_Log.Clear(); }
 
 		/// <summary>Set by Application.Quit().</summary>
 		public static bool QuitRequested { get; set; }
 		internal static readonly List<string> s_OpenedUrls = new List<string>();
-		/// <summary>Every URL passed to Application.OpenURL, in order.</summary>
 		/// <summary>The texts OnGUI drew in the last frame (labels and buttons).</summary>
 		public static IReadOnlyList<string> GuiTexts { get { return GUI.s_Texts; } }
+		/// <summary>Every URL passed to Application.OpenURL, in order.</summary>
 		public static IReadOnlyList<string> OpenedUrls { get { return s_OpenedUrls; } }
 
 		internal static void Write(LogType type, object message, Object context)
@@ -68,7 +47,7 @@ namespace UnityEngine
 			var ex = message as Exception;
 			string text = ex != null ? ex.GetType().Name + ": " + ex.Message : (message == null ? "Null" : message.ToString());
 			string stack = ex != null ? ex.StackTrace ?? "" : "";
-			var entry = new LogEntry(type, text, stack, ex);
+			var entry = new LogEntry(type, text);
 			s_Log.Add(entry);
 			if (EchoLog)
 			{
@@ -83,13 +62,6 @@ namespace UnityEngine
 		/// <summary>Text/image files under this folder answer Resources.Load("dir/name") (any extension).</summary>
 		public static void AddResourceFolder(string path) { if (!Resources.s_Folders.Contains(path)) Resources.s_Folders.Add(path); }
 
-		/// <summary>Resources.Load(path) answers obj (a GameObject is marked as an asset).</summary>
-		public static void RegisterResource(string path, Object obj)
-		{
-			MarkAsset(obj);
-			Resources.s_Objects[Resources.Norm(path)] = obj;
-		}
-
 		/// <summary>Resources.Load(path) runs factory once (inside an asset scope) and caches the result.</summary>
 		public static void RegisterResource(string path, Func<Object> factory)
 		{
@@ -98,28 +70,17 @@ namespace UnityEngine
 			Resources.s_Cache.Remove(key);
 		}
 
-		sealed class Scope : IDisposable
-		{
-			Action m_End;
-			public Scope(Action end) { m_End = end; }
-			public void Dispose() { m_End?.Invoke(); m_End = null; }
-		}
-
-		/// <summary>GameObjects created inside are assets (prefabs): no messages, not found by lookups, kept across scenes.</summary>
-		public static IDisposable AssetScope()
-		{
-			Engine.AssetDepth++;
-			return new Scope(() => Engine.AssetDepth--);
-		}
-
-		/// <summary>Runs build inside an asset scope and returns what it made.</summary>
+		/// <summary>Runs build inside an asset scope and returns what it made: GameObjects created inside are assets
+		/// (prefabs): no messages, not found by lookups, kept across scenes.</summary>
 		public static T BuildAsset<T>(Func<T> build) where T : Object
 		{
-			using (AssetScope()) return build();
+			Engine.AssetDepth++;
+			try { return build(); }
+			finally { Engine.AssetDepth--; }
 		}
 
 		/// <summary>Marks a GameObject (or a component's GameObject) and its children as assets (a live one gets OnDisable first).</summary>
-		public static void MarkAsset(Object obj)
+		internal static void MarkAsset(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if ((object)go == null) return;
@@ -127,13 +88,6 @@ namespace UnityEngine
 			var all = new List<GameObject>();
 			Engine.CollectAll(go, all);
 			foreach (var g in all) g.m_IsAsset = true;
-		}
-
-		/// <summary>Messages (Awake/OnEnable) of objects created inside wait until the outermost scope ends, as in a scene load.</summary>
-		public static IDisposable LoadingScope()
-		{
-			Engine.BeginLoading();
-			return new Scope(Engine.EndLoading);
 		}
 
 		// ---------------------------------------------------------------- scenes
@@ -164,11 +118,11 @@ namespace UnityEngine
 		}
 
 		// ---------------------------------------------------------------- frames
-		/// <summary>One frame: input, pending Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines,
+		/// <summary>One frame: input, pending Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines,
 		/// deferred destroys, pending scene switch.</summary>
 		public static void Step() { Engine.Step(); }
 		public static void Run(int frames) { for (int i = 0; i < frames && !QuitRequested; i++) Engine.Step(); }
-		/// <summary>Runs frames until seconds of (scaled) game time have passed, or quit.</summary>
+		/// <summary>Runs frames until seconds of game time have passed, or quit.</summary>
 		public static void RunSeconds(float seconds)
 		{
 			double end = Engine.Time + seconds - 1e-6;
@@ -192,17 +146,7 @@ namespace UnityEngine
 		public static void MouseDown(Vector2 screenPoint, int button = 0) { Input.MouseDown(screenPoint, button); }
 		public static void MouseUp(Vector2 screenPoint, int button = 0) { Input.MouseUp(screenPoint, button); }
 		public static void TouchDown(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Began); }
-		public static void TouchMove(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Moved); }
 		public static void TouchUp(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Ended); }
-		public static void TouchCancel(int fingerId = 0) { Input.TouchChange(fingerId, default(Vector2), TouchPhase.Canceled); }
-		public static void ClearInput() { Input.Clear(); }
-
-		public static void SetScreen(int width, int height, float dpi = 96f)
-		{
-			Screen.s_Width = width; Screen.s_Height = height; Screen.s_Dpi = dpi;
-		}
-
-		public static void SetRandomSeed(int seed) { Random.InitState(seed); }
 
 		// ---------------------------------------------------------------- end / reset
 		/// <summary>What the engine does when the application ends: OnApplicationQuit to every script, PlayerPrefs
@@ -218,8 +162,7 @@ namespace UnityEngine
 		/// <summary>
 		/// Destroys everything (scene, kept objects, assets, registered resources), clears the scene and resource
 		/// registries, resource folders, coroutines, log, opened URLs and input, sets time and frame count to 0,
-		/// timeScale to 1, the random seed to 0, the quit flag off and forgets unsaved PlayerPrefs. Folder, screen
-		/// and frame-time settings stay.
+		/// the random seed to 0, the quit flag off and forgets unsaved PlayerPrefs. The folder settings stay.
 		/// </summary>
 		public static void Reset()
 		{
@@ -229,11 +172,8 @@ namespace UnityEngine
 			Engine.SceneOrder.Clear();
 			Shader.ResetAll();
 			Application.s_LoadedLevelName = "";
-			Application.s_LoadedLevel = -1;
-			Engine.Time = Engine.UnscaledTime = Engine.RealTime = 0;
+			Engine.Time = Engine.RealTime = 0;
 			Engine.FrameCount = 0;
-			Engine.TimeScale = 1f;
-			Engine.DeltaTime = Engine.FrameStep;
 			Input.Clear();
 			PlayerPrefs.Forget();
 			Random.InitState(0);

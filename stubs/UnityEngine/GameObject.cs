@@ -34,11 +34,8 @@ namespace UnityEngine
 		internal override void SetName(string value) { m_Name = value ?? ""; }
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool isStatic { get; set; }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public bool activeSelf { get { return m_Active; } }
 		public bool activeInHierarchy
@@ -76,116 +73,34 @@ namespace UnityEngine
 			foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components) if (c.GetType().Name == type) return c;
-			return null;
-		}
-		public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			foreach (var c in m_Components) if (c is T t) results.Add(t);
-		}
-		public Component[] GetComponents(Type type)
-		{
-			var l = new List<Component>();
-			foreach (var c in m_Components) if (type.IsInstanceOfType(c)) l.Add(c);
-			return l.ToArray();
-		}
-
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			foreach (var go in Engine.Descendants(this, includeInactive))
-				foreach (var c in go.m_Components) if (c is T t) return t;
-			return default(T);
-		}
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (var go in Engine.Descendants(this, includeInactive))
-				foreach (var c in go.m_Components) if (type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); GetComponentsInChildren(includeInactive, l); return l.ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			foreach (var go in Engine.Descendants(this, includeInactive))
-				foreach (var c in go.m_Components) if (c is T t) results.Add(t);
-		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			var l = new List<Component>();
-			foreach (var go in Engine.Descendants(this, includeInactive))
-				foreach (var c in go.m_Components) if (type.IsInstanceOfType(c)) l.Add(c);
-			return l.ToArray();
-		}
-
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive)
-		{
-			for (var t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (var c in t.m_GameObject.m_Components) if (c is T r) return r;
-			}
-			return default(T);
-		}
-		public Component GetComponentInParent(Type type)
-		{
-			for (var t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy) continue;
-				foreach (var c in t.m_GameObject.m_Components) if (type.IsInstanceOfType(c)) return c;
-			}
-			return null;
-		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
+		public T[] GetComponents<T>()
 		{
 			var l = new List<T>();
-			for (var t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (var c in t.m_GameObject.m_Components) if (c is T r) l.Add(r);
-			}
+			foreach (var c in m_Components) if (c is T t) l.Add(t);
+			return l.ToArray();
+		}
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var l = new List<T>();
+			foreach (var go in Engine.Descendants(this, includeInactive))
+				foreach (var c in go.m_Components) if (c is T t) l.Add(t);
 			return l.ToArray();
 		}
 
 		// ---- messages (to every MonoBehaviour, enabled or not, of active objects) ----
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool got = Engine.SendMessageTo(this, methodName, value);
 			Engine.CheckReceiver(got, methodName, options);
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
 		{
 			bool got = false;
 			for (var t = m_Transform; (object)t != null; t = t.m_Parent)
 				got |= Engine.SendMessageTo(t.m_GameObject, methodName, value);
-			Engine.CheckReceiver(got, methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool got = false;
-			foreach (var go in Engine.Descendants(this, false))
-				got |= Engine.SendMessageTo(go, methodName, parameter);
 			Engine.CheckReceiver(got, methodName, options);
 		}
 
@@ -210,18 +125,6 @@ namespace UnityEngine
 			foreach (var go in Engine.SceneGameObjects())
 				if (go.name == name) return go;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var go in Engine.SceneGameObjects()) if (go.tag == tag) return go;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var l = new List<GameObject>();
-			foreach (var go in Engine.SceneGameObjects()) if (go.tag == tag) l.Add(go);
-			return l.ToArray();
 		}
 	}
 }

@@ -8,56 +8,35 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	/// <summary>
 	/// State for the current frame. The host queues changes (EngineHost.KeyDown, TouchDown, ...); each frame applies
-	/// the queued changes in order, at most one per key, mouse button or finger, so GetKeyDown/GetMouseButtonDown and a
+	/// the queued changes in order, at most one per key, mouse button or finger, so GetKeyDown/GetMouseButtonUp and a
 	/// touch's Began/Ended phases last exactly one frame.
 	/// </summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-		static readonly bool[] s_MouseHeld = new bool[3], s_MouseDown = new bool[3], s_MouseUp = new bool[3];
+		static readonly bool[] s_MouseHeld = new bool[3], s_MouseUp = new bool[3];
 		static readonly List<Touch> s_Touches = new List<Touch>();
 		static Vector3 s_MousePosition;
 		static readonly List<KeyValuePair<string, Action>> s_Queue = new List<KeyValuePair<string, Action>>();
 
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported { get { return true; } }
-		public static bool mousePresent { get { return true; } }
-		public static string inputString { get { return ""; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_MouseHeld[button]; }
-		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_MouseDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_MouseUp[button]; }
 
-		public static bool GetKey(KeyCode key) { return IsMouse(key) ? GetMouseButton(key - KeyCode.Mouse0) : s_Held.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return IsMouse(key) ? GetMouseButtonDown(key - KeyCode.Mouse0) : s_Down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return IsMouse(key) ? GetMouseButtonUp(key - KeyCode.Mouse0) : s_Up.Contains(key); }
-		static bool IsMouse(KeyCode k) { return k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2; }
-		public static bool anyKey { get { return s_Held.Count > 0 || Array.IndexOf(s_MouseHeld, true) >= 0; } }
-		public static bool anyKeyDown { get { return s_Down.Count > 0 || Array.IndexOf(s_MouseDown, true) >= 0; } }
+		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 
 		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
-		public static void ResetInputAxes() { }
 
-		public static int touchCount { get { return s_Touches.Count; } }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
 
 		// ---- host side ----
 		internal static void Enqueue(string channel, Action change) { s_Queue.Add(new KeyValuePair<string, Action>(channel, change)); }
@@ -67,7 +46,7 @@ namespace UnityEngine
 		internal static void MouseMove(Vector2 p) { Enqueue("mousepos", () => s_MousePosition = p); }
 		internal static void MouseDown(Vector2 p, int b)
 		{
-			Enqueue("mouse" + b, () => { s_MousePosition = p; s_MouseHeld[b] = true; s_MouseDown[b] = true; });
+			Enqueue("mouse" + b, () => { s_MousePosition = p; s_MouseHeld[b] = true; });
 		}
 		internal static void MouseUp(Vector2 p, int b)
 		{
@@ -82,21 +61,18 @@ namespace UnityEngine
 				{
 					s_MousePosition = p;
 					bool held = phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
-					s_MouseDown[0] = held && !s_MouseHeld[0];
 					s_MouseUp[0] = !held && s_MouseHeld[0];
 					s_MouseHeld[0] = held;
 				}
 				if (phase == TouchPhase.Began)
 				{
-					var t = new Touch { fingerId = finger, position = p, rawPosition = p, phase = TouchPhase.Began, tapCount = 1, deltaTime = Time.deltaTime };
+					var t = new Touch { fingerId = finger, position = p, phase = TouchPhase.Began };
 					if (i >= 0) s_Touches[i] = t; else s_Touches.Add(t);
 					return;
 				}
 				if (i < 0) return;
 				var cur = s_Touches[i];
-				cur.deltaPosition = p - cur.position;
 				cur.position = p;
-				cur.deltaTime = Time.deltaTime;
 				cur.phase = phase;
 				s_Touches[i] = cur;
 			});
@@ -113,13 +89,12 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			s_Down.Clear(); s_Up.Clear();
-			Array.Clear(s_MouseDown, 0, 3); Array.Clear(s_MouseUp, 0, 3);
+			Array.Clear(s_MouseUp, 0, 3);
 			s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < s_Touches.Count; i++)
 			{
 				var t = s_Touches[i];
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
 				s_Touches[i] = t;
 			}
 		}
@@ -127,7 +102,7 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			s_Queue.Clear(); s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Touches.Clear();
-			Array.Clear(s_MouseHeld, 0, 3); Array.Clear(s_MouseDown, 0, 3); Array.Clear(s_MouseUp, 0, 3);
+			Array.Clear(s_MouseHeld, 0, 3); Array.Clear(s_MouseUp, 0, 3);
 			s_MousePosition = Vector3.zero;
 		}
 	}

@@ -18,11 +18,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_InstanceID; }
-
-		/// <summary>True until the object is destroyed (the engine's "fake null").</summary>
-		internal bool IsAlive { get { return !m_Destroyed; } }
-
 		static bool CompareBaseObjects(Object lhs, Object rhs)
 		{
 			bool lnull = (object)lhs == null, rnull = (object)rhs == null;
@@ -47,13 +42,9 @@ namespace UnityEngine
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
 		// ---- destruction ----
-		/// <summary>Destroys at the end of the current frame (or t seconds later).</summary>
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t, false); }
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.Destroy(obj, 0f, true, allowDestroyingAssets); }
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
+		/// <summary>Destroys at the end of the current frame.</summary>
+		public static void Destroy(Object obj) { Engine.Destroy(obj, false); }
+		public static void DestroyImmediate(Object obj) { Engine.Destroy(obj, true); }
 
 		/// <summary>Keeps the object's GameObject across scene loads.</summary>
 		public static void DontDestroyOnLoad(Object target)
@@ -63,16 +54,10 @@ namespace UnityEngine
 		}
 
 		// ---- instantiation ----
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation, null, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Instantiate(original, position, rotation, parent, true); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, null, null, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Instantiate(original, null, null, parent, instantiateInWorldSpace); }
+		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
 		// ---- lookups (scene objects only: active, not assets) ----
 		public static Object FindObjectOfType(Type type)
@@ -95,13 +80,12 @@ namespace UnityEngine
 		public ScriptableObject() { }
 
 		/// <summary>Creates the object, fills its serialized collections, then runs its Awake and OnEnable.</summary>
-		public static ScriptableObject CreateInstance(Type type)
+		public static T CreateInstance<T>() where T : ScriptableObject
 		{
-			var so = (ScriptableObject)Engine.Construct(type);
-			Serialization.FillDefaults(so, type, typeof(ScriptableObject), 0);
+			var so = (T)Engine.Construct(typeof(T));
+			Serialization.FillDefaults(so, typeof(T), typeof(ScriptableObject), 0);
 			Engine.ScriptableCreated(so);
 			return so;
 		}
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 	}
 }

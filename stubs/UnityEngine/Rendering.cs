@@ -13,15 +13,9 @@ namespace UnityEngine
 
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public bool useOcclusionCulling { get; set; } = true;
 
 		/// <summary>Screen width/height (of the viewport) unless set.</summary>
 		public float aspect
@@ -29,7 +23,6 @@ namespace UnityEngine
 			get { return m_Aspect > 0f ? m_Aspect : (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
 			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		public Rect pixelRect
 		{
@@ -63,8 +56,6 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
 
-		public void Render() { }
-
 		static IEnumerable<Camera> Enabled()
 		{
 			foreach (var go in Engine.SceneGameObjects())
@@ -86,7 +77,6 @@ namespace UnityEngine
 				return first;
 			}
 		}
-		public static Camera current { get { return null; } }
 		public static Camera[] allCameras
 		{
 			get
@@ -97,54 +87,20 @@ namespace UnityEngine
 				return sorted.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 	}
 
 	public class Renderer : Component
 	{
 		Material[] m_Materials = new Material[0];
-		[NonSerialized] bool m_Instanced;
 
 		public bool enabled { get; set; } = true;
 		public bool castShadows { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-		public Bounds bounds
-		{
-			get
-			{
-				var mf = GetComponent<MeshFilter>();
-				var mesh = mf != null ? mf.sharedMesh : null;
-				if (mesh == null) return new Bounds(transform.position, Vector3.zero);
-				Bounds b = mesh.bounds;
-				return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, transform.lossyScale));
-			}
-		}
 
 		public Material sharedMaterial
 		{
 			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; m_Instanced = false; }
-		}
-		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_Instanced = false; } }
-
-		/// <summary>As in the engine: the first read gives this renderer its own copies of the shared materials.</summary>
-		public Material material
-		{
-			get { Instance(); return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set { sharedMaterial = value; m_Instanced = true; }
-		}
-		public Material[] materials { get { Instance(); return (Material[])m_Materials.Clone(); } set { sharedMaterials = value; m_Instanced = true; } }
-
-		void Instance()
-		{
-			if (m_Instanced) return;
-			m_Instanced = true;
-			for (int i = 0; i < m_Materials.Length; i++)
-				if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]) { name = m_Materials[i].name + " (Instance)" };
+			set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; }
 		}
 	}
 
@@ -164,26 +120,13 @@ namespace UnityEngine
 	public sealed class Mesh : Object, IDeepCopy
 	{
 		Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
-		Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
-		Vector4[] m_Tangents = new Vector4[0];
+		Vector2[] m_Uv = new Vector2[0];
 		Color[] m_Colors = new Color[0];
 		List<int[]> m_Triangles = new List<int[]> { new int[0] };
-
-		public Bounds bounds { get; set; }
-		public int vertexCount { get { return m_Vertices.Length; } }
-		public bool isReadable { get { return true; } }
-		public int subMeshCount
-		{
-			get { return m_Triangles.Count; }
-			set { while (m_Triangles.Count < value) m_Triangles.Add(new int[0]); if (value > 0 && m_Triangles.Count > value) m_Triangles.RemoveRange(value, m_Triangles.Count - value); }
-		}
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = Copy(value); } }
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = Copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = Copy(value); } }
-		public Vector2[] uv2 { get { return (Vector2[])m_Uv2.Clone(); } set { m_Uv2 = Copy(value); } }
-		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = Copy(value); } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = Copy(value); } }
 		public Color32[] colors32
 		{
 			get { return Array.ConvertAll(m_Colors, c => (Color32)c); }
@@ -194,42 +137,17 @@ namespace UnityEngine
 			get { var all = new List<int>(); foreach (var t in m_Triangles) all.AddRange(t); return all.ToArray(); }
 			set { m_Triangles = new List<int[]> { Copy(value) }; }
 		}
-		public int[] GetTriangles(int submesh) { return (int[])m_Triangles[submesh].Clone(); }
-		public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
-		public void SetTriangles(int[] triangles, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); m_Triangles[submesh] = Copy(triangles); }
 
 		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
 
-		public void Clear() { Clear(true); }
-		public void Clear(bool keepVertexLayout)
+		public void Clear()
 		{
-			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0];
-			m_Tangents = new Vector4[0]; m_Colors = new Color[0]; m_Triangles = new List<int[]> { new int[0] };
-			bounds = new Bounds();
+			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0];
+			m_Colors = new Color[0]; m_Triangles = new List<int[]> { new int[0] };
 		}
-		public void RecalculateBounds()
-		{
-			if (m_Vertices.Length == 0) { bounds = new Bounds(); return; }
-			Vector3 min = m_Vertices[0], max = m_Vertices[0];
-			foreach (var v in m_Vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
-			var b = new Bounds(); b.SetMinMax(min, max); bounds = b;
-		}
-		public void RecalculateNormals()
-		{
-			var n = new Vector3[m_Vertices.Length];
-			var tris = triangles;
-			for (int i = 0; i + 2 < tris.Length; i += 3)
-			{
-				Vector3 a = m_Vertices[tris[i]], b = m_Vertices[tris[i + 1]], c = m_Vertices[tris[i + 2]];
-				Vector3 f = Vector3.Cross(b - a, c - a);
-				n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_Normals = n;
-		}
+		public void RecalculateBounds() { }
 		public void MarkDynamic() { }
 		public void Optimize() { }
-		public void UploadMeshData(bool markNoLongerReadable) { }
 
 		void IDeepCopy.DeepCopy() { m_Triangles = new List<int[]>(m_Triangles); }
 	}
@@ -237,7 +155,6 @@ namespace UnityEngine
 	public sealed class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
 		Shader(string name) { this.name = name; }
 
@@ -248,114 +165,50 @@ namespace UnityEngine
 			if (!s_Shaders.TryGetValue(name, out var s) || s == null) s_Shaders[name] = s = new Shader(name);
 			return s;
 		}
-		public static int PropertyToID(string name)
-		{
-			if (!s_Ids.TryGetValue(name, out int id)) s_Ids[name] = id = s_Ids.Count + 1;
-			return id;
-		}
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get { return 2000; } }
 		internal static void ResetAll() { s_Shaders.Clear(); }
 	}
 
-	/// <summary>Keeps its shader and every property set on it.</summary>
+	/// <summary>Keeps every texture set on it.</summary>
 	public class Material : Object, IDeepCopy
 	{
 		Dictionary<string, object> m_Props = new Dictionary<string, object>();
-		int m_RenderQueue = -1;
 
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source)
-		{
-			shader = source.shader;
-			name = source.name;
-			m_Props = new Dictionary<string, object>(source.m_Props);
-			m_RenderQueue = source.m_RenderQueue;
-		}
+		public Material(Shader shader) { }
 
-		public Shader shader { get; set; }
-		public int renderQueue { get { return m_RenderQueue >= 0 ? m_RenderQueue : 2000; } set { m_RenderQueue = value; } }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public string[] shaderKeywords { get; set; } = new string[0];
+		public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { SetTexture("_MainTex", value); } }
 
 		T Get<T>(string key, T fallback) { return m_Props.TryGetValue(key, out var v) && v is T t ? t : fallback; }
 
-		public bool HasProperty(string propertyName) { return m_Props.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex"; }
-		public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
-		public Color GetColor(string propertyName) { return Get(propertyName, propertyName == "_Color" ? Color.white : Color.clear); }
-		public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetInt(string propertyName, int value) { m_Props[propertyName] = (float)value; }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
-		public void SetVector(string propertyName, Vector4 vector) { m_Props[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }
-		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
-		public void SetTextureOffset(string propertyName, Vector2 offset) { m_Props[propertyName + "_ST.offset"] = offset; }
-		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST.offset", Vector2.zero); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { m_Props[propertyName + "_ST.scale"] = scale; }
-		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST.scale", Vector2.one); }
-		public void CopyPropertiesFromMaterial(Material mat) { m_Props = new Dictionary<string, object>(mat.m_Props); }
-		public void EnableKeyword(string keyword) { }
-		public void DisableKeyword(string keyword) { }
-		public bool SetPass(int pass) { return true; }
 
 		void IDeepCopy.DeepCopy() { m_Props = new Dictionary<string, object>(m_Props); }
 	}
 
 	public class Texture : Object
 	{
-		internal int m_Width, m_Height;
+		internal int m_Width;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
-		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-		public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
 	}
 
-	/// <summary>Knows its size (from LoadImage's PNG/JPEG header) and the pixels set on it; nothing is decoded.</summary>
-	public sealed class Texture2D : Texture, IDeepCopy
+	/// <summary>Knows its width (from LoadImage's PNG/JPEG header); nothing is decoded.</summary>
+	public sealed class Texture2D : Texture
 	{
-		Dictionary<int, Color> m_Pixels = new Dictionary<int, Color>();
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height, format, mipmap, false) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear)
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
-			m_Width = width; m_Height = height; this.format = format; mipmapCount = mipmap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
+			m_Width = width;
 		}
 
-		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
-
-		public void SetPixel(int x, int y, Color color) { m_Pixels[y * Math.Max(1, m_Width) + x] = color; }
-		public Color GetPixel(int x, int y) { return m_Pixels.TryGetValue(y * Math.Max(1, m_Width) + x, out var c) ? c : Color.clear; }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i]; }
-		public Color[] GetPixels()
-		{
-			var a = new Color[m_Width * m_Height];
-			foreach (var kv in m_Pixels) if (kv.Key < a.Length) a[kv.Key] = kv.Value;
-			return a;
-		}
-		public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i]; }
-		public Color32[] GetPixels32() { return Array.ConvertAll(GetPixels(), c => (Color32)c); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
+		public void SetPixel(int x, int y, Color color) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels.Clear(); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
 
 		/// <summary>Takes the size from PNG/JPEG data; other data gives an 8x8 texture and false.</summary>
 		public bool LoadImage(byte[] data)
 		{
-			m_Pixels.Clear();
-			if (TryReadImageSize(data, out int w, out int h)) { m_Width = w; m_Height = h; format = TextureFormat.RGBA32; return true; }
-			m_Width = 8; m_Height = 8;
+			if (TryReadImageSize(data, out int w, out int h)) { m_Width = w; return true; }
+			m_Width = 8;
 			return false;
 		}
 
@@ -388,8 +241,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-
-		void IDeepCopy.DeepCopy() { m_Pixels = new Dictionary<int, Color>(m_Pixels); }
 	}
 
 	/// <summary>Text or bytes served from a resource folder (or made by the host).</summary>
@@ -397,7 +248,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes;
 
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes ?? new byte[0]; this.name = name; }
 
@@ -409,8 +259,6 @@ namespace UnityEngine
 				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
 			}
 		}
-		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
-		public override string ToString() { return text; }
 	}
 
 	[Serializable]
@@ -421,7 +269,6 @@ namespace UnityEngine
 		public Rect vert;
 		public float width;
 		public int size;
-		public FontStyle style;
 		public bool flipped;
 	}
 
@@ -430,45 +277,24 @@ namespace UnityEngine
 	{
 		public delegate void FontTextureRebuildCallback();
 
-		public Font() { }
-		public Font(string name) { this.name = name; }
-
 		public Material material { get; set; }
 		public FontTextureRebuildCallback textureRebuildCallback { get; set; }
 		public CharacterInfo[] characterInfo { get; set; } = new CharacterInfo[0];
-		public bool dynamic { get; set; }
-		public int fontSize { get; set; }
-		public int lineHeight { get; set; }
-		public int ascent { get; set; }
 
-		public bool HasCharacter(char c) { return Array.Exists(characterInfo, ci => ci.index == c); }
-		public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, 0, FontStyle.Normal); }
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) { return GetCharacterInfo(ch, out info, size, FontStyle.Normal); }
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
+		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
 		{
 			foreach (var ci in characterInfo)
 				if (ci.index == ch && (size == 0 || ci.size == 0 || ci.size == size)) { info = ci; return true; }
 			info = default(CharacterInfo);
 			return false;
 		}
-		public void RequestCharactersInTexture(string characters) { }
 		public void RequestCharactersInTexture(string characters, int size) { }
-		public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
 	}
 
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Font font { get; set; }
-		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public float offsetZ { get; set; }
-		public TextAlignment alignment { get; set; }
 		public TextAnchor anchor { get; set; }
-		public float characterSize { get; set; } = 1f;
-		public float lineSpacing { get; set; } = 1f;
-		public float tabSize { get; set; } = 4f;
-		public bool richText { get; set; } = true;
 		public Color color { get; set; } = Color.white;
 	}
 }

@@ -153,7 +153,7 @@ namespace UnityEngine
 
 	internal static class Cloner
 	{
-		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation, Transform parent, bool worldSpace)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if ((object)original == null || original.m_Destroyed)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -166,16 +166,6 @@ namespace UnityEngine
 			root.name = srcRoot.name + "(Clone)";
 
 			Transform rt = root.m_Transform;
-			if ((object)parent != null)
-			{
-				rt.m_Parent = parent;
-				parent.m_Children.Add(rt);
-				if (worldSpace && !position.HasValue)
-				{
-					rt.position = srcRoot.m_Transform.position;
-					rt.rotation = srcRoot.m_Transform.rotation;
-				}
-			}
 			if (position.HasValue) rt.position = position.Value;
 			if (rotation.HasValue) rt.rotation = rotation.Value;
 

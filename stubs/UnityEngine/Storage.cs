@@ -23,11 +23,9 @@ namespace UnityEngine
 		internal static string Norm(string path) { return (path ?? "").Replace('\\', '/').Trim('/'); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance) { return Match(Get(Norm(path)), systemTypeInstance); }
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			string prefix = Norm(path);
@@ -114,7 +112,6 @@ namespace UnityEngine
 			foreach (var k in new List<string>(s_Cache.Keys))
 				if (ReferenceEquals(s_Cache[k], assetToUnload)) s_Cache.Remove(k);
 		}
-		public static void UnloadUnusedAssets() { }
 
 		internal static void Clear()
 		{
@@ -159,16 +156,9 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
-		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
 		{
@@ -187,16 +177,14 @@ namespace UnityEngine
 		internal static void Forget() { s_Values = null; s_LoadedFrom = null; }
 	}
 
-	/// <summary>Serves file:// URLs at once (text, bytes, texture); any other URL ends with an error.</summary>
+	/// <summary>Serves file:// URLs at once (bytes, image into a texture); any other URL ends with an error.</summary>
 	public class WWW : IDisposable
 	{
 		byte[] m_Bytes;
 
-		public WWW(string url) { this.url = url; Fetch(); }
-		public WWW(string url, byte[] postData) : this(url) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
+		public WWW(string url) { Fetch(url); }
 
-		void Fetch()
+		void Fetch(string url)
 		{
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
@@ -209,28 +197,13 @@ namespace UnityEngine
 			m_Bytes = m_Bytes ?? new byte[0];
 		}
 
-		public string url { get; private set; }
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public float uploadProgress { get { return 1f; } }
 		public int size { get { return m_Bytes.Length; } }
-		public int bytesDownloaded { get { return m_Bytes.Length; } }
 		public byte[] bytes { get { return m_Bytes; } }
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
-		/// <summary>A new texture each time, sized from the image header.</summary>
-		public Texture2D texture
-		{
-			get { var t = new Texture2D(2, 2); t.LoadImage(m_Bytes); return t; }
-		}
-		public Texture2D textureNonReadable { get { return texture; } }
 		public void LoadImageIntoTexture(Texture2D tex) { if (error == null) tex.LoadImage(m_Bytes); }
 
 		public void Dispose() { }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 	}
 }

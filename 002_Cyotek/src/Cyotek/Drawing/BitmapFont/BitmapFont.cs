@@ -16,13 +16,9 @@ namespace Cyotek.Drawing.BitmapFont
 
         public Page[] Pages = new Page[0];
 
-        public Padding Padding;
-
         public int FontSize;
 
         public float LineHeight;
-
-        public float BaseHeight;
 
         public Vector2 TextureSize;
 

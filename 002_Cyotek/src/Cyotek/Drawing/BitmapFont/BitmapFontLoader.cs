@@ -28,16 +28,9 @@ namespace Cyotek.Drawing.BitmapFont
                 {
                 case "info":
                     font.FontSize = Mathf.Abs(Int(a, "size"));
-                    if (a.ContainsKey("padding"))
-                    {
-                        // The file lists up, right, down, left.
-                        var p = a["padding"].Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-                        font.Padding = new Padding(p[3], p[0], p[1], p[2]);
-                    }
                     break;
                 case "common":
                     font.LineHeight = Float(a, "lineHeight") * scale;
-                    font.BaseHeight = Float(a, "base") * scale;
                     font.TextureSize = new Vector2(Float(a, "scaleW"), Float(a, "scaleH"));
                     break;
                 case "page":
