@@ -12,6 +12,12 @@ public partial class GameHost
 		// The creature palette is a static cache of the built game's assets: a fresh start has none.
 		typeof(CreatureMetadata).GetField("_palette", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
+		// Music and sounds the code plays by path (blank clips)
+		foreach (var clip in new[] { "Music/Title", "Music/Theme", "Music/Battle", "Sounds/Click" })
+		{
+			EngineHost.RegisterResource(clip, () => AudioClip.Create(clip, 0, 1, 44100, false));
+		}
+
 		// The hero's army
 		NewCreature("Peasant", 1, 10, 1, 1f, 6, 3, 8, 0, 0, c =>
 		{

@@ -219,17 +219,26 @@ public class FrameworkTests : GameTest
 	}
 
 	[Fact]
-	public void SoundManagerSharesSoundsByAliasAndKeepsVolumes()
+	public void SoundManagerSharesSoundsByAliasPlaysMusicAndKeepsVolumes()
 	{
 		var sounds = PPSoundManager.current;
-		var click = sounds.RequestSound("click");
-		var again = new PPAudioClipAlias { alias = "click" }.RequestSound();
+		var click = sounds.RequestSound("Sounds/Click");
+		var again = new PPAudioClipAlias { alias = "Sounds/Click" }.RequestSound();
 		Assert.Same(click, again);
+		Assert.Equal("Sounds/Click", click.clip.name);
 		sounds.ReleaseSound(again);
 		sounds.ReleaseSound(click);
-		Assert.NotSame(click, sounds.RequestSound("click"));
+		Assert.NotSame(click, sounds.RequestSound("Sounds/Click"));
+
+		var music = sounds.GetComponents<AudioSource>()[0];
+		sounds.PlayMusic("Music/Title", true);
+		Assert.True(music.isPlaying && music.loop);
+		Assert.Equal("Music/Title", music.clip.name);
+		sounds.StopMusic();
+		Assert.False(music.isPlaying);
 
 		sounds.musicVolume = 0.25f;
+		Assert.Equal(0.25f, music.volume);
 		sounds.soundVolume = 2f;
 		new GameHost(DataFolder);
 		Assert.Equal(0.25f, PPSoundManager.current.musicVolume);

@@ -1,14 +1,18 @@
 /*
- * One sound handed out by PPSoundManager under its alias, counted by its holders. There is no
- * audio device, so it is never heard.
+ * One sound handed out by PPSoundManager under its alias, counted by its holders; its clip is the
+ * one loaded by that path.
  */
+using UnityEngine;
+
 public class PPSound
 {
 	public readonly string alias;
+	public readonly AudioClip clip;
 
 	public PPSound(string alias)
 	{
 		this.alias = alias;
+		clip = PPSoundManager.LoadClip(alias);
 	}
 
 	private int retainCount;

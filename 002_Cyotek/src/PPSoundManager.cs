@@ -1,8 +1,8 @@
 /*
  * Hands out one PPSound per alias: RequestSound raises its count and ReleaseSound lowers it, and a
- * sound nobody holds is forgotten. No audio device exists here, so nothing streams (isLoading is
- * false) and playing a sound or music does nothing. The music and sound volumes (0 to 1) persist
- * in PlayerPrefs.
+ * sound nobody holds is forgotten. Sounds play once through one AudioSource, music (a clip loaded
+ * by path) loops or not through another; the clips load at once, so isLoading is false. The music
+ * and sound volumes (0 to 1) persist in PlayerPrefs.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +13,20 @@ public class PPSoundManager : GlobalSingletonBehaviour<PPSoundManager>
 	const string SoundVolumeKey = "SoundVolume";
 
 	readonly Dictionary<string, PPSound> _sounds = new Dictionary<string, PPSound>();
+	AudioSource _music;
+	AudioSource _effects;
+
+	public override void DoAwake()
+	{
+		_music = gameObject.AddComponent<AudioSource>();
+		_music.volume = musicVolume;
+		_effects = gameObject.AddComponent<AudioSource>();
+	}
+
+	internal static AudioClip LoadClip(string path)
+	{
+		return Resources.Load(path, typeof(AudioClip)) as AudioClip;
+	}
 
 	public bool isLoading
 	{
@@ -22,7 +36,7 @@ public class PPSoundManager : GlobalSingletonBehaviour<PPSoundManager>
 	public float musicVolume
 	{
 		get { return PlayerPrefs.GetFloat(MusicVolumeKey, 1f); }
-		set { SetVolume(MusicVolumeKey, value); }
+		set { SetVolume(MusicVolumeKey, value); _music.volume = musicVolume; }
 	}
 
 	public float soundVolume
@@ -55,17 +69,25 @@ public class PPSoundManager : GlobalSingletonBehaviour<PPSoundManager>
 
 	public void PlaySound(PPSound sound)
 	{
+		if (sound != null)
+			_effects.PlayOneShot(sound.clip, soundVolume);
 	}
 
 	public void PlaySound(PPAudioClipAlias alias)
 	{
+		if (alias != null && !string.IsNullOrEmpty(alias.alias))
+			_effects.PlayOneShot(LoadClip(alias.alias), soundVolume);
 	}
 
 	public void PlayMusic(string path, bool loop)
 	{
+		_music.clip = LoadClip(path);
+		_music.loop = loop;
+		_music.Play();
 	}
 
 	public void StopMusic()
 	{
+		_music.Stop();
 	}
 }

@@ -1,9 +1,31 @@
-// Stand-in for the game engine (UnityEngine): particles, legacy animation, GL, Gizmos and GUI as data holders.
+// Stand-in for the game engine (UnityEngine): particles, legacy animation, audio, GL, Gizmos and GUI as data holders.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	/// <summary>A sound asset; there are no samples here.</summary>
+	public sealed class AudioClip : Object
+	{
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name };
+		}
+	}
+
+	/// <summary>Plays on no device: it keeps its clip, loop and volume, and Play/Stop flip isPlaying.</summary>
+	public sealed class AudioSource : Behaviour
+	{
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public float volume { get; set; } = 1f;
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = clip != null; }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
 	/// <summary>Keeps its settings; Play/Stop flip isPlaying, and a finished system stays alive for startLifetime.</summary>
 	public sealed class ParticleSystem : Component
 	{
