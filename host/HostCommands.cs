@@ -81,8 +81,12 @@ public partial class GameHost
 	/// <summary>Taps a world point as seen by the camera that draws <paramref name="layer"/>.</summary>
 	public void TapWorld(Vector3 world, int layer = 0)
 	{
-		var cam = Camera.allCameras.LastOrDefault(c => (c.cullingMask & (1 << layer)) != 0) ?? Camera.main;
-		TapScreen(ToScreen(world, cam));
+		TapScreen(ToScreen(world, CameraFor(layer)));
+	}
+
+	static Camera CameraFor(int layer)
+	{
+		return Camera.allCameras.LastOrDefault(c => (c.cullingMask & (1 << layer)) != 0) ?? Camera.main;
 	}
 
 	public void TapScreen(Vector2 point)
@@ -154,27 +158,32 @@ public partial class GameHost
 	/// <summary>Texts on screen: path and text of every visible label.</summary>
 	public static IEnumerable<KeyValuePair<string, string>> Texts()
 	{
-		foreach (var t in All())
+		return All().Where(t => TextOf(t) != null).Select(t => new KeyValuePair<string, string>(PathOf(t), TextOf(t)));
+	}
+
+	/// <summary>The text a visible label on <paramref name="t"/> shows, else null.</summary>
+	static string TextOf(Transform t)
+	{
+		var renderer = t.GetComponent<Renderer>();
+		if (renderer != null && !renderer.enabled)
 		{
-			var renderer = t.GetComponent<Renderer>();
-			if (renderer != null && !renderer.enabled)
-			{
-				continue;
-			}
-			var text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<PPTextLabel>()?.text ?? t.GetComponent<PPUnityTextLabel>()?.text;
-			if (!string.IsNullOrEmpty(text))
-			{
-				yield return new KeyValuePair<string, string>(PathOf(t), text);
-			}
+			return null;
 		}
+		var text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<PPTextLabel>()?.text ?? t.GetComponent<PPUnityTextLabel>()?.text;
+		return string.IsNullOrEmpty(text) ? null : text;
 	}
 
 	public void Show()
 	{
 		output.WriteLine("scene: " + Application.loadedLevelName);
-		foreach (var text in Texts())
+		foreach (var t in All())
 		{
-			output.WriteLine("  text " + text.Key + ": " + text.Value.Replace("\n", "\\n"));
+			var text = TextOf(t);
+			if (text != null)
+			{
+				var at = ToScreen(t.position, CameraFor(t.gameObject.layer));
+				output.WriteLine("  text " + PathOf(t) + " @" + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y) + ": " + text.Replace("\n", "\\n"));
+			}
 		}
 		output.WriteLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.name)));
 		if (EngineHost.GuiTexts.Count > 0)
