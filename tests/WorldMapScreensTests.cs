@@ -116,6 +116,23 @@ public class WorldMapScreensTests : WorldMapTest
 	}
 
 	[Fact]
+	public void QuittingWithTheShopOpenKeepsTheSavedArmyAndItems()
+	{
+		JoinPeasants();
+		Data.Player.Items.Add(new PlayerItem { Item = Item.Find("HelmStrawHat") });
+		SaveBeyondWolves("4", "5");
+		LeaveMap();
+		Continue();
+		Walk("4");
+		Assert.NotNull(Object.FindObjectOfType<ShopPopup>());
+		Restart();
+		var stored = GlobalSingletonBehaviour<SaveManager>.current.Load(SaveManager.MakeSlotName(Save.Id, 0)).Dictionary("player");
+		Assert.Equal("Peasant", stored.List("availableArmy").Dictionary(0).String("creature"));
+		Assert.Equal(0, stored.List("selectedArmy").Int(0));
+		Assert.Equal("HelmStrawHat", stored.List("items").Dictionary(0).String("name"));
+	}
+
+	[Fact]
 	public void HeroScreenShowsTheHeroAndEquipsUnequipsAndSellsItems()
 	{
 		JoinPeasants();

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -429,7 +430,8 @@ namespace UnityEngine
 			{
 				for (int pass = 0; pass < 4 && GameObjects.Exists(g => !g.m_Destroyed); pass++)
 				{
-					foreach (var go in GameObjects.ToArray())
+					// the scene's objects first, while the loaded content (prefabs, resources) is still alive
+					foreach (var go in GameObjects.FindAll(g => !g.m_IsAsset).Concat(GameObjects.FindAll(g => g.m_IsAsset)).ToArray())
 						if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
 						{
 							try { DestroyNow(go); }
