@@ -73,6 +73,7 @@ public partial class GameHost
 			m.Enemy("Pyro", 3, 8, 1);
 			m.Enemy("Mage", 2, 10, 5);
 			m.Enemy("Skeleton", 6, 8, 5);
+			m.Enemy("Healer", 4, 10, 3);
 			m.Placeable<Obstacle>("Rock", 5, 2);
 			m.Script<Mission3_9Script>(s => s.onWin = "CompleteGame");
 		});
@@ -95,6 +96,7 @@ public partial class GameHost
 			m.Ally("Troll", 2, 1, 3);
 			m.Ally("Mage", 2, 1, 4);
 			m.Ally("Necromancer", 2, 1, 5);
+			m.Ally("Healer", 5, 1, 6);
 			m.Enemy("Pyro", 2, 7, 1);
 			m.Enemy("Bandit", 4, 7, 3);
 			m.Enemy("Skeleton", 6, 7, 5);

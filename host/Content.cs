@@ -22,10 +22,14 @@ public partial class GameHost
 		NewCreature("Peasant", 1, 10, 1, 1f, 6, 3, 8, 0, 0, c =>
 		{
 			Melee(c, 1, 2);
-			var fury = Special<ActionBuff>(c, "Fury", ActionTargetType.Ally, Flags.PeasantSpecialEnabled);
+			var fury = Special<ActionBuff>(c, "Fury", ActionTargetType.Ally);
 			fury.range = 0;
 			fury.charges = 1;
 			fury.effect = Effect<BurstEffect>(c, "Burst", e => { e.speedBonus = 1; e.damageBonus = 0.5f; e.defenceBonus = -0.5f; });
+			// the fury is in the battle only once the market has taught it
+			var enable = c.gameObject.AddComponent<EnableCreatureSpecialAction>();
+			enable.action = fury;
+			enable.conditionFlag = Flags.PeasantSpecialEnabled;
 		});
 		NewCreature("Archer", 2, 25, 2, 1.2f, 8, 3, 9, 0, 0, c =>
 		{
@@ -33,6 +37,10 @@ public partial class GameHost
 			var power = Special<ActionBuff>(c, "PowerShot", ActionTargetType.Enemy, Flags.ArcherSpecialEnabled);
 			power.cooldown = 2;
 			power.damage = Damage(4, 6);
+			// archers that have learnt the power shot strike before the enemy can answer
+			var trained = c.gameObject.AddComponent<SetCreatureFlag>();
+			trained.flag = "noEnemyRetaliation";
+			trained.conditionFlag = Flags.ArcherSpecialEnabled;
 		});
 		NewCreature("Scout", 2, 20, 2, 1.1f, 10, 6, 12, 5, 0, c =>
 		{
@@ -47,7 +55,7 @@ public partial class GameHost
 		NewCreature("Healer", 3, 40, 2, 1.3f, 12, 4, 10, 0, 10, c =>
 		{
 			Melee(c, 1, 3);
-			var heal = Special<ActionHeal>(c, "Heal", ActionTargetType.Ally, Flags.HealerSpecialEnabled);
+			var heal = Special<ActionHeal>(c, "Heal", ActionTargetType.Ally);
 			heal.value = 5;
 			heal.mode = CreatureStackHealing.Resurrect;
 			heal.cooldown = 1;
@@ -131,6 +139,15 @@ public partial class GameHost
 			raise.cooldown = 3;
 			raise.spawnCount = 3;
 			raise.creature = ((GameObject)Resources.Load("Creatures/Skeleton")).GetComponent<Creature>();
+			// when he falls, his skeletons rise in his place
+			var rise = c.gameObject.AddComponent<ActionSpawn>();
+			rise.targetType = ActionTargetType.FreeTile;
+			rise.spawnCount = 3;
+			rise.creature = raise.creature;
+			var onDeath = c.gameObject.AddComponent<ActionOnCreatureDeath>();
+			onDeath.action = rise;
+			onDeath.target = ActionOnCreatureDeathTarget.Self;
+			onDeath.removeBody = true;
 		});
 		NewCreature("Shaman", 5, 60, 2, 1.3f, 20, 4, 10, 0, 20, c =>
 		{
@@ -188,18 +205,6 @@ public partial class GameHost
 			burn.cooldown = 2;
 			burn.damage = Damage(2, 3, ActionDamageType.Magical);
 			burn.effect = Effect<BurnEffect>(c, "Burn", e => { e.damage = Damage(2, 3, ActionDamageType.Magical); e.turns = 2; });
-			// when he falls, he explodes at his killer: a death script routed to an action of his own
-			var blast = c.gameObject.AddComponent<ActionBuff>();
-			blast.targetType = ActionTargetType.Enemy;
-			blast.damage = Damage(5, 8, ActionDamageType.Magical);
-			blast.effect = burn.effect;
-			var router = c.gameObject.AddComponent<ActionRouter>();
-			router.receiver = blast;
-			router.ownerSource = ActionInputSource.Owner;
-			router.targetSource = ActionInputSource.Target;
-			var onDeath = c.gameObject.AddComponent<ActionOnCreatureDeath>();
-			onDeath.action = router;
-			onDeath.target = ActionOnCreatureDeathTarget.Killer;
 		});
 		NewCreature("Golem", 20, 300, 5, 2f, 150, 2, 5, 40, 10, c =>
 		{

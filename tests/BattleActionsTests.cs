@@ -37,7 +37,7 @@ public class BattleActionsTests : BattleTest
 	[Fact]
 	public void SpecialActionsOfEachKindWithChargesAndCooldowns()
 	{
-		NewSave(("Healer", 5), ("Peasant", 10), ("Scout", 5), ("Paladin", 3));
+		NewSave(("Peasant", 10), ("Scout", 5), ("Paladin", 3));
 		foreach (var flag in GameData.Flags.Abilities)
 		{
 			GameData.Save.Current.Variables.Data[flag] = true;
@@ -342,19 +342,29 @@ public class BattleActionsTests : BattleTest
 	}
 
 	[Fact]
-	public void DeathScriptsDropLootRemoveBodiesAndExplodeAtTheKiller()
+	public void DeathScriptsDropLootRemoveBodiesAndRaiseSkeletonsWithoutAKiller()
 	{
 		NewSave(("Paladin", 12));
 		Start("mission_specials");
 		CloseUnitInfos();
+		// a burn kills the necromancers: no killer; the body makes way for three skeletons, and the battle goes on
+		var necromancer = Stack("Necromancer");
+		var place = necromancer.tile;
+		necromancer.TakeActionDamage(null, null, new ActionDamage { minValue = (int)necromancer.totalHitPoints - 1, maxValue = (int)necromancer.totalHitPoints - 1, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+		BattleScene.current.AddEffect(Builder<BurnEffect>("Creatures/Pyro"), necromancer, 1);
+		DefendUntil(() => necromancer.isDead);
+		UserTurn();
+		Assert.DoesNotContain(necromancer, place.deadCreatures ?? new List<CreatureStack>());
+		Assert.Equal(("Skeleton", 3), (place.creature.name, place.creature.count));
+		Assert.Same(necromancer.player, place.creature.player);
+
 		var paladin = Stack("Paladin");
-		foreach (var name in new[] { "Bandit", "Skeleton", "Pyro" })
+		foreach (var name in new[] { "Bandit", "Skeleton" })
 		{
 			DefendUntil(() => UserReady && Current == paladin);
-			var enemy = Stack(name);
+			var enemy = Stacks.First(s => s.name == name && s.player.side == PlayerSide.Enemy);
 			var tile = enemy.tile;
 			PlaceCurrent(FreeTileNear(enemy));
-			var life = paladin.totalHitPoints;
 			Run("tap " + tile.name, "wait 3");
 			Assert.True(enemy.isDead);
 			switch (name)
@@ -368,11 +378,6 @@ public class BattleActionsTests : BattleTest
 				// nothing is left of a skeleton
 				Assert.DoesNotContain(enemy, tile.deadCreatures ?? new List<CreatureStack>());
 				Assert.False(enemy.creature.isVisible);
-				break;
-			case "Pyro":
-				// the pyromancer explodes at his killer and sets him on fire
-				Assert.True(paladin.totalHitPoints < life);
-				Assert.True(Has(paladin, "Burn"));
 				break;
 			}
 		}
@@ -456,9 +461,14 @@ public class BattleActionsTests : BattleTest
 	void Win()
 	{
 		UserTurn();
-		foreach (var enemy in Stacks.Where(e => e.player.side == PlayerSide.Enemy && !e.isDead).ToList())
+		// the necromancers' skeletons rise after them
+		for (var i = 0; i < 3; i++)
 		{
-			enemy.TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+			foreach (var enemy in Stacks.Where(e => e.player.side == PlayerSide.Enemy && !e.isDead).ToList())
+			{
+				enemy.TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+			}
+			Run("wait 2");
 		}
 		Run("key Space", "wait 5");
 		Assert.Equal("Victory!", Shown("BattleEndPopup/Title"));
@@ -504,15 +514,18 @@ public class BattleActionsTests : BattleTest
 	}
 
 	[Fact]
-	public void CreatureFeaturesImmovableAndNoEnemyRetaliation()
+	public void CreatureFeaturesAndScriptsImmovableNoEnemyRetaliationAndSaveFlags()
 	{
-		NewSave(("Paladin", 3), ("Footman", 5));
+		NewSave(("Paladin", 3), ("Archer", 10), ("Footman", 5), ("Peasant", 10));
+		GameData.Save.Current.Variables.Data[GameData.Flags.ArcherSpecialEnabled] = true;
 		Start("mission3_9");
 		CloseUnitInfos();
 		var golem = Stack("Golem");
 		Assert.Equal(0, golem.GetEffectiveAttributes().effectiveSpeed);
-		// the golem hits back at the footmen, never at the paladins
-		foreach (var (name, free) in new[] { ("Paladin", true), ("Footman", false) })
+		// the peasants have not learnt their fury: it is not in the battle
+		Assert.Null(Stack("Peasant").creature.specialActions[0]);
+		// the golem hits back at the footmen, never at the paladins nor at the trained archers
+		foreach (var (name, free) in new[] { ("Paladin", true), ("Archer", true), ("Footman", false) })
 		{
 			DefendUntil(() => UserReady && Current.name == name);
 			var stack = Current;

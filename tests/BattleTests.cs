@@ -276,6 +276,10 @@ public class BattleTests : BattleTest
 		CloseUnitInfos();
 		var footman = Stack("Footman");
 		var life = footman.totalHitPoints;
+		// one of the two necromancers falls: the CPU's healers raise him again
+		var necromancer = Stack("Necromancer");
+		necromancer.TakeActionDamage(null, null, new ActionDamage { minValue = 25, maxValue = 25, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+		Assert.Equal(1, necromancer.count);
 		var actions = new HashSet<(string, BattleScenePlayerAction)>();
 		for (var frame = 0; frame < 3000 && BattleScene.current.currentRound < 3; frame++)
 		{
@@ -296,6 +300,8 @@ public class BattleTests : BattleTest
 		Assert.Contains(("Golem", BattleScenePlayerAction.Defend), actions);
 		Assert.Contains(Stack("Golem").effects, e => e.id == DefenseEffect.Id);
 		Assert.True(footman.totalHitPoints < life);
+		Assert.Contains(("Healer", BattleScenePlayerAction.Action), actions);
+		Assert.Equal(2, necromancer.count);
 		NoErrors();
 	}
 

@@ -8,24 +8,11 @@ public class ActionRouter : ActionBase {
   public ActionInputSource targetSource;
 
   public override IEnumerator Logic(FieldTile target) {
-    return Route(target).Logic(RouteTarget(target));
+    return null;
   }
 
   public override bool IsAvailable() {
-    return receiver.IsAvailable();
-  }
-
-  // The receiver acts for the stack ownerSource names (this action's owner, or the target's stack) at the tile
-  // targetSource names (the owner's tile, or the target).
-  ActionBase Route(FieldTile target) {
-    var stack = ownerSource == ActionInputSource.Target ? (target != null ? target.creature : null) : ownerSource == ActionInputSource.Owner ? owner : null;
-    if (stack != null)
-      receiver.SetOwner(stack);
-    return receiver;
-  }
-
-  FieldTile RouteTarget(FieldTile target) {
-    return targetSource == ActionInputSource.Owner && owner != null ? owner.tile : target;
+    return false;
   }
 
   public override int GetChargesLeft() {
@@ -37,7 +24,7 @@ public class ActionRouter : ActionBase {
   }
 
   public override ActionTargetCheckInfo CheckTarget(FieldTile target) {
-    return Route(target).CheckTarget(RouteTarget(target));
+    return receiver.CheckTarget(target);
   }
 
   public override float GetCooldown() {
