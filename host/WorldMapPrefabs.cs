@@ -16,7 +16,7 @@ public static class WorldMapPrefabs
 	{
 		return Build.Popup<BattleTutorialMessageArrow>("TutorialMessage", (msg, t, oc) =>
 		{
-			Build.Set(msg, "textMesh", Build.Text("Text", t, "", oc, 0f, 60f));
+			Build.Set(msg, "textMesh", Build.Text("Text", t, "", oc, 0f, -60f));
 			var arrow = Build.Sprite("Arrow", t, "arrow", oc);
 			var pulse = arrow.gameObject.AddComponent<PositionPulse>();
 			pulse.target = arrow.transform;

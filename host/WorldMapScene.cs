@@ -4,9 +4,10 @@
 // handlers of WorldMapScript look up; the events reach those handlers by their onFire/onComplete/onBuy names.
 //
 //   1 (intro chat, then a signpost) - 1_1 (peasants join) - 2 (battle: wolves) - 3 (den) - 4 (market) - 6
-//                                                                                3 - 5 (smith: a free item)
+//                                                                                3 - 5 (smith: a free item) - 7 - 8
 // The battle blocks the way on until won; the win opens 4, 5 and the den's message; buying peasants at the market
-// opens 6 (a treasure, then an altar).
+// opens 6 (a treasure, then an altar). At 7 archers join; at 8 a captive teaches them the power shot, then the
+// robbers' battle (mission3).
 using System;
 using UnityEngine;
 
@@ -76,12 +77,16 @@ public static class WorldMapScene
 		var n4 = AddNode("4", 350f, 200f, false);
 		var n5 = AddNode("5", 150f, -150f, false);
 		var n6 = AddNode("6", 420f, -50f, false);
+		var n7 = AddNode("7", 300f, -280f, true);
+		var n8 = AddNode("8", 470f, -250f, true);
 		n1.isStartNode = true;
 		n1.connections = new[] { n1_1 };
 		n1_1.connections = new[] { n2 };
 		n2.connections = new[] { n3 };
 		n3.connections = new[] { n4, n5 };
 		n4.connections = new[] { n6 };
+		n5.connections = new[] { n7 };
+		n7.connections = new[] { n8 };
 
 		AddEvent<CustomEvent>(n1, "Intro", e => e.onFire = "ChatIntro");
 		AddEvent<MessageEvent>(n1, "Signpost", e =>
@@ -144,6 +149,14 @@ public static class WorldMapScene
 		}));
 		AddEvent<CustomEvent>(n6, "Treasure", e => e.onFire = "ChatS3SmithTreasure");
 		AddEvent<CustomEvent>(n6, "Altar", e => e.onFire = "ChatS3AltarKnowledgeInSnow");
+		AddEvent<CustomEvent>(n7, "JoinArcher", e => e.onFire = "JoinArcher");
+		AddEvent<CustomEvent>(n8, "ArcherSpecial", e => e.onFire = "ChatArcherSpecial");
+		AddEvent<BattleEvent>(n8, "Robbers", e =>
+		{
+			e.levelName = "mission3";
+			e.isBlocking = true;
+			e.battlePower = 30f;
+		});
 
 		var hud = Build.Obj("HUD", null, 0f, 0f, 30f);
 		hud.layer = Build.UILayer;

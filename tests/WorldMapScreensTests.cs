@@ -164,8 +164,22 @@ public class WorldMapScreensTests : WorldMapTest
 	[Fact]
 	public void ArmyScreenMovesUnitsWithinTheStarCap()
 	{
+		// the archers join at 7 and stand in the second slot; the army screen takes them out and puts them back
 		JoinPeasants();
-		foreach (var unit in new[] { "Archer", "Scout", "Healer", "Footman", "Paladin", "Golem" })
+		SaveBeyondWolves("4", "5");
+		LeaveMap();
+		Continue();
+		Walk("7");
+		ReadChat();
+		Run("tap Ok", "wait 1");
+		Run("tap HeroButton", "wait 2", "tap Army", "wait 2");
+		TapAt("ArmyPopup(Clone)/Slot2");
+		Assert.Null(Data.Player.GetEquippedArmy(1));
+		TapAt("ArmyPopup(Clone)/Unit2");
+		Assert.Equal("Archer", Data.Player.GetEquippedArmy(1).Creature.className);
+		TapAt("ArmyPopup(Clone)/Ok");
+
+		foreach (var unit in new[] { "Scout", "Healer", "Footman", "Paladin", "Golem" })
 		{
 			Data.Player.AddCreatures(CreatureMetadata.Find(unit), 1);
 		}

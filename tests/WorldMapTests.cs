@@ -203,7 +203,7 @@ public class WorldMapTests : WorldMapTest
 	/// <summary>Runs the battle until the hero's unit may act (or the battle is over).</summary>
 	static void PlayerTurn()
 	{
-		EngineHost.RunUntil(() => Application.loadedLevelName != WorldMapScene.Battle || GameHost.Buttons().Any(b => b.name == "OK")
+		EngineHost.RunUntil(() => Application.loadedLevelName == WorldMap.sceneName || GameHost.Buttons().Any(b => b.name == "OK")
 			|| Acting != null && Acting.player.side == PlayerSide.Player && GameHost.Buttons().Any(b => b.name == "Defend"), 3000);
 	}
 
@@ -212,10 +212,10 @@ public class WorldMapTests : WorldMapTest
 		get { return (CreatureStack)typeof(BattleScene).GetField("currentStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BattleScene.current); }
 	}
 
-	/// <summary>Each turn: attack the nearest wolf, or defend when it is out of reach; OK at the end.</summary>
+	/// <summary>Each turn: attack the nearest enemy, or defend when it is out of reach; OK at the end.</summary>
 	void WinBattle()
 	{
-		for (var i = 0; i < 40 && Application.loadedLevelName == WorldMapScene.Battle; i++)
+		for (var i = 0; i < 40 && Application.loadedLevelName != WorldMap.sceneName; i++)
 		{
 			PlayerTurn();
 			if (GameHost.Buttons().Any(b => b.name == "OK"))
@@ -279,6 +279,41 @@ public class WorldMapTests : WorldMapTest
 		Assert.False(Map.FindEvent("2", "Wolves").isEnabled);
 		Assert.True(Map.FindNode("4").isActive && Map.FindNode("5").isActive);
 		Assert.True(Map.FindEvent("3", "Den").isEnabled);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ArchersJoinLearnThePowerShotAndWinTheRobbersBattle()
+	{
+		JoinPeasants();
+		SaveBeyondWolves("4", "5");
+		LeaveMap();
+		Continue();
+		Walk("8");
+		Assert.Equal("7", HeroNode.name);
+		ReadChat();
+		Assert.True(Shown("Archers join your army!"));
+		Run("tap Ok", "wait 1");
+		Walk("8");
+		ReadChat();
+		Assert.True(Shown("Your archers learn the Power Shot!"));
+		Run("tap Ok", "wait 3");
+		Assert.True(Data.Variables.Data.Bool(Flags.ArcherSpecialEnabled, false));
+
+		// mission3: the tutorial has the archers shoot the bandit with their special, then the battle is won
+		Assert.Equal("mission3", Application.loadedLevelName);
+		var message = Localization.GetMessage("Tutorial.Mission3.1");
+		for (var i = 0; i < 10 && !Shown(message); i++)
+		{
+			EngineHost.RunUntil(() => Shown(message) || GameHost.Buttons().Any(b => b.name == "Ok" || b.name == "Defend"), 3000);
+			Run(Shown(message) ? "wait 0.5" : GameHost.Buttons().Any(b => b.name == "Ok") ? "tap Ok" : "tap Defend", "wait 1");
+		}
+		Run("key S", "wait 1", "tap " + Object.FindObjectsOfType<CreatureStack>().Single(c => c.name == "Bandit").tile.name, "wait 2");
+		WinBattle();
+		Assert.Contains("BattleTutorial3", Data.Progress.completedTutorials);
+		Assert.Equal(WorldMap.sceneName, Application.loadedLevelName);
+		Assert.Equal("8", HeroNode.name);
+		Assert.False(Map.FindEvent("8", "Robbers").isEnabled);
 		NoErrors();
 	}
 
