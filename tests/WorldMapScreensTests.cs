@@ -48,6 +48,7 @@ public class WorldMapScreensTests : WorldMapTest
 		Assert.Equal(4, Object.FindObjectsOfType<ShopPopupItemSlot>().Length);
 		TapSlot("Peasants", true);
 		Assert.Equal("Peasant", Object.FindObjectOfType<UnitInfoShortPopup>().creature.className);
+		Assert.False(Shown("Creatures."));
 		Run("tap Ok", "wait 1");
 		TapSlot("FireArrow", true);
 		Assert.True(Shown("Fire Arrow"));
