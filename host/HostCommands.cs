@@ -8,7 +8,7 @@ using UnityEngine;
 
 public partial class GameHost
 {
-	public const string Help = "commands: tap <name> [n] | tap <x> <y> | key <KeyCode> | wait [seconds] | frames <n> | show | quit";
+	public const string Help = "commands: tap <name> [n] | tap <x> <y> [right] | drag <x1> <y1> <x2> <y2> | key <KeyCode> [down|up] | wait [seconds] | frames <n> | show | quit";
 
 	/// <summary>Runs one command line and prints what it did.</summary>
 	public void Execute(string line)
@@ -21,18 +21,22 @@ public partial class GameHost
 		switch (words[0].ToLowerInvariant())
 		{
 		case "tap":
-			if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+			if (words.Length >= 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
 				&& float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
 			{
-				TapScreen(new Vector2(x, y));
+				TapScreen(new Vector2(x, y), words.Length > 3 && words[3].Equals("right", StringComparison.OrdinalIgnoreCase) ? 1 : 0);
 			}
 			else if (words.Length >= 2 && !Tap(words[1], words.Length > 2 ? int.Parse(words[2]) : 1))
 			{
 				output.WriteLine("nothing to tap named " + words[1]);
 			}
 			break;
+		case "drag":
+			var p = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+			Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+			break;
 		case "key":
-			Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+			Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words.Length > 2 ? words[2].ToLowerInvariant() : null);
 			break;
 		case "wait":
 			EngineHost.RunSeconds(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
@@ -63,10 +67,7 @@ public partial class GameHost
 		var button = Buttons().Where(b => Named(b.gameObject, name)).Skip(n - 1).FirstOrDefault();
 		if (button != null)
 		{
-			var area = button.TouchArea;
-			var scale = button.transform.lossyScale;
-			var world = button.transform.position + new Vector3(area.center.x * scale.x, area.center.y * scale.y, 0f);
-			TapScreen(ToScreen(world, button.TouchLayer.camera));
+			TapScreen(TapPoint(button));
 			return true;
 		}
 		var target = All().Where(t => Named(t.gameObject, name)).Skip(n - 1).FirstOrDefault();
@@ -76,6 +77,15 @@ public partial class GameHost
 		}
 		TapWorld(target.position, target.gameObject.layer);
 		return true;
+	}
+
+	/// <summary>The screen point of the centre of a button's touch area.</summary>
+	static Vector2 TapPoint(PPButtonBase button)
+	{
+		var area = button.TouchArea;
+		var scale = button.transform.lossyScale;
+		var world = button.transform.position + new Vector3(area.center.x * scale.x, area.center.y * scale.y, 0f);
+		return ToScreen(world, button.TouchLayer.camera);
 	}
 
 	/// <summary>Taps a world point as seen by the camera that draws <paramref name="layer"/>.</summary>
@@ -89,21 +99,58 @@ public partial class GameHost
 		return Camera.allCameras.LastOrDefault(c => (c.cullingMask & (1 << layer)) != 0) ?? Camera.main;
 	}
 
-	public void TapScreen(Vector2 point)
+	/// <summary>A finger's tap, or with <paramref name="button"/> 1 a click of the right mouse button.</summary>
+	public void TapScreen(Vector2 point, int button = 0)
 	{
 		EngineHost.MouseMove(point);
-		EngineHost.TouchDown(point);
+		if (button == 0)
+		{
+			EngineHost.TouchDown(point);
+		}
+		else
+		{
+			EngineHost.MouseDown(point, button);
+		}
 		EngineHost.Run(2);
-		EngineHost.TouchUp(point);
+		if (button == 0)
+		{
+			EngineHost.TouchUp(point);
+		}
+		else
+		{
+			EngineHost.MouseUp(point, button);
+		}
 		EngineHost.Run(3);
 	}
 
-	public void Key(KeyCode key)
+	/// <summary>A finger down at <paramref name="from"/>, moved to <paramref name="to"/> over ten frames, then lifted.</summary>
+	public void Drag(Vector2 from, Vector2 to)
 	{
-		EngineHost.KeyDown(key);
-		EngineHost.Run(1);
-		EngineHost.KeyUp(key);
+		EngineHost.MouseMove(from);
+		EngineHost.TouchDown(from);
 		EngineHost.Run(2);
+		for (var i = 1; i <= 10; i++)
+		{
+			EngineHost.TouchMove(Vector2.Lerp(from, to, i / 10f));
+			EngineHost.Run(1);
+		}
+		EngineHost.TouchUp(to);
+		EngineHost.Run(3);
+	}
+
+	/// <summary>Presses and releases <paramref name="key"/>; "down" only presses it (held until "up"), "up" only releases it.</summary>
+	public void Key(KeyCode key, string how = null)
+	{
+		if (how != "up")
+		{
+			EngineHost.KeyDown(key);
+			EngineHost.Run(1);
+		}
+		if (how != "down")
+		{
+			EngineHost.KeyUp(key);
+			EngineHost.Run(2);
+		}
 	}
 
 	static Vector2 ToScreen(Vector3 world, Camera cam)
@@ -139,7 +186,7 @@ public partial class GameHost
 		}
 	}
 
-	/// <summary>Buttons that would take a touch now.</summary>
+	/// <summary>Buttons that would take a touch now: a tap at the button goes to its touch layer.</summary>
 	public static IEnumerable<PPButtonBase> Buttons()
 	{
 		foreach (var t in All())
@@ -147,7 +194,8 @@ public partial class GameHost
 			foreach (var b in t.GetComponents<PPButtonBase>())
 			{
 				var controller = b is PPSpriteButton s ? s.OpacityController : b is PPButton p ? p.opacityController : null;
-				if (b.enabled && b.IsEnabled && b.ShouldReceiveInput && (controller == null || controller.effectiveOpacity > 0f))
+				if (b.enabled && b.IsEnabled && b.ShouldReceiveInput && (controller == null || controller.effectiveOpacity > 0f)
+					&& PPTouchManager.current.LayerAt(TapPoint(b)) == b.TouchLayer)
 				{
 					yield return b;
 				}

@@ -5,9 +5,9 @@
 //
 //   1 (intro chat, then a signpost) - 1_1 (peasants join) - 2 (battle: wolves) - 3 (den) - 4 (market) - 6
 //                                                                                3 - 5 (smith: a free item) - 7 - 8
-// The battle blocks the way on until won; the win opens 4, 5 and the den's message; buying peasants at the market
-// opens 6 (a treasure, then an altar). At 7 archers join; at 8 a captive teaches them the power shot, then the
-// robbers' battle (mission3).
+// The battle blocks the way on until won; the win opens 4, 5, 7, 8 and the den's message; buying peasants at the
+// market opens 6 (a treasure, then an altar). At 7 archers join; at 8, beyond the first screen (the map scrolls), a
+// captive teaches them the power shot, then the robbers' battle (mission3).
 using System;
 using UnityEngine;
 
@@ -77,8 +77,8 @@ public static class WorldMapScene
 		var n4 = AddNode("4", 350f, 200f, false);
 		var n5 = AddNode("5", 150f, -150f, false);
 		var n6 = AddNode("6", 420f, -50f, false);
-		var n7 = AddNode("7", 300f, -280f, true);
-		var n8 = AddNode("8", 470f, -250f, true);
+		var n7 = AddNode("7", 300f, -280f, false);
+		var n8 = AddNode("8", 800f, -250f, false);
 		n1.isStartNode = true;
 		n1.connections = new[] { n1_1 };
 		n1_1.connections = new[] { n2 };
@@ -109,7 +109,7 @@ public static class WorldMapScene
 			e.isBlocking = true;
 			e.onFire = "ChatFirstWolves";
 			e.onComplete = "ChatS1Treasure";
-			e.enableNodes = new[] { n4, n5 };
+			e.enableNodes = new[] { n4, n5, n7, n8 };
 			e.enableEvents = new NodeEvent[] { den };
 			e.battlePower = 20f;
 		});

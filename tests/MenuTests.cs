@@ -170,6 +170,9 @@ public class MenuTests : GameTest
 		Assert.Equal(new[] { "cards", "castle", "islands" }, banners);
 		Run("tap Banner", "wait 1");
 		Assert.Equal(new[] { "https://games.example/castle" }, EngineHost.OpenedUrls);
+		// a sideways drag over the big banner brings the next one
+		Run("drag 712 444 412 444", "wait 2");
+		Assert.Equal("islands", UnityEngine.Object.FindObjectsOfType<CrossPromoBannerDisplay>().Single(b => b.current).banner.id);
 		Run("tap Close", "wait 1");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<CrossPromoPopup>());
 		NoErrors();

@@ -167,7 +167,7 @@ public class WorldMapScreensTests : WorldMapTest
 	{
 		// the archers join at 7 and stand in the second slot; the army screen takes them out and puts them back
 		JoinPeasants();
-		SaveBeyondWolves("4", "5");
+		SaveBeyondWolves("4", "5", "7");
 		LeaveMap();
 		Continue();
 		Walk("7");

@@ -96,7 +96,7 @@ public abstract class WorldMapTest : GameTest
 		Run("tap Ok", "wait 1");
 	}
 
-	/// <summary>Stores the wolves beaten and the nodes given enabled (a win opens 4 and 5), as a later save holds.</summary>
+	/// <summary>Stores the wolves beaten and the nodes given enabled (a win opens 4, 5, 7 and 8), as a later save holds.</summary>
 	protected static void SaveBeyondWolves(params string[] enabled)
 	{
 		var nodes = Data.WorldMap.data.DictionaryW("nodes");
@@ -286,7 +286,7 @@ public class WorldMapTests : WorldMapTest
 	public void ArchersJoinLearnThePowerShotAndWinTheRobbersBattle()
 	{
 		JoinPeasants();
-		SaveBeyondWolves("4", "5");
+		SaveBeyondWolves("4", "5", "7", "8");
 		LeaveMap();
 		Continue();
 		Walk("8");

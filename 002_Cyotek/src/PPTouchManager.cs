@@ -115,7 +115,7 @@ public class PPTouchManager : AutoSingletonBehaviour<PPTouchManager>
 		return null;
 	}
 
-	PPTouchLayer LayerAt(Vector2 screen)
+	public PPTouchLayer LayerAt(Vector2 screen)
 	{
 		for (int i = _layers.Count - 1; i >= 0; i--)
 		{

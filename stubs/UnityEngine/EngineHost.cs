@@ -146,6 +146,7 @@ namespace UnityEngine
 		public static void MouseDown(Vector2 screenPoint, int button = 0) { Input.MouseDown(screenPoint, button); }
 		public static void MouseUp(Vector2 screenPoint, int button = 0) { Input.MouseUp(screenPoint, button); }
 		public static void TouchDown(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Began); }
+		public static void TouchMove(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Moved); }
 		public static void TouchUp(Vector2 screenPoint, int fingerId = 0) { Input.TouchChange(fingerId, screenPoint, TouchPhase.Ended); }
 
 		// ---------------------------------------------------------------- end / reset

@@ -12,7 +12,7 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 	public enum Space { World = 0, Self = 1 }
 	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
-	public enum TouchPhase { Began = 0, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 	public enum FilterMode { Bilinear = 1 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
@@ -33,7 +33,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		Escape = 27, Space = 32, Alpha1 = 49, D = 100, G = 103, M = 109, S = 115, W = 119,
+		Escape = 27, Space = 32, Alpha1 = 49, A = 97, D = 100, G = 103, M = 109, S = 115, W = 119, RightArrow = 275, LeftArrow = 276,
 		RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308, LeftWindows = 311, RightWindows = 312
 	}
 

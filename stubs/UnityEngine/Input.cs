@@ -34,7 +34,12 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 
-		public static float GetAxis(string axisName) { return 0f; }
+		/// <summary>"Horizontal" as the engine's default input settings have it: right arrow or D +1, left arrow or A -1 while held.</summary>
+		public static float GetAxis(string axisName)
+		{
+			if (axisName != "Horizontal") return 0f;
+			return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
+		}
 
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 
