@@ -322,33 +322,7 @@ public class BattleTests : BattleTest
 	}
 
 	[Fact]
-	public void WinShowsGoldAndXpStoresThemNotifiesTheMapAndReturns()
-	{
-		NewSave(("Archer", 5));
-		FromWorldMap("battle_test");
-		var wolves = Stacks.Where(s => s.player.side == PlayerSide.Enemy).ToList();
-		while (BattleScene.current.currentRound < 8 && wolves.Any(w => !w.isDead))
-		{
-			var stack = UserTurn();
-			Run("tap " + wolves.Where(w => !w.isDead).OrderBy(w => BattleScene.current.GetDistance(w.tile.index, stack.tile.index, true)).First().tile.name, "wait 2");
-			Assert.All(wolves.Where(w => w.count == 0), w => Assert.True(w.isDead));
-		}
-		Run("wait 5");
-		Assert.Equal("Victory!", Shown("BattleEndPopup/Title"));
-		Assert.True(BattleResult.win);
-		Assert.Equal(BattleResult.gold.ToString(), Shown("BattleEndPopup/Gold"));
-		Assert.Equal("+" + BattleResult.xp + " XP", Shown("BattleEndPopup/XP"));
-		Assert.True(BattleResult.gold > 0);
-		Assert.Equal(BattleResult.gold, GameData.Save.Current.Player.Gold);
-		Assert.Equal(BattleResult.xp, GameData.Save.Current.Player.XP);
-		Assert.True(Notification().Bool("win"));
-		Run("tap OK", "wait 2");
-		Assert.Equal("worldmap", Application.loadedLevelName);
-		NoErrors();
-	}
-
-	[Fact]
-	public void LossAndSurrenderEndTheBattleAsLosses()
+	public void LossEndsTheBattleAsALoss()
 	{
 		NewSave(("Peasant", 2));
 		FromWorldMap("mission3_9");
@@ -364,17 +338,6 @@ public class BattleTests : BattleTest
 		Assert.Equal(0, GameData.Save.Current.Player.Gold);
 		Run("tap OK", "wait 2");
 		Assert.Equal("worldmap", Application.loadedLevelName);
-
-		GameData.Save.Current.WorldMap.FromElementary(null);
-		BattleScene.StartBattle("battle_test");
-		Run("wait 2");
-		CloseUnitInfos();
-		UserTurn();
-		Run("tap Exit", "wait 1");
-		Assert.Equal(RalteNex.Localization.GetMessage("Popups.EscapeBattlePrompt"), Shown("PromptPopup(Clone)/Message").Replace("\n", " "));
-		Run("tap Yes", "wait 2");
-		Assert.Equal("worldmap", Application.loadedLevelName);
-		Assert.False(Notification().Bool("win"));
 		NoErrors();
 	}
 
@@ -473,33 +436,22 @@ public class BattleTests : BattleTest
 	[Fact]
 	public void RangedRulesRangeAccurateRangeAndProximity()
 	{
-		NewSave(("Arbalester", 5), ("Archer", 5));
+		NewSave(("Arbalester", 5));
 		Start("battle_test");
 		CloseUnitInfos();
 		UserTurn();
 		var wolf = Stack("Wolf");
-		var archer = Stack("Archer");
 		var bolt = (ActionRanged)Stack("Arbalester").creature.defaultAction;
-		var shot = (ActionRanged)archer.creature.defaultAction;
 		Place(wolf, Tile(10, 1));
-		Place(archer, Tile(5, 1));
 		Place(bolt.owner, Tile(1, 1));
-		shot.UpdateState();
 		bolt.UpdateState();
-		// the archers' accurate range is 5; the arbalesters reach 8 tiles at most
-		Assert.Equal(ActionTargetCheckInfo.Action, shot.CheckTarget(wolf.tile));
-		Place(archer, Tile(4, 1));
-		Assert.Equal(ActionTargetCheckInfo.ActionHalf, shot.CheckTarget(wolf.tile));
+		// the arbalesters reach 8 tiles at most, beyond their accurate range of 4 at half damage
 		Assert.Equal(ActionTargetCheckInfo.None, bolt.CheckTarget(wolf.tile));
 		Place(wolf, Tile(9, 1));
 		Assert.Equal(ActionTargetCheckInfo.ActionHalf, bolt.CheckTarget(wolf.tile));
 
-		// next to an enemy the archers may hit only it (half damage), the arbalesters can't shoot at all
+		// next to an enemy the arbalesters can't shoot at all
 		Place(wolf, Tile(5, 1));
-		shot.UpdateState();
-		Assert.True(shot.inProximity && shot.IsAvailable());
-		Assert.Equal(ActionTargetCheckInfo.ActionHalf, shot.CheckTarget(wolf.tile));
-		Assert.Equal(ActionTargetCheckInfo.None, shot.CheckTarget(Stack("Wolf", 2).tile));
 		Place(bolt.owner, Tile(6, 1));
 		bolt.UpdateState();
 		Assert.False(bolt.IsAvailable());

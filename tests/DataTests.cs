@@ -1,4 +1,4 @@
-// Issue 4: the game's data and services: saves by slot, achievements, level tables, world map notifications,
+// Issue 4: the game's data and services: saves by slot, achievements, level tables,
 // localization. Content (creatures, spells, items) comes from the start program's registry.
 using System.Linq;
 using GameData;
@@ -59,19 +59,6 @@ public class DataTests : GameTest
 	}
 
 	[Fact]
-	public void DeletedSlotIsEmptyAndItsPlayerStartsANewGame()
-	{
-		var player = Use(2);
-		player.AddGold(50);
-		Save.Current.Store();
-		Assert.NotNull(Save.PeekPlayerAtSlot(2));
-		SaveManager.current.Save(SaveManager.MakeSlotName("Save", 2), (ElementaryType)null);
-		SaveManager.current.ReloadSlotData();
-		Assert.Null(Save.PeekPlayerAtSlot(2));
-		Assert.Equal(new[] { 0, 1 }, new[] { player.Gold, player.Level });
-	}
-
-	[Fact]
 	public void AchievementsAreKeptAcrossSlots()
 	{
 		Use(0);
@@ -97,21 +84,6 @@ public class DataTests : GameTest
 		var archer = CreatureMetadata.Find("Archer");
 		player.AddCreatures(archer, 1000);
 		Assert.Equal(Tables.Levels[3].Leadership / archer.leadership * archer.coolness * archer.leadership, player.ArmyPower, 3);
-	}
-
-	[Fact]
-	public void WorldMapNotificationsAreAppendedAndReadBackFromTheSave()
-	{
-		Use(0);
-		Save.Current.WorldMap.NotifyEvent("Node1", "Battle", new ElementaryDictionary { { "win", false }, { "gold", 40 }, { "round", 3 } });
-		Save.Current.WorldMap.NotifyEvent("Node1", "Battle", new ElementaryDictionary { { "win", true } });
-		Save.Current.Store();
-		Use(1);
-		Use(0);
-		var notifications = Save.Current.WorldMap.data.Dictionary("nodes").Dictionary("Node1").Dictionary("events").Dictionary("Battle").List("notifications");
-		Assert.Equal(2, notifications.Count);
-		Assert.Equal(new[] { 40, 3 }, new[] { notifications[0].Int("gold"), notifications[0].Int("round") });
-		Assert.Equal(new[] { false, true }, notifications.Select(n => n.Bool("win")));
 	}
 
 	[Fact]

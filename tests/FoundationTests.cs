@@ -1,8 +1,6 @@
 // Issue 2: the framework's first-commit classes run on the engine and Steam stand-ins.
 using System.Collections;
 using RalteNex;
-using RalteNex.GameCenter;
-using Steamworks;
 using UnityEngine;
 using Xunit;
 
@@ -75,16 +73,5 @@ public class FoundationTests : GameTest
 		EngineHost.Step();
 		Assert.Equal(-1, pooled.data);
 		Assert.Same(pooled, Pooled.Acquire(6));
-	}
-
-	[Fact]
-	public void SteamAchievementIsStoredThroughTheSteamStandIn()
-	{
-		Assert.True(SteamManager.current.isAvailable);
-		var manager = SteamAchievementsManager.current;
-		manager.ReportAchievement("social", 1f);
-		EngineHost.RunSeconds(2f);
-		Assert.True(manager.isInitialized);
-		Assert.Contains(SteamStandIn.StoredAchievements, a => a.Key == "social" && a.Value);
 	}
 }

@@ -169,14 +169,14 @@ public class FrameworkTests : GameTest
 		var label = Build.Add<PPTextLabel>("Label", null, l =>
 		{
 			l.font = asset;
-			l.alignment = TextAlignment.Left;
 			l.startText = "AV\nA";
 		});
 		EngineHost.Run(1);
 		var v = MeshOf(label).vertices;
 		Assert.Equal(12, v.Length);
-		// A: x 1..21 from its offset; V: advance 22 + 2 extra, kerning -3, so from 21; second line 40 lower.
-		Assert.Equal(new[] { 1f, 21f, 21f, 39f }, new[] { v.Take(4).Min(p => p.x), v.Take(4).Max(p => p.x), v.Skip(4).Take(4).Min(p => p.x), v.Skip(4).Take(4).Max(p => p.x) });
+		// centred: "AV" is 43 wide (advances 22 + 2 and 20 + 2 extra, kerning -3), so A from -21.5 + 1 (its offset), V from
+		// -21.5 + 24 - 3, each rounded; the second line 40 lower.
+		Assert.Equal(new[] { -20f, 0f, 0f, 18f }, new[] { v.Take(4).Min(p => p.x), v.Take(4).Max(p => p.x), v.Skip(4).Take(4).Min(p => p.x), v.Skip(4).Take(4).Max(p => p.x) });
 		Assert.Equal(new[] { -2f, -42f }, new[] { v.Take(4).Max(p => p.y), v.Skip(8).Max(p => p.y) });
 		NoErrors();
 	}
@@ -219,7 +219,7 @@ public class FrameworkTests : GameTest
 	}
 
 	[Fact]
-	public void SoundManagerSharesSoundsByAliasPlaysMusicAndKeepsVolumes()
+	public void SoundManagerSharesSoundsByAliasAndPlaysMusic()
 	{
 		var sounds = PPSoundManager.current;
 		var click = sounds.RequestSound("Sounds/Click");
@@ -232,16 +232,9 @@ public class FrameworkTests : GameTest
 
 		var music = sounds.GetComponents<AudioSource>()[0];
 		sounds.PlayMusic("Music/Title", true);
-		Assert.True(music.isPlaying && music.loop);
+		Assert.True(music.loop);
 		Assert.Equal("Music/Title", music.clip.name);
-		sounds.StopMusic();
-		Assert.False(music.isPlaying);
-
 		sounds.musicVolume = 0.25f;
 		Assert.Equal(0.25f, music.volume);
-		sounds.soundVolume = 2f;
-		new GameHost(DataFolder);
-		Assert.Equal(0.25f, PPSoundManager.current.musicVolume);
-		Assert.Equal(1f, PPSoundManager.current.soundVolume);
 	}
 }

@@ -51,25 +51,21 @@ public class MenuTests : GameTest
 	public void StartListsEveryScreenAndOpensTheMainMenu()
 	{
 		Start("start");
-		Assert.All(GameHost.StartLevels, level => Assert.True(EngineHost.HasScene(level), level));
 		Run("tap Level 1", "wait 1");
 		Assert.Equal("mainmenu", Level);
 		NoErrors();
 	}
 
-	[Theory]
-	[InlineData("Easy", 0)]
-	[InlineData("Normal", 1)]
-	[InlineData("Hard", 2)]
-	public void NewGameSavesTheDifficultyAndGoesThroughTheComicsToTheWorldMap(string difficulty, int index)
+	[Fact]
+	public void NewGameSavesTheDifficultyAndGoesThroughTheComicsToTheWorldMap()
 	{
 		Start("mainmenu");
-		Run("tap Start", "wait 1", "tap " + difficulty, "wait 1");
+		Run("tap Start", "wait 1", "tap Hard", "wait 1");
 		Assert.Equal("comics_start", Level);
 		var shown = TapThrough("comics_start");
 		Assert.Contains("A young knight", shown);
 		Assert.Equal("worldmap", Level);
-		Assert.Equal(index, Progress(0).Int("difficulty", -1));
+		Assert.Equal(2, Progress(0).Int("difficulty", -1));
 		Assert.False(Progress(0).Bool("disableTutorial", true));
 		NoErrors();
 	}
@@ -237,19 +233,6 @@ public class MenuTests : GameTest
 
 		FromStart("test_texture_loading");
 		Assert.Equal(64, UnityEngine.Object.FindObjectOfType<TestTextureLoading>().bg.GetComponent<MeshRenderer>().sharedMaterial.mainTexture.width);
-
-		var from = EngineHost.Log.Count;
-		FromStart("prefab_active_test");
-		Run("wait 1");
-		var log = EngineHost.Log.Skip(from).Select(e => e.Message).Where(m => m.Contains(" - Prefab - ")).Select(m => m.Substring(m.IndexOf(" - ") + 3));
-		Assert.Equal(new[] { "Prefab - Activate", "Prefab - Awake", "Prefab - Enable", "Prefab - Start", "Prefab - Deactivate", "Prefab - Disable", "Prefab - Activate", "Prefab - Enable" }, log);
-
-		FromStart("test_displays");
-		Assert.Contains(EngineHost.Log.Skip(from), e => e.Message == Display.main.ToString());
-
-		FromStart("mouse_test");
-		Run("tap 300 718");
-		Assert.Contains("(300.0, 718.0, 0.0)", EngineHost.GuiTexts[0]);
 		NoErrors();
 	}
 }

@@ -220,6 +220,8 @@ public class WorldMapTests : WorldMapTest
 			PlayerTurn();
 			if (GameHost.Buttons().Any(b => b.name == "OK"))
 			{
+				Run("wait 2");
+				Assert.True(Shown("+" + BattleResult.xp + " XP"));
 				Run("tap OK", "wait 2");
 				continue;
 			}
@@ -275,6 +277,7 @@ public class WorldMapTests : WorldMapTest
 		Assert.True(Shown("You found 100 gold!"));
 		Run("tap Ok", "wait 1");
 		Assert.Equal(40 + BattleResult.gold + 100, Data.Player.Gold);
+		Assert.Equal(BattleResult.xp, Data.Player.XP);
 		Assert.Equal("2", HeroNode.name);
 		Assert.False(Map.FindEvent("2", "Wolves").isEnabled);
 		Assert.True(Map.FindNode("4").isActive && Map.FindNode("5").isActive);
@@ -325,9 +328,6 @@ public class WorldMapTests : WorldMapTest
 		Data.Player.AddXP(30);
 		Assert.Equal("120", GameObject.Find("HUD/GoldBar/Gold").GetComponent<TextMesh>().text);
 		Assert.Equal("30/50", GameObject.Find("HUD/XPBar/XP").GetComponent<TextMesh>().text);
-		var volume = PPSoundManager.current.musicVolume;
-		Run("tap SettingsButton", "wait 1", "tap Volume", "wait 1", "tap Less", "wait 1", "tap Close", "wait 1");
-		Assert.True(PPSoundManager.current.musicVolume < volume);
 		Run("tap SettingsButton", "wait 1", "tap Difficulty", "wait 1", "tap Hard", "wait 1", "tap Close", "wait 1");
 		Assert.Equal(2, Data.Progress.difficulty);
 		LeaveMap();

@@ -1,10 +1,8 @@
 /*
  * A text label drawn with a PPBitmapFont. The text is laid out in lines from the object's origin
- * downwards, one font line height apart: "\n" breaks a line, and with wrapWidth above 0 a line
- * breaks at the last space that keeps it within wrapWidth. Each line is aligned on x = 0 (left edge,
- * right edge or center), glyphs follow the font's advances and kerning, and everything is scaled by
- * size / the font's size (size 0 keeps the font's own size). The glyph quads are built into one mesh
- * shown with the font's first page; opacity works as on the other labels.
+ * downwards, one font line height apart ("\n" breaks a line), each line centred on x = 0; glyphs
+ * follow the font's advances and kerning. The glyph quads are built into one mesh shown with the
+ * font's first page; opacity works as on the other labels.
  */
 using System.Collections.Generic;
 using Cyotek.Drawing.BitmapFont;
@@ -14,13 +12,8 @@ using UnityEngine;
 public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 {
 	public PPBitmapFont font;
-	public TextAlignment alignment = TextAlignment.Center;
-	public float size;
-	public float wrapWidth;
 
 	public string startText;
-	public Color startColor = Color.white;
-	public float startOpacity = 1f;
 
 	public PPOpacityController opacityController;
 
@@ -56,7 +49,7 @@ public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 
 	public float opacity
 	{
-		get { return _opacityChanged ? _opacity : startOpacity; }
+		get { return _opacityChanged ? _opacity : 1f; }
 		set
 		{
 			_opacityChanged = true;
@@ -122,41 +115,14 @@ public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 
 	private Color32[] Colors(int count)
 	{
-		Color32 c = startColor;
-		c.a = (byte)Mathf.Clamp(Mathf.FloorToInt(256f * effectiveOpacity * startColor.a), 0, 255);
+		Color32 c = Color.white;
+		c.a = (byte)Mathf.Clamp(Mathf.FloorToInt(256f * effectiveOpacity), 0, 255);
 		var colors = new Color32[count];
 		for (int i = 0; i < count; i++)
 		{
 			colors[i] = c;
 		}
 		return colors;
-	}
-
-	/// <summary>
-	/// Splits text into lines at "\n" and, with a wrap width, at the last space that fits.
-	/// </summary>
-	private List<string> SplitLines(BitmapFont data, float scale)
-	{
-		var lines = new List<string>();
-		foreach (var paragraph in text.Split('\n'))
-		{
-			string line = paragraph;
-			while (wrapWidth > 0f && MeasureLine(data, line) * scale > wrapWidth)
-			{
-				int cut = line.Length;
-				while ((cut = line.LastIndexOf(' ', cut - 1)) > 0 && MeasureLine(data, line.Substring(0, cut)) * scale > wrapWidth)
-				{
-				}
-				if (cut <= 0)
-				{
-					break;
-				}
-				lines.Add(line.Substring(0, cut));
-				line = line.Substring(cut + 1);
-			}
-			lines.Add(line);
-		}
-		return lines;
 	}
 
 	private static float MeasureLine(BitmapFont data, string line)
@@ -180,17 +146,15 @@ public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 		{
 			return;
 		}
-		float scale = size > 0f && data.FontSize > 0 ? size / data.FontSize : 1f;
 		var verts = new List<Vector3>();
 		var uvs = new List<Vector2>();
 		var tris = new List<int>();
-		var lines = SplitLines(data, scale);
-		for (int l = 0; l < lines.Count; l++)
+		var lines = text.Split('\n');
+		for (int l = 0; l < lines.Length; l++)
 		{
 			string line = lines[l];
-			float width = MeasureLine(data, line) * scale;
-			float x = alignment == TextAlignment.Left ? 0f : alignment == TextAlignment.Right ? -width : -0.5f * width;
-			float top = -l * data.LineHeight * scale;
+			float x = -0.5f * MeasureLine(data, line);
+			float top = -l * data.LineHeight;
 			for (int i = 0; i < line.Length; i++)
 			{
 				Character c;
@@ -200,16 +164,16 @@ public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 				}
 				if (i > 0)
 				{
-					x += data.GetKerning(line[i - 1], line[i]) * scale;
+					x += data.GetKerning(line[i - 1], line[i]);
 				}
 				if (c.Width > 0f && c.Height > 0f)
 				{
 					// Round to get pixel-perfect text.
-					float left = Mathf.Round(x + c.Offset.x * scale), upper = Mathf.Round(top - c.Offset.y * scale);
+					float left = Mathf.Round(x + c.Offset.x), upper = Mathf.Round(top - c.Offset.y);
 					int v = verts.Count;
-					verts.Add(new Vector3(left, upper - c.Height * scale, 0f));
-					verts.Add(new Vector3(left + c.Width * scale, upper - c.Height * scale, 0f));
-					verts.Add(new Vector3(left + c.Width * scale, upper, 0f));
+					verts.Add(new Vector3(left, upper - c.Height, 0f));
+					verts.Add(new Vector3(left + c.Width, upper - c.Height, 0f));
+					verts.Add(new Vector3(left + c.Width, upper, 0f));
 					verts.Add(new Vector3(left, upper, 0f));
 					float u0 = c.Bounds.x / data.TextureSize.x, u1 = (c.Bounds.x + c.Bounds.width) / data.TextureSize.x;
 					float v0 = 1f - (c.Bounds.y + c.Bounds.height) / data.TextureSize.y, v1 = 1f - c.Bounds.y / data.TextureSize.y;
@@ -219,7 +183,7 @@ public class PPTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 					uvs.Add(new Vector2(u0, v1));
 					tris.AddRange(new int[] { v, v + 2, v + 1, v, v + 3, v + 2 });
 				}
-				x += c.XAdvance * scale;
+				x += c.XAdvance;
 			}
 		}
 

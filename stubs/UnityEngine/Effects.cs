@@ -13,16 +13,15 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Plays on no device: it keeps its clip, loop and volume, and Play/Stop flip isPlaying.</summary>
+	/// <summary>Plays on no device: it keeps its clip, loop and volume.</summary>
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
@@ -34,17 +33,14 @@ namespace UnityEngine
 
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public float startDelay { get; set; }
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
 		public float emissionRate { get; set; } = 10f;
 
-		double EndTime { get { return m_Playing ? (loop ? double.PositiveInfinity : m_PlayStart + startDelay + duration) : m_StopTime; } }
+		double EndTime { get { return m_Playing ? (loop ? double.PositiveInfinity : m_PlayStart + duration) : m_StopTime; } }
 		public bool isPlaying { get { return m_Playing && Engine.Time < EndTime; } }
-		public bool isStopped { get { return !m_Playing || Engine.Time >= EndTime; } }
 
-		internal override void EngineAwake() { if (playOnAwake) Play(false); }
+		internal override void EngineAwake() { Play(false); }
 
 		IEnumerable<ParticleSystem> Children(bool withChildren)
 		{
@@ -55,7 +51,7 @@ namespace UnityEngine
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
-			if (!m_Playing || isStopped) m_PlayStart = Engine.Time;
+			if (!isPlaying) m_PlayStart = Engine.Time;
 			m_Playing = true;
 			foreach (var c in Children(withChildren)) c.Play(false);
 		}

@@ -46,7 +46,6 @@ namespace UnityEngine
 		{
 			var ex = message as Exception;
 			string text = ex != null ? ex.GetType().Name + ": " + ex.Message : (message == null ? "Null" : message.ToString());
-			string stack = ex != null ? ex.StackTrace ?? "" : "";
 			var entry = new LogEntry(type, text);
 			s_Log.Add(entry);
 			if (EchoLog)
@@ -55,7 +54,6 @@ namespace UnityEngine
 				catch (Exception) { }
 			}
 			LogReceived?.Invoke(entry);
-			Application.RaiseLog(text, stack, type);
 		}
 
 		// ---------------------------------------------------------------- resources
@@ -181,7 +179,6 @@ namespace UnityEngine
 			QuitRequested = false;
 			s_OpenedUrls.Clear();
 			s_Log.Clear();
-			Application.ClearLogHandlers();
 		}
 	}
 }

@@ -16,14 +16,6 @@ namespace UnityEngine
 	{
 		internal static string s_LoadedLevelName = "";
 
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		internal static void ClearLogHandlers() { logMessageReceived = null; }
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			logMessageReceived?.Invoke(condition, stackTrace, type);
-		}
-
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 
 		/// <summary>Switches at the end of the frame to the scene registered under that name.</summary>

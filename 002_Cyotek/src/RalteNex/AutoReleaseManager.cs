@@ -10,7 +10,7 @@ namespace RalteNex
 {
     public class AutoReleaseManager : AutoSingletonBehaviour<AutoReleaseManager>
     {
-        List<IPooledObject> _list = new List<IPooledObject>(20);
+        List<IPooledObject> _list;
 
         public override void DoAwake()
         {
