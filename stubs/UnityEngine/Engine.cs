@@ -431,7 +431,7 @@ namespace UnityEngine
 				for (int pass = 0; pass < 4 && GameObjects.Exists(g => !g.m_Destroyed); pass++)
 				{
 					// the scene's objects first, while the loaded content (prefabs, resources) is still alive
-					foreach (var go in GameObjects.FindAll(g => !g.m_IsAsset).Concat(GameObjects.FindAll(g => g.m_IsAsset)).ToArray())
+					foreach (var go in GameObjects.OrderBy(g => g.m_IsAsset).ToArray())
 						if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
 						{
 							try { DestroyNow(go); }

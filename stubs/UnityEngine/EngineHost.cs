@@ -95,7 +95,6 @@ namespace UnityEngine
 			if (!Engine.Scenes.ContainsKey(name)) Engine.SceneOrder.Add(name);
 			Engine.Scenes[name] = builder;
 		}
-		public static bool HasScene(string name) { return Engine.Scenes.ContainsKey(name); }
 		public static IReadOnlyList<string> SceneNames { get { return Engine.SceneOrder; } }
 
 		/// <summary>Switches to the scene now (false and an error logged for an unknown name).</summary>
