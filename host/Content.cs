@@ -22,11 +22,12 @@ public partial class GameHost
 		NewCreature("Peasant", 1, 10, 1, 1f, 6, 3, 8, 0, 0, c =>
 		{
 			Melee(c, 1, 2);
-			var fury = Special<ActionBuff>(c, "Fury", ActionTargetType.Ally);
+			var fury = Special<ActionBuff>(c, "Fury", ActionTargetType.Ally, Flags.PeasantSpecialEnabled);
 			fury.range = 0;
 			fury.charges = 1;
+			fury.consumeTurn = false;
 			fury.effect = Effect<BurstEffect>(c, "Burst", e => { e.speedBonus = 1; e.damageBonus = 0.5f; e.defenceBonus = -0.5f; });
-			// the fury is in the battle only once the market has taught it
+			// the fury is locked, and in the battle, only once the market has taught it; it leaves the turn to the peasants
 			var enable = c.gameObject.AddComponent<EnableCreatureSpecialAction>();
 			enable.action = fury;
 			enable.conditionFlag = Flags.PeasantSpecialEnabled;

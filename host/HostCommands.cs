@@ -61,7 +61,7 @@ public partial class GameHost
 	}
 
 	/// <summary>Taps the n-th object named <paramref name="name"/> (or whose path ends so) that can be tapped:
-	/// a button taking input at the centre of its touch area, else any active object at its position.</summary>
+	/// a button taking input at the centre of its touch area, else any active object at its position on the screen.</summary>
 	public bool Tap(string name, int n = 1)
 	{
 		var button = Buttons().Where(b => Named(b.gameObject, name)).Skip(n - 1).FirstOrDefault();
@@ -70,7 +70,7 @@ public partial class GameHost
 			TapScreen(TapPoint(button));
 			return true;
 		}
-		var target = All().Where(t => Named(t.gameObject, name)).Skip(n - 1).FirstOrDefault();
+		var target = All().Where(t => Named(t.gameObject, name) && OnScreen(ToScreen(t.position, CameraFor(t.gameObject.layer)))).Skip(n - 1).FirstOrDefault();
 		if (target == null)
 		{
 			return false;
@@ -153,6 +153,11 @@ public partial class GameHost
 		}
 	}
 
+	static bool OnScreen(Vector2 point)
+	{
+		return point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
+	}
+
 	static Vector2 ToScreen(Vector3 world, Camera cam)
 	{
 		return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : new Vector2(world.x, world.y);
@@ -186,7 +191,7 @@ public partial class GameHost
 		}
 	}
 
-	/// <summary>Buttons that would take a touch now: a tap at the button goes to its touch layer.</summary>
+	/// <summary>Buttons that would take a touch now: their tap point is on the screen, and a tap there goes to their touch layer.</summary>
 	public static IEnumerable<PPButtonBase> Buttons()
 	{
 		foreach (var t in All())
@@ -195,7 +200,7 @@ public partial class GameHost
 			{
 				var controller = b is PPSpriteButton s ? s.OpacityController : b is PPButton p ? p.opacityController : null;
 				if (b.enabled && b.IsEnabled && b.ShouldReceiveInput && (controller == null || controller.effectiveOpacity > 0f)
-					&& PPTouchManager.current.LayerAt(TapPoint(b)) == b.TouchLayer)
+					&& OnScreen(TapPoint(b)) && PPTouchManager.current.LayerAt(TapPoint(b)) == b.TouchLayer)
 				{
 					yield return b;
 				}

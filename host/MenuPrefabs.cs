@@ -14,18 +14,18 @@ public partial class GameHost
 		{
 			Build.Set(p, "_okButton", Build.SpriteButton("OK", t, 0f, -100f, 160f, 60f, oc));
 			Build.Set(p, "_messageLabel", Build.TextMesh("Message", t, "", oc, 0f, 50f));
-		}, 0).gameObject);
+		}).gameObject);
 		EngineHost.RegisterResource("PromptPopup", () => Build.Popup<PromptPopup>("PromptPopup", (p, t, oc) =>
 		{
 			Build.Set(p, "_yesButton", Build.SpriteButton("Yes", t, -120f, -100f, 160f, 60f, oc));
 			Build.Set(p, "_noButton", Build.SpriteButton("No", t, 120f, -100f, 160f, 60f, oc));
 			Build.Set(p, "_messageLabel", Build.TextMesh("Message", t, "", oc, 0f, 50f));
-		}, 0).gameObject);
+		}).gameObject);
 		EngineHost.RegisterResource("CreditsPopup", () => Build.Popup<CreditsPopup>("CreditsPopup", (p, t, oc) =>
 		{
 			Build.Text("Title", t, "Credits", oc, 0f, 200f);
 			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 350f, 250f, 60f, 60f, oc));
-		}, 0).gameObject);
+		}).gameObject);
 		EngineHost.RegisterResource("SettingsPopup", () => Build.Popup<SettingsPopup>("SettingsPopup", (p, t, oc) =>
 		{
 			Build.Set(p, "_closeButton", Build.SpriteButton("Close", t, 250f, 200f, 60f, 60f, oc));
@@ -34,7 +34,7 @@ public partial class GameHost
 			Build.Set(p, "_mainMenuButton", Build.SpriteButton("MainMenu", t, 0f, -80f, 240f, 60f, oc));
 			Build.Set(p, "_volumePopup", VolumePopup());
 			Build.Set(p, "_difficultyPopup", DifficultyPopup());
-		}, 0).gameObject);
+		}).gameObject);
 		// The cross-promo banners' images (served as the game's image cache would): blank, one per name the
 		// local manifest gives.
 		var manifest = new Uri(CrossPromoUrl());
@@ -57,7 +57,7 @@ public partial class GameHost
 			Build.Set(p, "_musicControl", VolumeControl("Music", t, oc, 50f));
 			Build.Set(p, "_soundControl", VolumeControl("Sound", t, oc, -50f));
 			t.gameObject.SetActive(false);
-		}, 0);
+		});
 	}
 
 	static SettingsVolumeControl VolumeControl(string name, Transform parent, PPOpacityController opacity, float y)
@@ -86,7 +86,7 @@ public partial class GameHost
 			}
 			Build.Set(p, "_difficultyTicks", ticks);
 			t.gameObject.SetActive(false);
-		}, 0);
+		});
 	}
 
 	static CrossPromoPopup CrossPromoPopup()

@@ -1,7 +1,8 @@
 // Scene builder for the world map (the engine's part: objects and the fields the scripts look up, blank art).
-// A one-screen map: the world camera draws the nodes, roads and hero (layer 0); a UI camera draws the HUD, the
-// popups and the chat (UILayer). Nodes and their events, shop items and scripts carry the names the story
-// handlers of WorldMapScript look up; the events reach those handlers by their onFire/onComplete/onBuy names.
+// A map two screens wide, its left edge at world x 0 as the view measures it: the world camera draws the nodes,
+// roads and hero (layer 0); a UI camera draws the HUD, the popups and the chat (UILayer). Nodes and their events,
+// shop items and scripts carry the names the story handlers of WorldMapScript look up; the events reach those
+// handlers by their onFire/onComplete/onBuy names.
 //
 //   1 (intro chat, then a signpost) - 1_1 (peasants join) - 2 (battle: wolves) - 3 (den) - 4 (market) - 6
 //                                                                                3 - 5 (smith: a free item) - 7 - 8
@@ -40,14 +41,15 @@ public static class WorldMapScene
 			v.scrollSpeed = 600f;
 			v.scrollRadius = 4f;
 			v.worldCamera = worldCamera;
-		}, -512f, 384f);
+		}, 0f, 384f);
 		var hero = Build.Sprite("Hero", null, "hero_idle").gameObject.AddComponent<WorldMapHero>();
 		hero.map = view;
 		hero.speed = 400f;
 		hero.idleAnimation = "hero_idle";
 		hero.walkAnimation = "hero_walk";
 
-		var nodes = Build.Obj("Nodes");
+		// node positions are given from the first screen's centre
+		var nodes = Build.Obj("Nodes", null, 512f);
 		Node AddNode(string name, float x, float y, bool enabled)
 		{
 			var n = Build.Obj(name, nodes.transform, x, y);

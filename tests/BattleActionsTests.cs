@@ -127,9 +127,12 @@ public class BattleActionsTests : BattleTest
 				Assert.True(enemy.totalHitPoints < enemyLife);
 				break;
 			case ActionBuff _:
-				// the peasants' fury: one use a battle
+				// the peasants' fury: one use a battle; the turn stays theirs, one tile farther
+				var points = stack.GetActionPoints();
 				Special(stack.tile);
 				Assert.True(Has(stack, BurstEffect.Id));
+				Assert.Same(stack, UserTurn());
+				Assert.Equal(points + 1, stack.GetActionPoints());
 				Assert.Equal(0, special.GetChargesLeft());
 				Assert.False(special.IsAvailable());
 				break;

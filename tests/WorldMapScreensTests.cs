@@ -49,7 +49,9 @@ public class WorldMapScreensTests : WorldMapTest
 		TapSlot("Peasants", true);
 		Assert.Equal("Peasant", Object.FindObjectOfType<UnitInfoShortPopup>().creature.className);
 		Assert.False(Shown("Creatures."));
-		Run("tap Ok", "wait 1");
+		Run("tap AbilityHint", "wait 1");
+		Assert.True(Shown("Ability locked"));
+		Run("tap Ok", "wait 1", "tap Ok", "wait 1");
 		TapSlot("FireArrow", true);
 		Assert.True(Shown("Fire Arrow"));
 		Run("tap Ok", "wait 1");
@@ -83,6 +85,10 @@ public class WorldMapScreensTests : WorldMapTest
 		TapSlot("PeasantAbility");
 		Assert.True(Data.Variables.Data.Bool(Flags.PeasantSpecialEnabled, false));
 		Assert.Contains(Achievements.Current.data, a => a.id == "skill_1");
+		TapSlot("Peasants", true);
+		Run("tap AbilityHint", "wait 1");
+		Assert.True(Shown("The peasants strike"));
+		Run("tap Ok", "wait 1", "tap Ok", "wait 1");
 		Run("tap Close", "wait 1");
 		stored = GlobalSingletonBehaviour<SaveManager>.current.Load(SaveManager.MakeSlotName(Save.Id, 0));
 		Assert.Equal(30, stored.Dictionary("player").Int("gold"));

@@ -292,6 +292,9 @@ public class WorldMapTests : WorldMapTest
 		SaveBeyondWolves("4", "5", "7", "8");
 		LeaveMap();
 		Continue();
+		// node 8 lies beyond the first screen: the map is dragged to bring it into view
+		Assert.Contains("nothing to tap named 8", Run("tap 8"));
+		Run("drag 900 300 100 300");
 		Walk("8");
 		Assert.Equal("7", HeroNode.name);
 		ReadChat();
