@@ -70,12 +70,12 @@ public partial class GameHost
 			TapScreen(TapPoint(button));
 			return true;
 		}
-		var target = All().Where(t => Named(t.gameObject, name) && OnScreen(ToScreen(t.position, CameraFor(t.gameObject.layer)))).Skip(n - 1).FirstOrDefault();
-		if (target == null)
+		var points = All().Where(t => Named(t.gameObject, name)).Select(ScreenPoint).Where(OnScreen).Skip(n - 1).Take(1).ToList();
+		if (points.Count == 0)
 		{
 			return false;
 		}
-		TapWorld(target.position, target.gameObject.layer);
+		TapScreen(points[0]);
 		return true;
 	}
 
@@ -158,6 +158,12 @@ public partial class GameHost
 		return point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
 	}
 
+	/// <summary>Where an object stands on the screen, as seen by the camera that draws its layer.</summary>
+	static Vector2 ScreenPoint(Transform t)
+	{
+		return ToScreen(t.position, CameraFor(t.gameObject.layer));
+	}
+
 	static Vector2 ToScreen(Vector3 world, Camera cam)
 	{
 		return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : new Vector2(world.x, world.y);
@@ -200,7 +206,7 @@ public partial class GameHost
 			{
 				var controller = b is PPSpriteButton s ? s.OpacityController : b is PPButton p ? p.opacityController : null;
 				if (b.enabled && b.IsEnabled && b.ShouldReceiveInput && (controller == null || controller.effectiveOpacity > 0f)
-					&& OnScreen(TapPoint(b)) && PPTouchManager.current.LayerAt(TapPoint(b)) == b.TouchLayer)
+					&& TapPoint(b) is var at && OnScreen(at) && PPTouchManager.current.LayerAt(at) == b.TouchLayer)
 				{
 					yield return b;
 				}
@@ -234,7 +240,7 @@ public partial class GameHost
 			var text = TextOf(t);
 			if (text != null)
 			{
-				var at = ToScreen(t.position, CameraFor(t.gameObject.layer));
+				var at = ScreenPoint(t);
 				output.WriteLine("  text " + PathOf(t) + " @" + Mathf.RoundToInt(at.x) + "," + Mathf.RoundToInt(at.y) + ": " + text.Replace("\n", "\\n"));
 			}
 		}
