@@ -257,6 +257,15 @@ public class BattleActionsTests : BattleTest
 		scene.AddEffect(Builder<SpeedEffect>("Spells/Speed"), paladin, 1);
 		scene.AddEffect(Builder<BurstEffect>("Creatures/Peasant"), paladin, 1);
 		Assert.Equal(5 + 2 + 1, paladin.GetActionPoints());
+		// a slowing speed effect takes points away; removing the effect drops all of its applications
+		var slow = new GameObject("Slow").AddComponent<SpeedEffect>();
+		slow.bonus = -3;
+		var speed = scene.AddEffect(slow, paladin, 1);
+		Assert.Equal(5 + 2 - 3 + 1, paladin.GetActionPoints());
+		Assert.True(scene.RemoveEffect(speed));
+		Assert.False(speed.isActive);
+		Assert.Equal(5 + 1, paladin.GetActionPoints());
+		scene.AddEffect(Builder<SpeedEffect>("Spells/Speed"), paladin, 1);
 		Assert.Equal(17, paladin.GetEffectiveAttributes().physicalDefense);
 		// on the footmen: a freeze and golem defense
 		scene.AddEffect(Builder<FreezeEffect>("Creatures/Witch"), footman, 1);
@@ -384,6 +393,10 @@ public class BattleActionsTests : BattleTest
 				break;
 			}
 		}
+		// a death outside any animation sequence leaves the body on its tile at once
+		var pyro = Stack("Pyro");
+		pyro.TakeActionDamage(null, null, new ActionDamage { minValue = 1000, maxValue = 1000, type = ActionDamageType.Raw }, 1f, null);
+		Assert.Contains(pyro, pyro.tile.deadCreatures);
 		NoErrors();
 	}
 

@@ -510,4 +510,27 @@ public class BattleTests : BattleTest
 		Assert.Equal(Tile(9, 3), golem.tile);
 		NoErrors();
 	}
+
+	[Fact]
+	public void CpuOfShootersOnlyStaysDefensiveAgainstMeleeOutOfReach()
+	{
+		NewSave(("Footman", 5));
+		Start("mission3_9");
+		CloseUnitInfos();
+		// left with its necromancers and mages, who can shoot the footmen that can't reach them yet
+		foreach (var name in new[] { "Golem", "Pyro", "Skeleton", "Healer" })
+		{
+			Stack(name).TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+		}
+		AILogicState.debugAI = true;
+		try
+		{
+			DefendUntil(() => EngineHost.Log.Any(e => e.Message == "Offensive" || e.Message == "Defensive"));
+		}
+		finally
+		{
+			AILogicState.debugAI = false;
+		}
+		Assert.Equal("Defensive", EngineHost.Log.First(e => e.Message == "Offensive" || e.Message == "Defensive").Message);
+	}
 }

@@ -84,6 +84,10 @@ public class DataTests : GameTest
 		var archer = CreatureMetadata.Find("Archer");
 		player.AddCreatures(archer, 1000);
 		Assert.Equal(Tables.Levels[3].Leadership / archer.leadership * archer.coolness * archer.leadership, player.ArmyPower, 3);
+		// a level more leads more of them
+		player.AddXP(Tables.Levels[3].XP - player.XP);
+		player.LevelUp(PlayerAttribute.Attack, 1);
+		Assert.Equal(Tables.Levels[4].Leadership / archer.leadership * archer.coolness * archer.leadership, player.ArmyPower, 3);
 	}
 
 	[Fact]

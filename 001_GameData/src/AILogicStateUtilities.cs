@@ -21,7 +21,7 @@ partial class AILogicState
     }
 
     /// <summary>
-    /// Computes the strength (count * leadership) of shooters able to target an ally, relative to all stacks passing the check</summary>
+    /// Computes the strength (count * leadership) of shooters able to target a stack passing allyCheck, relative to all stacks passing enemyCheck</summary>
     /// <returns>
     /// The ratio, or 1 if the checked stacks have no strength</returns>
     private float ComputeRelativeStrength(Func<CreatureStack, bool> enemyCheck, Func<CreatureStack, bool> allyCheck)
@@ -42,7 +42,7 @@ partial class AILogicState
             {
                 foreach (ActionTarget target in a.EnumerateCreatureTargets())
                 {
-                    if (IsAlly(target.stack))
+                    if (allyCheck(target.stack))
                     {
                         enemy += stack.count * stack.creature.metadata.leadership;
                     }

@@ -10,6 +10,8 @@ public class ActionMelee : CreatureAction
 
      public override void Apply()
     {
+        if (targetTile.creature == null) return;
+
         if (damage != null) targetTile.creature.TakeActionDamage(owner, this, damage, 1.0f, animationSequence);
 
         if (effects != null && effects.Length > 0)

@@ -112,7 +112,7 @@ public class BattleEvent : NodeEvent
 					yield return null;
 			}
 
-			if (!shown && notification.Int("gold") == 0 || (!skipToCompensation && (notification.Int("round") < 2)))
+			if (!shown && (notification.Int("gold") == 0 || (!skipToCompensation && (notification.Int("round") < 2))))
 			{
 				shown = true;
 				AlertPopup popup = AlertPopup.Create(20, Localization.GetMessage("Popups.RunTooSoon"));

@@ -1401,6 +1401,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
                     if (cookie.roundProcessed == currentRound) {
                         continue;
                     }
+                    cookie.roundProcessed = currentRound;
                     var effect = cookie.effect;
                     var enumerator = cookie.OnNewTurn(aniSequence);
                     if (enumerator != null) {

@@ -86,8 +86,8 @@ public class BattleSceneBuilder : MonoBehaviour {
             if (neutral == null) {
                 neutral = neutralArmy.AddComponent<Player>();
                 neutral.hideRageButton = true;
-                neutral.side = PlayerSide.Neutral;
             }
+            neutral.side = PlayerSide.Neutral;
             scene.players.Add(neutral);
         }
 

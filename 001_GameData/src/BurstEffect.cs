@@ -47,7 +47,7 @@ public class BurstEffect : CreatureStackEffectBuilder
 			
 			foreach (Cookie cookie in cookies)
 			{
-                attributes.speed = Mathf.Max(attributes.speed, attributes.speed + cookie.data.speedBonus);
+                attributes.speed = Mathf.Max(0, attributes.speed + cookie.data.speedBonus);
                 attributes.damageFactor += cookie.data.damageBonus;
 				defensiveFactor = Mathf.Max(0.0f, defensiveFactor + cookie.data.defenceBonus);				
 			}

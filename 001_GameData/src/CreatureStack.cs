@@ -482,7 +482,8 @@ public class CreatureStack : FieldObject, IBattleSceneActor
     /// <summary>
     /// Marks the stack dead, removes it from its player's alive army and hides all indicators. The
     /// stack then moves from the tile's occupant slot to the tile's dead list. Death scripts run
-    /// after the death animation finishes when there is one, otherwise at once.
+    /// after the death animation finishes when there is one and a sequence to watch it, otherwise
+    /// at once.
     /// </summary>
     public void Die(AnimationSequence animationSequence, CreatureStack killer, Player killerPlayer)
     {
@@ -496,7 +497,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         indication.healthBar.opacity.opacity = 0;
 
         IAnimation anim = creature.SetDead();
-        if (anim != null)
+        if (anim != null && animationSequence != null)
         {
             animationSequence.Monitor(anim);
             animationSequence.Finished(anim,

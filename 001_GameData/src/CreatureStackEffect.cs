@@ -106,7 +106,8 @@ public abstract class CreatureStackEffect<T> : CreatureStackEffect where T : Cre
     }
 
     /// <summary>
-    /// Runs the same unlink steps as RemoveCookie for every cookie, then calls Deactivate once.
+    /// Runs the same unlink steps as RemoveCookie for every cookie, empties the list, then calls
+    /// Deactivate once.
     /// </summary>
     public override void Clean()
     {
@@ -120,6 +121,7 @@ public abstract class CreatureStackEffect<T> : CreatureStackEffect where T : Cre
                 cookie.holder.cookie = null;
             cookie.holder = null;
         }
+        cookies.Clear();
 
         Deactivate();
     }

@@ -141,7 +141,7 @@ public class HeroItemsPopup : Popup
     {
 	    var popup = PromptPopup.Create(transform.position.z - 5f, Localization.GetMessage("Hero.SellPrompt"));
     	bool yes = false;
-    	while (true)
+    	while (popup)
     	{
     		if (popup.currentEvent == "yes")
     		{

@@ -1,7 +1,8 @@
 /*
  * Advances the object along its local right axis at speed per controller second and counts elapsed
- * time; each frame it also builds a direction vector from the z rotation and mirrors its
- * components against the left, right, top and bottom bounds.
+ * time; each frame it also builds a direction vector from the z rotation, mirrors its components
+ * against the left, right, top and bottom bounds (BounceBound around the start point) and turns
+ * the object to the mirrored direction.
  */
 using UnityEngine;
 
@@ -9,14 +10,18 @@ public class MoveBounce : Mover
 {
 	public float BounceBound;
 
-	 readonly float left;
-	 readonly float right;
-	 readonly float top;
-	 readonly float bottom;
+	 float left;
+	 float right;
+	 float top;
+	 float bottom;
 		
 	void Start()
 	{
 		totalElapsed = 0;
+		left = transform.position.x - BounceBound;
+		right = transform.position.x + BounceBound;
+		top = transform.position.y - BounceBound;
+		bottom = transform.position.y + BounceBound;
 	}
 	
 	
@@ -25,8 +30,8 @@ public class MoveBounce : Mover
 		totalElapsed += time.dt;
 
 		var dir = new Vector2();
-		dir.x = Mathf.Cos(transform.eulerAngles.z);
-		dir.y = Mathf.Sin(transform.eulerAngles.z);
+		dir.x = Mathf.Cos(transform.eulerAngles.z * Mathf.Deg2Rad);
+		dir.y = Mathf.Sin(transform.eulerAngles.z * Mathf.Deg2Rad);
 
 		var coord = new Vector2();
 		coord.x = transform.position.x;
@@ -46,6 +51,7 @@ public class MoveBounce : Mover
 		if (coord.y > bottom && dir.y > 0)
 			dir.y = -dir.y;
 
+		transform.rotation = Quaternion.AngleAxis(Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg, Vector3.forward);
         transform.position += speed*time.dt*transform.right;
 	}
 }

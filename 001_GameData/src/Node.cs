@@ -172,7 +172,7 @@ public class Node : MonoBehaviour
             bool exists = false;
             for (int j = exitRoads.Length - 1; j >= 0; --j)
             {
-                if (exitRoads[j].from == this && exitRoads[j].to != null)
+                if (exitRoads[j].from == this && exitRoads[j].to == conn)
                 {
                     exists = true;
                     break;

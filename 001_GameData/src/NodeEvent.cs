@@ -85,7 +85,7 @@ public class NodeEvent : MonoBehaviour
                 }
                 for (int i = 0; i < opacities.Length; ++i)
                 {
-                    if (opacities[i].opacityController != null)
+                    if (opacities[i].opacityController != null || opacities[i] == oc)
                         continue;
                     EnsureOC(ref oc);
                     opacities[i].opacityController = oc;

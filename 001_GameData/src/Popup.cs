@@ -133,7 +133,7 @@ public abstract class Popup: MonoBehaviour, IAnimation
       _fadeTransform.position = new Vector3(0, 0, z);
     }
 
-    _fade.gameObject.layer = t.gameObject.layer;
+    _fade.gameObject.layer = t2.gameObject.layer;
     _fade.UpdateCamera();
   }
 

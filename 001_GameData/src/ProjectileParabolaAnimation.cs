@@ -99,7 +99,7 @@ public class ProjectileParabolaAnimation : AnimationBase
 			
 			t += Time.deltaTime;
 			
-			float tt = t / time;
+			float tt = Mathf.Min(t / time, 1f);
 			
 			pos = (Vector3) Utilities.Bezier(tt, origin, mid, destination);
 			pos.z = owner.tile.field.GetZForY(pos.y) - 10;

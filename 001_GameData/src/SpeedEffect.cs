@@ -46,9 +46,9 @@ public class SpeedEffect : CreatureStackEffectBuilder
 
             foreach (var cookie in cookies)
 			{
-                // Mathf.Max keeps speed from going down. Speed 4 with bonus -2 stays 4, and with
-                // bonus 3 it becomes 7.
-                attributes.speed = Mathf.Max(attributes.speed,attributes.speed + cookie.data.bonus);
+                // Mathf.Max keeps speed from going below zero. Speed 4 with bonus -2 becomes 2, and
+                // with bonus 3 it becomes 7.
+                attributes.speed = Mathf.Max(0,attributes.speed + cookie.data.bonus);
 
             }
 

@@ -11,6 +11,7 @@ public class TestTextureLoading : MonoBehaviour
 	{
 		tex = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 		tex.SetPixel(0, 0, Color.green);
+		tex.Apply();
 		
 		bg.texture = tex;
 	}

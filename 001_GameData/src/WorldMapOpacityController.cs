@@ -43,6 +43,18 @@ public class WorldMapOpacityController : PPOpacityController
 		base.Start();
 		_opacity = base.opacity;
 	}
+
+	// Deactivation stops the fade; showing the object again goes on with it.
+	void OnEnable()
+	{
+		if (_started && base.opacity != _opacity)
+			StartCoroutine(Animate());
+	}
+
+	void OnDisable()
+	{
+		_animating = false;
+	}
 	
 	IEnumerator Animate()
 	{

@@ -202,6 +202,7 @@ namespace UnityEngine
 		}
 
 		public void SetPixel(int x, int y, Color color) { }
+		public void Apply() { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		/// <summary>Takes the size from PNG/JPEG data; other data gives an 8x8 texture and false.</summary>

@@ -117,7 +117,7 @@ namespace GameData
 		}
 		
 		public float ArmyPower { get {
-			if( slotsDirty )
+			if( slotsDirty || AttributeLevels.IsDirty || AttributeBonuses.IsDirty || equippedItemsDirty )
 			{
 				armyPower = 0.0f;
 				for( int i = 0; i < SlotCount; ++i )
