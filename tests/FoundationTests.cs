@@ -34,6 +34,19 @@ public class FoundationTests : GameTest
 		EngineHost.RunSeconds(0.2f);
 		Assert.NotEqual(0, counter.frames);
 		Assert.Equal(1.2f, child.total, 2);
+
+		// an animation's last value may start the next one, which reuses the finished one's enumerator
+		var values = new System.Collections.Generic.List<float>();
+		counter.StartCoroutine(child.Animate(0f, 1f, 0.2f, v =>
+		{
+			if (v == 1f)
+			{
+				counter.StartCoroutine(child.Animate(10f, 20f, 0.2f, values.Add));
+			}
+		}));
+		EngineHost.RunSeconds(0.5f);
+		Assert.True(values.Count > 2);
+		Assert.Equal(20f, values[values.Count - 1]);
 	}
 
 	class Single : SingletonBehaviour<Single> { }
@@ -67,11 +80,14 @@ public class FoundationTests : GameTest
 	[Fact]
 	public void AutoReleaseManagerReleasesPooledObjectsAtTheNextFrame()
 	{
+		// the manager may run frames before anything is handed to it
+		Assert.NotNull(AutoReleaseManager.current);
 		EngineHost.Step();
 		var pooled = Pooled.Acquire(5).AutoRelease();
 		Assert.Equal(5, pooled.data);
 		EngineHost.Step();
 		Assert.Equal(-1, pooled.data);
 		Assert.Same(pooled, Pooled.Acquire(6));
+		NoErrors();
 	}
 }

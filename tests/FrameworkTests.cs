@@ -44,7 +44,8 @@ public class FrameworkTests : GameTest
 		Build.MainCamera();
 		var panel = Build.Obj("Panel").AddComponent<Receiver>();
 		var play = Build.SpriteButton("Play", panel.transform, -200f, 0f, init: b => b.SendMessageOnTap = true);
-		var ok = Build.Button("Ok", panel.transform, 200f, 0f, init: b => b.SendMessageOnTap = true);
+		// Ok holds its touch exclusively
+		var ok = Build.Button("Ok", panel.transform, 200f, 0f, init: b => b.SendMessageOnTap = b.exclusiveTouch = true);
 		var tapped = new List<string>();
 		play.Tap = ok.Tap = b => tapped.Add(b.name);
 		Tap(-200f, 0f);
@@ -203,6 +204,12 @@ public class FrameworkTests : GameTest
 		Assert.False(manager.IsRequested("Textures/Map"));
 		Assert.True(manager.IsRequested("Textures/Menu"));
 		Assert.NotSame(first, map.AcquireMaterial());
+
+		// A streaming texture whose file is missing fails, and the loader goes on with the next.
+		object missing;
+		manager.RequestTexture("Textures/Missing", PPTextureStorage.StreamingAsset, null, out missing);
+		EngineHost.Run(3);
+		Assert.Equal(PPTextureState.Error, manager.GetTextureState(missing));
 
 		// A downloaded texture is loading until the manager's loader has put it in place.
 		var file = Path.Combine(DataFolder, "banner.png");

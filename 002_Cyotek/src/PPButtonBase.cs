@@ -86,8 +86,8 @@ public abstract class PPButtonBase : MonoBehaviour
 	{
 		Gizmos.color = IsEnabled ? Color.yellow : Color.gray;
 		
-		var pos = this.transform.position;
-		var scale = this.transform.lossyScale;
+		var pos = base.transform.position;
+		var scale = base.transform.lossyScale;
 		var area = this.TouchArea;
 
 		Gizmos.DrawLine(new Vector3(pos.x + area.xMin * scale.x, pos.y + area.yMin * scale.y, pos.z), new Vector3(pos.x + area.xMax * scale.x, pos.y + area.yMin * scale.y, pos.z));

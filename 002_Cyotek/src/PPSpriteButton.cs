@@ -101,6 +101,7 @@ public class PPSpriteButton : PPButtonBase, IPPOpacityControllable
         {
             currentTouch.Release();
             currentTouch = null;
+            ChangeState(PPButtonState.Normal);
         }
 
         // Picks up IsEnabled changes made elsewhere, for example by a Tap handler in an earlier

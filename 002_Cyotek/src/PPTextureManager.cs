@@ -221,7 +221,19 @@ public class PPTextureManager : GlobalSingletonBehaviour<PPTextureManager>
 					{
 						_hashString.Append(hash[j].ToString("x2"));
 					}
-					byte[] data = File.ReadAllBytes(streamingTexturesPath + _hashString.ToString() + ".dat");
+					byte[] data;
+					try
+					{
+						data = File.ReadAllBytes(streamingTexturesPath + _hashString.ToString() + ".dat");
+					}
+					catch (System.Exception)
+					{
+						// A missing or unreadable file fails the texture, as a loader error does.
+						_hashString.Length = 0;
+						t.state = PPTextureState.Error;
+						_loading.RemoveAt(i);
+						break;
+					}
 					for (int j = 0; j < data.Length; j++)
 					{
 						data[j] ^= hash[j % hash.Length];
@@ -445,11 +457,12 @@ public class PPTextureManager : GlobalSingletonBehaviour<PPTextureManager>
 		{
 			// Use Unity's resource loader to load an asset.
 			t.texture = (Texture)Resources.Load(path, typeof(Texture));
-			t.state = PPTextureState.Loaded;
+			t.state = t.texture != null ? PPTextureState.Loaded : PPTextureState.Error;
 		}
 
 		t.storage = storage;
-		t.texture.name = path;
+		if (t.texture != null)
+			t.texture.name = path;
 		return t;
 	}
 
@@ -482,7 +495,7 @@ public class PPTextureManager : GlobalSingletonBehaviour<PPTextureManager>
 						t.listeners.RemoveAt(j);
 					}
 				}
-				if (immediately && t.refCount <= 0)
+				if ((immediately || t.requiresUnload) && t.refCount <= 0)
 				{
 					UnloadTexture(t);
 					_textures.RemoveAt(i);

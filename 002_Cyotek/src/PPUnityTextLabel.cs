@@ -51,6 +51,9 @@ public class PPUnityTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 			}
 			_colorChanged = true;
 			_color = value;
+			if(_started) {
+				RebuildText();
+			}
 		}
 	}
 
@@ -78,6 +81,9 @@ public class PPUnityTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 			}
 			_scaleChanged = true;
 			_scale = value;
+			if(_started) {
+				RebuildText();
+			}
 		}
 	}
 
@@ -90,6 +96,9 @@ public class PPUnityTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 			}
 			_offsetChanged = true;
 			_offset = value;
+			if(_started) {
+				RebuildText();
+			}
 		}
 	}
 

@@ -297,9 +297,12 @@ public class TimeController
             if (time >= AnimationTime)
             {
                 animateCache.Push(this);
-                if (Animation != null) 
-                    Animation(To);
+                // Cleared before the call: the callback may start a new Animate that takes this
+                // enumerator back from the cache.
+                var animation = Animation;
                 Animation = null;
+                if (animation != null) 
+                    animation(To);
                 return false;
             }
             if (Animation != null)

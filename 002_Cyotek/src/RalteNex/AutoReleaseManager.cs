@@ -29,6 +29,8 @@ namespace RalteNex
 
         void Update()
         {
+            if (_list == null)
+                return;
             for (int i = 0; i < _list.Count; i++)
             {
                 _list[i].Release();
