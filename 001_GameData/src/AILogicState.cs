@@ -157,6 +157,10 @@ public partial class AILogicState : BattleStateBase
                 {
                     moveTo = scene.field.GetTileAtIndex(moveToX, moveToY);
                 }
+                else
+                {
+                    moveTo = null;
+                }
                 if (moveTo != null)
                 {
                     scene.targetTile = moveTo;

@@ -285,7 +285,7 @@ partial class AILogicState
             mover.scriptData["memorizedTarget"] = target;
             if (debugAI)
             {
-                Debug.Log("Memorized: " + target.creature.name);
+                Debug.Log("Memorized: " + (target.creature != null ? target.creature.name : target.name));
             }
         }
         return realAction;

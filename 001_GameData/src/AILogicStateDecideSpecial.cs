@@ -201,7 +201,7 @@ partial class AILogicState
                         ActionBase def = at.stack.creature.GetDefaultAction();
                         if (def == null)
                         {
-                            return;
+                            continue;
                         }
                         def.UpdateState();
                         foreach (ActionTarget threat in def.EnumerateCreatureTargets())

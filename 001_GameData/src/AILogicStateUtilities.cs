@@ -45,6 +45,7 @@ partial class AILogicState
                     if (allyCheck(target.stack))
                     {
                         enemy += stack.count * stack.creature.metadata.leadership;
+                        break;
                     }
                 }
             }

@@ -42,6 +42,10 @@ public class AnimationSequence : PooledObject<AnimationSequence, object>
 		if (_currentEvents != null) {
 			_currentEvents.Clear();
 		}
+		if (_finishEvents != null) {
+			_finishEvents.Clear();
+		}
+		isFinished = false;
 		_lastFrameScanned = 0;
 	}
 

@@ -1399,6 +1399,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
                     var aniSequence = AnimationSequence.Acquire();
                     var cookie = holder.cookie;
                     if (cookie.roundProcessed == currentRound) {
+                        aniSequence.Release();
                         continue;
                     }
                     cookie.roundProcessed = currentRound;

@@ -218,6 +218,7 @@ public class Creature : MonoBehaviour
 	
 	public IAnimation SetDamaged()
 	{
+		GlobalSingletonBehaviour<PPSoundManager>.current.PlaySound(_damagedSound);
 		return SetAction(damagedAnimation);
 	}
 	
@@ -531,6 +532,7 @@ public class Creature : MonoBehaviour
 				
 				if (_movingTimeElapsed >= _movingPeriod)
 				{
+					GlobalSingletonBehaviour<PPSoundManager>.current.PlaySound(_movingSound);
 					while (_movingTimeElapsed >= _movingPeriod)
 					{
 						_movingTimeElapsed -= _movingPeriod;

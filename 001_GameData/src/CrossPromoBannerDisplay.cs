@@ -90,6 +90,8 @@ public class CrossPromoBannerDisplay: MonoBehaviour
       yield return null;
       
       _bannerMaterial = _banner.AcquireMaterial(_loader.customShader);
+      if (_bannerMaterial == null)
+        yield break;
       _bannerMaterial.RequireUnload();
     }
 

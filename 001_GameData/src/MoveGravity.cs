@@ -20,7 +20,7 @@ public class MoveGravity : Mover
 	    if (time.IsPaused)
 	        return;
 
-        totalElapsed = time.dt;
+        totalElapsed += time.dt;
 
 		// Velocity is updated before position, so each step moves with the new velocity.
 		Velocity += time.dt*Gravity;

@@ -92,6 +92,21 @@ public class PositionPulse : MonoBehaviour, IPPOpacityControllable
 		}
 	}
 
+	// Deactivation stops the pulse; showing the object again, while visible, goes on with it.
+	void OnEnable()
+	{
+		if (_easing != null && _visible && !_animating)
+		{
+			_animating = true;
+			StartCoroutine("Animate");
+		}
+	}
+
+	void OnDisable()
+	{
+		_animating = false;
+	}
+
 	IEnumerator Animate()
 	{
 		while (true)

@@ -79,7 +79,7 @@ public class ProjectileParabolaAnimation2 : AnimationBase
 			
 			t += Time.deltaTime;
 			
-			float tt = t / time;
+			float tt = Mathf.Min(t / time, 1f);
 			
 			projectileTransform.position = Utilities.Bezier(tt, startPosition, mid, endPosition);
 			

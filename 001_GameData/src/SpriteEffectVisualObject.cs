@@ -18,6 +18,8 @@ public class SpriteEffectVisualObject : EffectVisualObject
 	
 	public float disappearTime;
 
+	PPSpriteAnimationCookie _cookie;
+
 	// -----------------------------------------------------------------------
 
 	public override void StartVisualization(CreatureStack stack)
@@ -30,6 +32,11 @@ public class SpriteEffectVisualObject : EffectVisualObject
 	public override void StopVisualization(CreatureStack stack)
 	{
 		StopAllCoroutines();
+		if (_cookie != null)
+		{
+			_cookie.Release();
+			_cookie = null;
+		}
 		StartCoroutine("Hide");
 	}
 
@@ -43,17 +50,18 @@ public class SpriteEffectVisualObject : EffectVisualObject
         sprite.Play(appearAnimation);
 
 	    // If the sprite returns no cookie, the persistent animation starts right away.
-	    var cookie = sprite.GetCookie();
+	    var cookie = _cookie = sprite.GetCookie();
 	    if (cookie != null)
 	    {
             // The cookie is retained while this coroutine waits on it and released after
-            // isFinished becomes true.
+            // isFinished becomes true, or by StopVisualization if that comes first.
             cookie.Retain();
             while (!cookie.isFinished)
 	        {
                 yield return null;
 	        }
 	        cookie.Release();
+	        _cookie = null;
 	    }
         sprite.Play(persistentAnimation);
 	}

@@ -81,6 +81,7 @@ public class TargetParticleAnimation : AnimationBase
 	
 	public override void Play()
 	{
+		_origin = transform.position;
 		if ((particles == null && particleReferences == null) || target == null)
 		{
 			return;
@@ -90,7 +91,6 @@ public class TargetParticleAnimation : AnimationBase
 		position.x += offset.x;
 		position.y += offset.y;
 		position.z = target.field.GetZForY(position.y) - 5.0f;
-		_origin = transform.position;
 		transform.position = position;
 		
 		if (particles != null)
