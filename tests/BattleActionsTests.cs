@@ -395,7 +395,7 @@ public class BattleActionsTests : BattleTest
 		}
 		// a death outside any animation sequence leaves the body on its tile at once
 		var pyro = Stack("Pyro");
-		pyro.TakeActionDamage(null, null, new ActionDamage { minValue = 1000, maxValue = 1000, type = ActionDamageType.Raw }, 1f, null);
+		Kill(pyro, null);
 		Assert.Contains(pyro, pyro.tile.deadCreatures);
 		NoErrors();
 	}
@@ -482,7 +482,7 @@ public class BattleActionsTests : BattleTest
 		{
 			foreach (var enemy in Stacks.Where(e => e.player.side == PlayerSide.Enemy && !e.isDead).ToList())
 			{
-				enemy.TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+				Kill(enemy, AnimationSequence.Acquire());
 			}
 			Run("wait 2");
 		}

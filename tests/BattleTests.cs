@@ -75,6 +75,12 @@ public abstract class BattleTest : GameTest
 		return Current;
 	}
 
+	/// <summary>Kills <paramref name="stack"/> with raw damage; <paramref name="sequence"/> watches its death (none: it dies at once).</summary>
+	protected static void Kill(CreatureStack stack, AnimationSequence sequence)
+	{
+		stack.TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, sequence);
+	}
+
 	/// <summary>Puts <paramref name="stack"/> on <paramref name="tile"/> (as a move would end).</summary>
 	protected static void Place(CreatureStack stack, FieldTile tile)
 	{
@@ -520,17 +526,18 @@ public class BattleTests : BattleTest
 		// left with its necromancers and mages, who can shoot the footmen that can't reach them yet
 		foreach (var name in new[] { "Golem", "Pyro", "Skeleton", "Healer" })
 		{
-			Stack(name).TakeActionDamage(null, null, new ActionDamage { minValue = 10000, maxValue = 10000, type = ActionDamageType.Raw }, 1f, AnimationSequence.Acquire());
+			Kill(Stack(name), AnimationSequence.Acquire());
 		}
+		System.Func<LogEntry, bool> decision = e => e.Message == "Offensive" || e.Message == "Defensive";
 		AILogicState.debugAI = true;
 		try
 		{
-			DefendUntil(() => EngineHost.Log.Any(e => e.Message == "Offensive" || e.Message == "Defensive"));
+			DefendUntil(() => EngineHost.Log.Any(decision));
 		}
 		finally
 		{
 			AILogicState.debugAI = false;
 		}
-		Assert.Equal("Defensive", EngineHost.Log.First(e => e.Message == "Offensive" || e.Message == "Defensive").Message);
+		Assert.Equal("Defensive", EngineHost.Log.First(decision).Message);
 	}
 }
