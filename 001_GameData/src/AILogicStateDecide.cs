@@ -261,8 +261,7 @@ partial class AILogicState
                     }
                     if (action != null)
                     {
-                        FieldTile from;
-                        int dist = action.GetDistanceToAct(pa.target, out from);
+                        int dist = action.GetDistanceToAct(pa.target, out _);
                         if (dist != 0)
                         {
                             _possibleActions.RemoveAt(i);

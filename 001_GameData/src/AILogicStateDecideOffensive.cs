@@ -290,8 +290,7 @@ partial class AILogicState
                     continue;
                 }
                 int needToMove = 100;
-                FieldTile from;
-                int dist2 = targetDefault.GetDistanceToAct(s.tile, out from);
+                int dist2 = targetDefault.GetDistanceToAct(s.tile, out _);
                 CreatureAttributes attr = target.GetEffectiveAttributes();
                 if (dist2 >= 0 && attr.speed > 0)
                 {

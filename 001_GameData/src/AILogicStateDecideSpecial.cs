@@ -124,8 +124,7 @@ partial class AILogicState
                 int speed = _moverActionPoints + ((BurstEffect)targetTeamBuff.effect).speedBonus;
                 foreach (CreatureStack stack in _enemies)
                 {
-                    FieldTile from;
-                    int dist = d.GetDistanceToAct(stack.tile, out from);
+                    int dist = d.GetDistanceToAct(stack.tile, out _);
                     if (dist >= 0 && dist < speed)
                     {
                         priority = 500;
@@ -140,8 +139,7 @@ partial class AILogicState
                 int speed = _moverActionPoints + ((SpeedEffect)targetTeamBuff.effect).bonus;
                 foreach (CreatureStack stack in _enemies)
                 {
-                    FieldTile from;
-                    int dist = d.GetDistanceToAct(stack.tile, out from);
+                    int dist = d.GetDistanceToAct(stack.tile, out _);
                     if (dist >= 0 && dist < speed)
                     {
                         priority = 500;
@@ -164,8 +162,7 @@ partial class AILogicState
                     int speed = Mathf.Max(1, _moverActionPoints - ((GolemDefenseEffect)targetTeamBuff.effect).speedPenalty);
                     foreach (CreatureStack stack in _enemies)
                     {
-                        FieldTile from;
-                        int dist = d.GetDistanceToAct(stack.tile, out from);
+                        int dist = d.GetDistanceToAct(stack.tile, out _);
                         if (dist >= 0 && (dist < speed || stack.tile.creature != null && stack.tile.creature.creature.isShooter && dist == speed))
                         {
                             priority = 500;

@@ -107,8 +107,7 @@ public class ActionMelee : CreatureAction
         int dist = 0;
         if (owner != null)
         {
-            FieldTile from;
-            dist = GetDistanceToAct(target, out from);
+            dist = GetDistanceToAct(target, out _);
             if (dist < 0 || (dist > 0 && dist >= owner.GetActionPoints())) return ActionTargetCheckInfo.None;
             side = owner.player;
         }

@@ -4,8 +4,7 @@ public abstract class AnimationBase : MonoBehaviour, IAnimation
 {
     public static AnimationBase GetAnimation(AnimationBase component)
     {
-        var dummy = false;
-        return GetAnimation(component, out dummy);
+        return GetAnimation(component, out _);
     }
 
     public static AnimationBase GetAnimation(AnimationBase component, out bool instantiated)
