@@ -43,7 +43,7 @@ public class ActionBuff : CreatureAction
         {
             IntVector2 bfsTile = utilityMap.queue.Dequeue();
             int tileH = -utilityMap.map[bfsTile.x, bfsTile.y].value - 1;
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < Utilities.DirectionCount; i++)
             {
                 IntVector2 testTile = bfsTile + Utilities.Directions[i];
                 FieldTile test = battle.field.GetTileAtIndex(testTile);
@@ -72,7 +72,7 @@ public class ActionBuff : CreatureAction
             while (h == -1 && utilityMap.queue.Count > 0)
             {
                 IntVector2 bfsTile = utilityMap.queue.Dequeue();
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Utilities.DirectionCount; i++)
                 {
                     IntVector2 testTile = bfsTile + Utilities.Directions[i];
                     FieldTile test = battle.field.GetTileAtIndex(testTile);

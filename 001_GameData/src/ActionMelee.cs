@@ -69,7 +69,7 @@ public class ActionMelee : CreatureAction
         while (utilityMap.queue.Count > 0)
         {
             IntVector2 bfsTile = utilityMap.queue.Dequeue();
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < Utilities.DirectionCount; i++)
             {
                 IntVector2 testTile = bfsTile + Utilities.Directions[i];
                 FieldTile test = battle.field.GetTileAtIndex(testTile);

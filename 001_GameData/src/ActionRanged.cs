@@ -119,7 +119,7 @@ public class ActionRanged : CreatureAction {
     map.queue.Enqueue(new IntVector2(start.tileX, start.tileY));
     while(map.queue.Count > 0) {
       IntVector2 index = map.queue.Dequeue();
-      for (int i = 0; i < 6; ++i) {
+      for (int i = 0; i < Utilities.DirectionCount; ++i) {
         IntVector2 next = index + Utilities.Directions[i];
         FieldTile nextTile = scene.field.GetTileAtIndex(next);
         if (nextTile == tile) {
@@ -153,7 +153,7 @@ public class ActionRanged : CreatureAction {
       while (map.queue.Count > 0) {
         IntVector2 index = map.queue.Dequeue();
         int value = -map.map[index.x, index.y].value - 2 + 1;
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < Utilities.DirectionCount; ++i) {
           IntVector2 next = index + Utilities.Directions[i];
           var nextTile = scene.field.GetTileAtIndex(next);
           if (nextTile == null || map.map[next.x, next.y].value < 0)
@@ -171,7 +171,7 @@ public class ActionRanged : CreatureAction {
         if (stack.isDead || stack.player == owner.player)
           continue;
         var tilep = new IntVector2(stack.tile.tileX, stack.tile.tileY);
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < Utilities.DirectionCount; ++i) {
           IntVector2 next = tilep + Utilities.Directions[i];
           var nextTile = scene.field.GetTileAtIndex(next);
           if (nextTile == null)
@@ -197,7 +197,7 @@ public class ActionRanged : CreatureAction {
 
       while (result == -1 && map.queue.Count > 0) {
         var index = map.queue.Dequeue();
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < Utilities.DirectionCount; ++i) {
           var next = index + Utilities.Directions[i];
           var nextTile = scene.field.GetTileAtIndex(next);
           if (nextTile == null || !nextTile.isPassableThrough || map.map[next.x, next.y].marked)
@@ -235,7 +235,7 @@ public class ActionRanged : CreatureAction {
     if (_inProximity && proximity == ActionRangedProximity.Melee) {
       var diff = new IntVector2(target.tileX - owner.tile.tileX, target.tileY - owner.tile.tileY);
       bool availableTarget = false;
-      for (int i = 0; i < 6; ++i) {
+      for (int i = 0; i < Utilities.DirectionCount; ++i) {
         if (diff == Utilities.Directions[i]) {
           availableTarget = true;
           break;

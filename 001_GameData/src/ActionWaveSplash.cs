@@ -45,7 +45,7 @@ public class ActionWaveSplash : CreatureAction {
       }
 
       if (tileRadius < radius) {
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < Utilities.DirectionCount; ++i) {
           IntVector2 tmpPos = pos + Utilities.Directions[i];
           FieldTile tmpTile = targetTile.field.GetTileAtIndex(tmpPos.x, tmpPos.y);
           if (tmpTile != null && !map.map[tmpPos.x, tmpPos.y].marked) {
