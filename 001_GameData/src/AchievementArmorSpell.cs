@@ -10,6 +10,6 @@ public class AchievementArmorSpell : MonoBehaviour
             GameData.Save.Current.Progress.armorUsed++;
             GameData.Save.Current.Store();
         }
-        AchievementManager.ReportAchievement("defense", GameData.Save.Current.Progress.armorUsed >= Usages ? 1f : GameData.Save.Current.Progress.armorUsed / 10f);
+        AchievementManager.ReportAchievement("defense", GameData.Save.Current.Progress.armorUsed >= Usages ? 1f : GameData.Save.Current.Progress.armorUsed / (float)Usages);
     }
 }

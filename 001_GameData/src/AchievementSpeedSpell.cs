@@ -10,6 +10,6 @@ public class AchievementSpeedSpell : MonoBehaviour
             GameData.Save.Current.Progress.speedUsed++;
             GameData.Save.Current.Store();
         }
-        AchievementManager.ReportAchievement("speed", GameData.Save.Current.Progress.speedUsed >= Usages ? 1f : GameData.Save.Current.Progress.speedUsed / 10f);
+        AchievementManager.ReportAchievement("speed", GameData.Save.Current.Progress.speedUsed >= Usages ? 1f : GameData.Save.Current.Progress.speedUsed / (float)Usages);
     }
 }

@@ -17,7 +17,7 @@ public static class AchievmentHelper
         }
         AchievementManager.ReportAchievement("chest");
         if (GameData.Save.Current.Progress.chestsPicked < ChestsToPick)
-            AchievementManager.ReportAchievement("chest_3", GameData.Save.Current.Progress.chestsPicked / 3f);
+            AchievementManager.ReportAchievement("chest_3", GameData.Save.Current.Progress.chestsPicked / (float)ChestsToPick);
         else
             AchievementManager.ReportAchievement("chest_3");
     }
@@ -36,7 +36,7 @@ public static class AchievmentHelper
         if (learned >= SkillsToLearn)
             AchievementManager.ReportAchievement("skill_2");
         else
-            AchievementManager.ReportAchievement("skill_2", learned / 2f);
+            AchievementManager.ReportAchievement("skill_2", learned / (float)SkillsToLearn);
         if (learned >= GameData.Flags.Abilities.Length)
             AchievementManager.ReportAchievement("skill_3");
         else
