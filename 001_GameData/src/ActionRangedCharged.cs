@@ -55,7 +55,7 @@ public class ActionRangedCharged : ActionRanged {
   public override float GetAverageDamage(CreatureStack enemy) {
     var data = CreatureStack.CalculateDamageData(enemy, owner, this, damage, 1f);
     float average = 0.5f * (data.minValue + data.maxValue);
-    const float criticalPercent = 0.5f;
-    return (1f + damage.criticalPercent * 0.01f * criticalPercent) * average;
+    const float criticalBonus = 0.5f;
+    return (1f + damage.criticalPercent * 0.01f * criticalBonus) * average;
   }
 }
