@@ -36,8 +36,8 @@ partial class AILogicState
         ActionHeal heal;
         ActionRanged ranged;
         ActionMelee melee;
-        ActionBuff targetTeamBuff;
-        ActionBuffMass holidaySpell;
+        ActionBuff buff;
+        ActionBuffMass massBuff;
 
         if ((heal = action as ActionHeal) != null)
         {
@@ -101,12 +101,12 @@ partial class AILogicState
                 }
             }
         }
-        else if ((targetTeamBuff = action as ActionBuff) != null)
+        else if ((buff = action as ActionBuff) != null)
         {
-            if (targetTeamBuff.className == "PyroBurn")
+            if (buff.className == "PyroBurn")
             {
                 float priority1 = -1f;
-                foreach (ActionTarget at in targetTeamBuff.EnumerateCreatureTargets())
+                foreach (ActionTarget at in buff.EnumerateCreatureTargets())
                 {
                     PriorityPair value = CalculateTargetPriority(action, at.stack, null);
                     if (value.value > priority1)
@@ -118,10 +118,10 @@ partial class AILogicState
                     }
                 }
             }
-            else if (targetTeamBuff.className == "MercenaryBurst")
+            else if (buff.className == "MercenaryBurst")
             {
                 ActionBase d = _mover.creature.GetDefaultAction();
-                int speed = _moverActionPoints + ((BurstEffect)targetTeamBuff.effect).speedBonus;
+                int speed = _moverActionPoints + ((BurstEffect)buff.effect).speedBonus;
                 foreach (CreatureStack stack in _enemies)
                 {
                     int dist = d.GetDistanceToAct(stack.tile, out _);
@@ -133,10 +133,10 @@ partial class AILogicState
                     }
                 }
             }
-            else if (targetTeamBuff.className == "GoblinBoot")
+            else if (buff.className == "GoblinBoot")
             {
                 ActionBase d = _mover.creature.GetDefaultAction();
-                int speed = _moverActionPoints + ((SpeedEffect)targetTeamBuff.effect).bonus;
+                int speed = _moverActionPoints + ((SpeedEffect)buff.effect).bonus;
                 foreach (CreatureStack stack in _enemies)
                 {
                     int dist = d.GetDistanceToAct(stack.tile, out _);
@@ -148,7 +148,7 @@ partial class AILogicState
                     }
                 }
             }
-            else if (targetTeamBuff.className == "GolemSnowFrozenSkin")
+            else if (buff.className == "GolemSnowFrozenSkin")
             {
                 if (_mover.consequentDamagesTaken >= 2)
                 {
@@ -159,7 +159,7 @@ partial class AILogicState
                 else if (_moverAttributes.effectiveSpeed > 0)
                 {
                     ActionBase d = _mover.creature.GetDefaultAction();
-                    int speed = Mathf.Max(1, _moverActionPoints - ((GolemDefenseEffect)targetTeamBuff.effect).speedPenalty);
+                    int speed = Mathf.Max(1, _moverActionPoints - ((GolemDefenseEffect)buff.effect).speedPenalty);
                     foreach (CreatureStack stack in _enemies)
                     {
                         int dist = d.GetDistanceToAct(stack.tile, out _);
@@ -172,10 +172,10 @@ partial class AILogicState
                     }
                 }
             }
-            else if (targetTeamBuff.className == "Freeze")
+            else if (buff.className == "Freeze")
             {
                 int effect = 0, power = 0;
-                foreach (ActionTarget at in targetTeamBuff.EnumerateCreatureTargets())
+                foreach (ActionTarget at in buff.EnumerateCreatureTargets())
                 {
                     if (at.stack.GetEffectiveAttributes().effectiveSpeed == 0)
                     {
@@ -238,11 +238,11 @@ partial class AILogicState
                 }
             }
         }
-        else if ((holidaySpell = action as ActionBuffMass) != null)
+        else if ((massBuff = action as ActionBuffMass) != null)
         {
-            if (_mover.creature.metadata.className == "ArcherBandit" && holidaySpell.className == "Whistle")
+            if (_mover.creature.metadata.className == "ArcherBandit" && massBuff.className == "Whistle")
             {
-                ActionBuffAll all = (ActionBuffAll)holidaySpell;
+                ActionBuffAll all = (ActionBuffAll)massBuff;
                 int todo = 0;
                 for (int r = 0; r < _mover.player.aliveArmy.Count; r++)
                 {
@@ -282,7 +282,7 @@ partial class AILogicState
                     }
                 }
             }
-            else if (_mover.creature.metadata.className == "WulfLeader" && holidaySpell.className == "Howl")
+            else if (_mover.creature.metadata.className == "WulfLeader" && massBuff.className == "Howl")
             {
                 priority = 500;
                 useAt = _mover.tile;
