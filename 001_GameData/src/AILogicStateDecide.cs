@@ -57,7 +57,7 @@ partial class AILogicState
             Debug.Log(offensive ? "Offensive" : "Defensive");
         }
 
-        int effectiveTotalPower = 0, effectiveEnemyPower = 0;
+        int effectiveAllyPower = 0, effectiveEnemyPower = 0;
         foreach (CreatureStack stack in scene.totalCreatures)
         {
             if (stack.isDead)
@@ -66,20 +66,20 @@ partial class AILogicState
             }
             if (IsAlly(stack))
             {
-                effectiveTotalPower += stack.count * stack.creature.metadata.leadership;
+                effectiveAllyPower += stack.count * stack.creature.metadata.leadership;
             }
             if (IsEnemy(stack))
             {
                 effectiveEnemyPower += stack.count * stack.creature.metadata.leadership;
             }
         }
-        if (effectiveEnemyPower > 2 * effectiveTotalPower)
+        if (effectiveEnemyPower > 2 * effectiveAllyPower)
         {
             offensive = true;
         }
 
         _wait = true;
-        if (effectiveEnemyPower < 0.8f * effectiveTotalPower || Random.value < 0.6f)
+        if (effectiveEnemyPower < 0.8f * effectiveAllyPower || Random.value < 0.6f)
         {
             _wait = false;
         }
