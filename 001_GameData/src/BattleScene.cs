@@ -624,11 +624,11 @@ public class BattleScene : SingletonBehaviour<BattleScene>
             cookie.count = count;
         }
         var owner = currentStack;
-        if ((UnityEngine.Object)owner == null) {
+        if (owner == null) {
             Debug.LogError("No turn owner for effect is available");
             return null;
         }
-        if ((UnityEngine.Object)target == null || target.isDead) {
+        if (target == null || target.isDead) {
             return null;
         }
         if (target.effects == null) {
@@ -698,15 +698,15 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     public CreatureStack InstantiateCreature(Creature creature, Player player, FieldTile tile, int count)
     {
 
-        if ((UnityEngine.Object)creature == null) {
+        if (creature == null) {
             Debug.LogError("Invalid creature");
             return null;
         }
-        if ((UnityEngine.Object)player == null) {
+        if (player == null) {
             Debug.LogError("Invalid player");
             return null;
         }
-        if ((UnityEngine.Object)tile == null || !tile.IsFreeForCreature(creature)) {
+        if (tile == null || !tile.IsFreeForCreature(creature)) {
             Debug.LogError("Invalid target tile");
             return null;
         }
@@ -714,7 +714,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
         var instance = (Creature)Instantiate(creature);
         var stackBuilder = instance.GetComponent<CreatureStackBuilderBase>();
-        if ((UnityEngine.Object)stackBuilder != null) {
+        if (stackBuilder != null) {
             Destroy(stackBuilder);
         }
         var container = new GameObject();
@@ -735,11 +735,11 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
     public bool PlaceObject(Placeable placeable, FieldTile tile)
     {
-        if ((UnityEngine.Object)placeable == null) {
+        if (placeable == null) {
             Debug.LogError("Invalid placeable");
             return false;
         }
-        if ((UnityEngine.Object)tile == null || !tile.IsFreeFor(placeable)) {
+        if (tile == null || !tile.IsFreeFor(placeable)) {
             Debug.LogError("Invalid target tile");
             return false;
         }
@@ -1958,7 +1958,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
     void InitializeCreature(CreatureStack stack)
     {
-        if ((PlayerSide)stack.player.side == PlayerSide.Player) {
+        if (stack.player.side == PlayerSide.Player) {
             if (stack.effects == null) {
                 stack.effects = new List<CreatureStackEffect>(3);
             }
