@@ -1314,8 +1314,8 @@ public class BattleScene : SingletonBehaviour<BattleScene>
                 configurationChange++;
                 if (currentAction.CanProvokeRetaliation() && (currentAction.owner != null && currentAction.owner == currentStack) &&
                     (p != null && !p.isDead) &&
-                    !RalteNex.ElementaryTypeExtensions.Bool((RalteNex.ElementaryType)currentStack.GetEffectiveAttributes().custom, "noEnemyRetaliation", false) &&
-                    !RalteNex.ElementaryTypeExtensions.Bool((RalteNex.ElementaryType)p.GetEffectiveAttributes().custom, "skipTurn", false) &&
+                    !currentStack.GetEffectiveAttributes().custom.Bool("noEnemyRetaliation", false) &&
+                    !p.GetEffectiveAttributes().custom.Bool("skipTurn", false) &&
                     !currentStack.isDead) {
                     var retaliateAction = p.Retaliate(currentStack);
                     if (retaliateAction != null) {
@@ -1495,7 +1495,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
                     continue;
                 }
                 //killed or does effect skip the turn
-                if (RalteNex.ElementaryTypeExtensions.Bool((RalteNex.ElementaryType)currentStack.GetEffectiveAttributes().custom, "skipTurn", false)) {
+                if (currentStack.GetEffectiveAttributes().custom.Bool("skipTurn", false)) {
                     currentStack.actionPointsSpent = currentStack.GetEffectiveAttributes().effectiveSpeed;
                     initiativeLine.Remove(stack);
                     currentStack.hasFinishedTurn = true;
