@@ -332,9 +332,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     /// <returns>Calculated distance</returns>
     public int GetDistance(int x0, int y0, int x1, int y1, bool countImpassable)
     {
-        var xd = 0;
-        var yd = 0;
-        return GetDistance(x0, y0, x1, y1, out xd, out yd, countImpassable);
+        return GetDistance(x0, y0, x1, y1, out _, out _, countImpassable);
     }
 
     public int GetDistance(int x0, int y0, int x1, int y1, out int xBefore, out int yBefore, bool countImpassable)
@@ -1114,8 +1112,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     void DisableBottomButtons()
     {
         specialButton.isDisabled = true;
-        YieldInstruction yi;
-        specialButton.Refresh(out yi);
+        specialButton.Refresh(out _);
         defenseButton.IsEnabled = false;
         waitButton.IsEnabled = false;
         rageButton.Disable();
