@@ -447,15 +447,15 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     public void ShowHealing(CreatureStack stack, int from, int value,
                             AnimationSequence animations)
     {
-        var effectiveExtraHitPoints = stack.GetEffectiveAttributes().maxHitPoints;
-        from = Mathf.Clamp(from, 0, effectiveExtraHitPoints);
-        var to = Mathf.Clamp(from + value, 0, effectiveExtraHitPoints);
+        var maxHitPoints = stack.GetEffectiveAttributes().maxHitPoints;
+        from = Mathf.Clamp(from, 0, maxHitPoints);
+        var to = Mathf.Clamp(from + value, 0, maxHitPoints);
         value = to - from;
         if (value > 0) {
             var animation = (CreatureHitAnimation)Instantiate(creatureHitAnimationPrototype);
             animation.Configure(stack,
-                                (float) from / effectiveExtraHitPoints,
-                                (float) to / effectiveExtraHitPoints, false);
+                                (float) from / maxHitPoints,
+                                (float) to / maxHitPoints, false);
             animations.Monitor(animation);
             animation.Play();
         }
@@ -486,16 +486,16 @@ public class BattleScene : SingletonBehaviour<BattleScene>
     /// <param name="animations">Animation sequence, which is used to track when animations are finished</param>
     public void ShowDamage(CreatureStack stack, int from, int to, bool critical, AnimationSequence animations)
     {
-        var effectiveExtraHitPoints = stack.GetEffectiveAttributes().maxHitPoints;
-        from = Mathf.Clamp(from, 0, effectiveExtraHitPoints);
-        to = Mathf.Clamp(to, 0, effectiveExtraHitPoints);
+        var maxHitPoints = stack.GetEffectiveAttributes().maxHitPoints;
+        from = Mathf.Clamp(from, 0, maxHitPoints);
+        to = Mathf.Clamp(to, 0, maxHitPoints);
         if (from <= to) {
             return;
         }
         var animation = (CreatureHitAnimation)Instantiate(creatureHitAnimationPrototype);
         animation.Configure(stack,
-                            (float) from / effectiveExtraHitPoints,
-                            (float) to / effectiveExtraHitPoints, false);
+                            (float) from / maxHitPoints,
+                            (float) to / maxHitPoints, false);
         animations.Monitor(animation);
         animation.Play();
     }
