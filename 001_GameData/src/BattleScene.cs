@@ -1962,7 +1962,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
             stack.effects.Add(new PlayerAttributesEffect());
         }
 
-        for (var i = 0; i < 4; ++i) {
+        for (var i = 0; i < GameData.Player.ItemSlotCount; ++i) {
             var item = GameData.Save.Current.Player.GetEquippedItem((GameData.PlayerItemSlot)i);
             if (item == null) {
                 continue;
