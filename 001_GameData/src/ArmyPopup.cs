@@ -34,8 +34,8 @@ public class ArmyPopup : Popup
 	{
 		GameData.Player player = GameData.Save.Current.Player;
 
-		_smallSlots = new ArmyPopupUnitSmall[5];
-		for (int i = 0; i < 5; i++)
+		_smallSlots = new ArmyPopupUnitSmall[GameData.Player.SlotCount];
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			ArmyPopupUnitSmall unit = (ArmyPopupUnitSmall)Instantiate(smallSlotPrototype, smallSlots[i].position, Quaternion.identity);
 			unit.opacityController.opacityController = opacityController;
@@ -105,21 +105,21 @@ public class ArmyPopup : Popup
 			else if (firstUnlocked < 0 && Mathf.Min(army.Creature.maxCreatures, army.Count) > 0)
 				firstUnlocked = i;
 		}
-		if (firstUnlocked < 0 || unlockedInactive < 5)
+		if (firstUnlocked < 0 || unlockedInactive < GameData.Player.SlotCount)
 			return;
 
 		int totalActiveStars = 0;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			GameData.PlayerArmy army = player.GetEquippedArmy(i);
 			if (army != null)
 				totalActiveStars += army.Creature.level;
 		}
-		int minStars = totalActiveStars + player.AvailableArmy[firstUnlocked].Creature.level - 15;
+		int minStars = totalActiveStars + player.AvailableArmy[firstUnlocked].Creature.level - GameData.Player.MaxStars;
 
 		int firstActive = -1;
 		int firstActiveLevel = 0;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			GameData.PlayerArmy army = player.GetEquippedArmy(i);
 			if (army != null && army.Creature.level >= minStars)
@@ -143,7 +143,7 @@ public class ArmyPopup : Popup
 	{
 		GameData.Player player = GameData.Save.Current.Player;
 		int equippedCount = 0;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			if (player.GetEquippedArmy(i) != null)
 				equippedCount += 1;
@@ -174,13 +174,13 @@ public class ArmyPopup : Popup
 	{
 		GameData.Player player = GameData.Save.Current.Player;
 		int totalStars = 0;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			GameData.PlayerArmy army = player.GetEquippedArmy(i);
 			if (army != null && army.Creature != null)
 				totalStars += army.Creature.level;
 		}
-		starCount.text = totalStars.ToString() + "/" + 15.ToString();
+		starCount.text = totalStars.ToString() + "/" + GameData.Player.MaxStars.ToString();
 		
 		for (int i = 0; i < _bigSlots.Length; i++)
 		{
@@ -229,7 +229,7 @@ public class ArmyPopup : Popup
 
 		int emptySlot = -1;
 		int totalStars = 0;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < GameData.Player.SlotCount; i++)
 		{
 			GameData.PlayerArmy oldArmy = player.GetEquippedArmy(i);
 			if (oldArmy == null && emptySlot < 0)
@@ -241,9 +241,9 @@ public class ArmyPopup : Popup
 
 		if (emptySlot < 0)
 			return;
-		if (totalStars > 15)
+		if (totalStars > GameData.Player.MaxStars)
 		{
-			InfoPopup info = SingletonBehaviour<WorldMap>.current.MakeInfo(Localization.GetMessage("Popups.TooManyStars.Title"), string.Format(Localization.GetMessage("Popups.TooManyStars.Text"), totalStars.ToString(), 15.ToString()), GetComponent<PPSprite>().spriteBundle, starSprite);
+			InfoPopup info = SingletonBehaviour<WorldMap>.current.MakeInfo(Localization.GetMessage("Popups.TooManyStars.Title"), string.Format(Localization.GetMessage("Popups.TooManyStars.Text"), totalStars.ToString(), GameData.Player.MaxStars.ToString()), GetComponent<PPSprite>().spriteBundle, starSprite);
 			Vector3 pos = transform.position;
 			pos.z -= 7;
 			info.transform.position = pos;
