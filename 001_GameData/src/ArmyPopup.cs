@@ -94,18 +94,18 @@ public class ArmyPopup : Popup
 
 		GameData.Player player = GameData.Save.Current.Player;
 
-		int unlockedInactive = 0;
+		int equippedCount = 0;
 
 		int firstUnlocked = -1;
 		for (int i = 0; i < _bigSlots.Length; i++)
 		{
 			GameData.PlayerArmy army = player.AvailableArmy[i];
 			if (player.IsArmyEquipped(army))
-				unlockedInactive++;
+				equippedCount++;
 			else if (firstUnlocked < 0 && Mathf.Min(army.Creature.maxCreatures, army.Count) > 0)
 				firstUnlocked = i;
 		}
-		if (firstUnlocked < 0 || unlockedInactive < GameData.Player.SlotCount)
+		if (firstUnlocked < 0 || equippedCount < GameData.Player.SlotCount)
 			return;
 
 		int totalActiveStars = 0;
