@@ -266,7 +266,7 @@ public class BattleEndPopup : Popup
 
 		time = 0f;
 		startCoins = coins;
-		int startCoins2 = 0;
+		int recoveryCoins = 0;
 		int startCheckSlot = 0;
 
 		while (time < totalTime)
@@ -283,10 +283,10 @@ public class BattleEndPopup : Popup
 
 			newCoins = PPUtilities.LerpInt(0, BattleResult.goldMinus, t);
 
-			if (newCoins != startCoins2)
+			if (newCoins != recoveryCoins)
 			{
-				startCoins2 = newCoins;
-				recoveryText.text = (-startCoins2).ToString();
+				recoveryCoins = newCoins;
+				recoveryText.text = (-recoveryCoins).ToString();
 			}
 
 			while (startCheckSlot < _userSlots.Count)
@@ -306,7 +306,7 @@ public class BattleEndPopup : Popup
 			goldText.text = BattleResult.gold.ToString();
 		}
 
-		if (startCoins2 != BattleResult.goldMinus)
+		if (recoveryCoins != BattleResult.goldMinus)
 		{
 			recoveryText.text = (-BattleResult.goldMinus).ToString();
 		}
