@@ -228,7 +228,7 @@ public class BattleTutorial {
         bool _skipTurnStart;
 
         public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done) {
-            if ((int)phase >= 10 && (int)phase < 11 && !_set) {
+            if (phase >= BattleTutorialPhase.ActionEnd && phase < BattleTutorialPhase.TurnEnd && !_set) {
                 _skipTurnStart = true;
                 done = false;
                 return false;
@@ -261,12 +261,12 @@ public class BattleTutorial {
         bool _skipTurnStart;
 
         public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done) {
-            if ((int)phase > 8 && (int)phase < 11 && !_set) {
+            if (phase > BattleTutorialPhase.SelectEnd && phase < BattleTutorialPhase.TurnEnd && !_set) {
                 _skipTurnStart = true;
                 done = false;
                 return false;
             }
-            if ((phase == BattleTutorialPhase.TurnStart && !_skipTurnStart) || ((int)phase > 3 && (int)phase < 8) || ((int)phase > 8 && (int)phase < 10 && _set)) {
+            if ((phase == BattleTutorialPhase.TurnStart && !_skipTurnStart) || (phase > BattleTutorialPhase.TurnStart && phase < BattleTutorialPhase.SelectEnd) || (phase > BattleTutorialPhase.SelectEnd && phase < BattleTutorialPhase.ActionEnd && _set)) {
                 done = false;
                 return false;
             }
