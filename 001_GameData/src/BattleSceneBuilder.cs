@@ -26,7 +26,7 @@ public class BattleSceneBuilder : MonoBehaviour {
 
         {
             Vector3 p = field.transform.position;
-            p.z = 145;
+            p.z = BattleMapLayers.Tiles;
             field.transform.position = p;
         }
         var save = Save.Current;
@@ -52,8 +52,8 @@ public class BattleSceneBuilder : MonoBehaviour {
             player.maxRage = 10 + spirit * 2;
             player.rage = spirit;
 
-            player.availableSpells = new Spell[5];
-            for (int i = 0; i < 5; ++i) {
+            player.availableSpells = new Spell[GameData.Player.SpellCount];
+            for (int i = 0; i < GameData.Player.SpellCount; ++i) {
                 GameData.PlayerSpell spell = playerInfo.Spells[i];
                 if (spell != null && spell.Spell != null) {
                     Spell s = (Spell)Instantiate(spell.Spell);
