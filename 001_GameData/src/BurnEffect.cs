@@ -74,7 +74,7 @@ public class BurnEffect : CreatureStackEffectBuilder
             {
                 animationSequence.Play(animation, effect.target, effect.target.tile);
             }
-            effect.target.TakeActionDamage((CreatureStack)null, count, (ActionBase)null, data.damage, 1.0f, animationSequence);
+            effect.target.TakeActionDamage(null, count, null, data.damage, 1.0f, animationSequence);
             return null;
         }
 
