@@ -62,7 +62,7 @@ public class Creature : MonoBehaviour
 	/// <summary>
 	/// Move speed.
 	/// </summary>
-	public float moveSpeed = 150.0f;
+	public float moveSpeed = Global.DefaultCreatureMoveSpeed;
 
 	private bool _visible = true;
 	private bool _animatingInvisible = true;

@@ -138,7 +138,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         if (damage.criticalPercent > 0 && (damage.criticalPercent >= 100 || damage.criticalPercent > UnityEngine.Random.value * 100f))
         {
             critical = true;
-            d = 1.5f;
+            d = Global.CriticalFactor;
         }
         DamageData damageData = CalculateDamageData(this, attacker, attackerCount, action, damage, factor);
         return Mathf.FloorToInt(Mathf.Lerp(damageData.minValue, damageData.maxValue, UnityEngine.Random.value) * d);
@@ -541,7 +541,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         {
             IntVector2 difference = tile.index - retaliationTarget.tile.index;
             bool inRange = false;
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < Utilities.DirectionCount; ++i)
             {
                 if (difference == Utilities.Directions[i])
                 {
@@ -933,7 +933,7 @@ public class CreatureStackPlayerSlot : CreatureStackBuilderBase
             Destroy(gameObject);
             return false;
         }
-        if (slotNumber < 0 || slotNumber >= 5)
+        if (slotNumber < 0 || slotNumber >= GameData.Player.SlotCount)
         {
             Destroy(gameObject);
             return false;
