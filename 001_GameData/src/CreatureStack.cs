@@ -104,7 +104,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
             c = Mathf.Max(0.25f, 1f - d / 100f);
         }
         float attackPower = 1f;
-        int attackerCreatures = 1;
+        int attackerCreatures;
         if (attacker != null)
         {
             attackerCreatures = attacker.count;
@@ -184,13 +184,12 @@ public class CreatureStack : FieldObject, IBattleSceneActor
 
         // The indication is created from the scene's prototype one z unit below the stack,
         // parented to it and set up for this side. specialsAIDelay gets a random 0, 1 or 2.
-        Transform indicationTransform = transform;
         Vector3 p = transform.position;
         p.z--;
 
         Transform t = indicationObj.transform;
         t.position = p;
-        t.parent = indicationTransform;
+        t.parent = transform;
 
         indication = indicationObj.GetComponent<CreatureStackIndication>();
         indication.SetRightSide(this.player.onRightSide);
