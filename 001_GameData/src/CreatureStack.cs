@@ -254,51 +254,51 @@ public class CreatureStack : FieldObject, IBattleSceneActor
     /// </summary>
     public void RefreshEffectIndication ()
     {
-        CreatureStackEffectIndication ff = CreatureStackEffectIndication.None;
-        CreatureStackEffectVisual ffVisual = null;
-        CreatureStackEffect ffVisualEffect = null;
+        CreatureStackEffectIndication combinedIndication = CreatureStackEffectIndication.None;
+        CreatureStackEffectVisual visual = null;
+        CreatureStackEffect visualEffect = null;
         if (effects != null)
         {
             for (int i = effects.Count - 1; i >= 0; --i)
             {
-                CreatureStackEffectIndication subFF = effects[i].GetIndication();
-                if (subFF == CreatureStackEffectIndication.None)
+                CreatureStackEffectIndication effectIndication = effects[i].GetIndication();
+                if (effectIndication == CreatureStackEffectIndication.None)
                 {
                     continue;
                 }
-                if (ff == CreatureStackEffectIndication.None)
+                if (combinedIndication == CreatureStackEffectIndication.None)
                 {
-                    ff = subFF;
+                    combinedIndication = effectIndication;
                 }
-                else if (ff != subFF)
+                else if (combinedIndication != effectIndication)
                 {
-                    ff = CreatureStackEffectIndication.Both;
+                    combinedIndication = CreatureStackEffectIndication.Both;
                     break;
                 }
             }
 
             for (int i = effects.Count - 1; i >= 0; --i)
             {
-                ffVisual = effects[i].GetVisualization();
-                if (ffVisual != null)
+                visual = effects[i].GetVisualization();
+                if (visual != null)
                 {
-                    ffVisualEffect = effects[i];
+                    visualEffect = effects[i];
                     break;
                 }
             }
         }
-        indication.SetEffect(ff);
+        indication.SetEffect(combinedIndication);
 
         // A visualization is restarted only when the chosen effect changes; the previous one is
         // stopped with the cookie its start returned.
-        if (_currentVisualEffect != ffVisualEffect)
+        if (_currentVisualEffect != visualEffect)
         {
             if (_currentVisual != null)
             {
                 _currentVisual.StopVisualization(_currentVisualCookie, this);
             }
-            _currentVisualEffect = ffVisualEffect;
-            _currentVisual = ffVisual;
+            _currentVisualEffect = visualEffect;
+            _currentVisual = visual;
             _currentVisualCookie = (_currentVisual != null) ? _currentVisual.StartVisualization(this) : null;
         }
     }
