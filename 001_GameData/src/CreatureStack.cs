@@ -133,15 +133,15 @@ public class CreatureStack : FieldObject, IBattleSceneActor
     /// </summary>
     public int CalculateDamageValue(CreatureStack attacker, int attackerCount, ActionBase action, ActionDamage damage, float factor, out bool critical)
     {
-        float d = 1f;
+        float criticalFactor = 1f;
         critical = false;
         if (damage.criticalPercent > 0 && (damage.criticalPercent >= 100 || damage.criticalPercent > UnityEngine.Random.value * 100f))
         {
             critical = true;
-            d = Global.CriticalFactor;
+            criticalFactor = Global.CriticalFactor;
         }
         DamageData damageData = CalculateDamageData(this, attacker, attackerCount, action, damage, factor);
-        return Mathf.FloorToInt(Mathf.Lerp(damageData.minValue, damageData.maxValue, UnityEngine.Random.value) * d);
+        return Mathf.FloorToInt(Mathf.Lerp(damageData.minValue, damageData.maxValue, UnityEngine.Random.value) * criticalFactor);
     }
     #endregion Static Interface
 
@@ -348,14 +348,14 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         CreatureAttributes attributes = GetEffectiveAttributes();
         int maximumHealth = attributes.maxHitPoints;
 
-        // r is any hit points above the maximum. It is left out of the total and added back on top
-        // afterwards.
-        int r = Mathf.Max(0, hitPoints - maximumHealth);
+        // extraHitPoints is any hit points above the maximum. It is left out of the total and
+        // added back on top afterwards.
+        int extraHitPoints = Mathf.Max(0, hitPoints - maximumHealth);
 
         // For example, maxHitPoints 10, count 3 and hitPoints 4 give a total of 24. Heal 15 caps
         // at 30, so the gain is 6 and hitPoints becomes 10 with count still 3. Resurrect 16 with
         // startCount 5 reaches 40, giving count 4 and hitPoints 10.
-        int currentTotalLife = Mathf.Max(0, count - 1) * maximumHealth + (hitPoints - r);
+        int currentTotalLife = Mathf.Max(0, count - 1) * maximumHealth + (hitPoints - extraHitPoints);
         int wantedTotalLife = currentTotalLife + value;
 
         if (mode == CreatureStackHealing.HitPointsOnly)
@@ -374,7 +374,7 @@ public class CreatureStack : FieldObject, IBattleSceneActor
         }
 
         int prevHitPoints = hitPoints;
-        hitPoints = wantedTotalLife - (wantedTotalLife - 1) / maximumHealth * maximumHealth + r;
+        hitPoints = wantedTotalLife - (wantedTotalLife - 1) / maximumHealth * maximumHealth + extraHitPoints;
 
         int prevCount = count;
         // Rounds up: a total of 40 gives 39 / 10 + 1 = 4 creatures. A count change shows the
@@ -427,24 +427,25 @@ public class CreatureStack : FieldObject, IBattleSceneActor
             }
         }
         CreatureAttributes attributes = GetEffectiveAttributes();
-        // r is the total life. Damage is clamped to 1..r, so every hit deals at least 1 and no
-        // more than the stack holds; this clamped value is what the method returns.
-        int r = (count - 1) * attributes.maxHitPoints + hitPoints; // Current remaining damage
+        // remainingLife is the total life. Damage is clamped to 1..remainingLife, so every hit
+        // deals at least 1 and no more than the stack holds; this clamped value is what the
+        // method returns.
+        int remainingLife = (count - 1) * attributes.maxHitPoints + hitPoints; // Current remaining damage
         bool critical;
         int damageValue = CalculateDamageValue(attacker, attackerCount, action, damage, factor, out critical);
-        damageValue = Mathf.Clamp(damageValue, 1, r);
-        r -= damageValue; // Should now be also the correct value after damage
+        damageValue = Mathf.Clamp(damageValue, 1, remainingLife);
+        remainingLife -= damageValue; // Should now be also the correct value after damage
         SingletonBehaviour<BattleScene>.current.ShowDamageNumber(this, damageValue, critical);
         SingletonBehaviour<BattleScene>.current.GenerateRage(action, this, animationSequence);
         // Survivors are rounded up from the remaining life, and the top hit points are the
         // remainder. With max 10, count 3 and hitPoints 4 (total 24), a 9-point hit leaves 15, so
         // count becomes 2 and hitPoints 5. A count change plays the damage-and-death display
         // instead of plain damage.
-        if (r > 0)
+        if (remainingLife > 0)
         {
-            int c = Mathf.Min(((r - 1) / attributes.maxHitPoints) + 1, count);
+            int c = Mathf.Min(((remainingLife - 1) / attributes.maxHitPoints) + 1, count);
 
-            int h = r - ((c - 1) * attributes.maxHitPoints);
+            int h = remainingLife - ((c - 1) * attributes.maxHitPoints);
 
             if (c != count)
             {
