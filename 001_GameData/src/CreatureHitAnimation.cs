@@ -158,9 +158,7 @@ public class CreatureHitAnimation : MonoBehaviour, IAnimation
                 break;
             }
 
-            int iS = Mathf.FloorToInt(Mathf.Lerp(_startCrop, _stopCrop, time / firstPhase));
-
-            middle.crop.right = iS;
+            middle.crop.right = Mathf.FloorToInt(Mathf.Lerp(_startCrop, _stopCrop, time / firstPhase));
             middle.UpdateCrop();
 
             if (_critical)

@@ -68,7 +68,6 @@ public class CreatureStackAnimation : AnimationBase
 	public override void SetTarget(FieldTile tile)
 	{
 		loadedAnimation.SetTarget(tile);
-		Transform transform = loadedAnimation.transform;
 		Vector3 pos = tile.creature != null ? tile.creature.creature.transform.position : tile.transform.position;
 		if (location == CreatureStackAnimationLocation.Top && tile.creature != null)
 		{
@@ -76,7 +75,7 @@ public class CreatureStackAnimation : AnimationBase
 		}
 		if (preserveZ)
 		{
-			pos.z = transform.position.z;
+			pos.z = loadedAnimation.transform.position.z;
 		}
 		else
 		{
