@@ -108,11 +108,11 @@ public abstract class CreatureAction : AnimatedActionBase
     public override ActionTargetCheckInfo CheckTarget(FieldTile target)
     {
         CreatureStack targetCreature = target.creature;
-        Player owner = null;
+        Player ownerPlayer = null;
 
         if (this.owner != null)
         {
-            owner = this.owner.player;
+            ownerPlayer = this.owner.player;
 
             if (range >= 0 || rangeMin > 0)
             {
@@ -145,13 +145,13 @@ public abstract class CreatureAction : AnimatedActionBase
             return ActionTargetCheckInfo.None;
         }
 
-        if (owner != null)
+        if (ownerPlayer != null)
         {
-            if (owner == targetCreature.player &&
+            if (ownerPlayer == targetCreature.player &&
                 (targetType & ActionTargetType.Ally) != 0)
                 return ActionTargetCheckInfo.Action;
 
-            if (owner != targetCreature.player &&
+            if (ownerPlayer != targetCreature.player &&
                 (targetType & ActionTargetType.Enemy) != 0)
                 return ActionTargetCheckInfo.Action;
         }
