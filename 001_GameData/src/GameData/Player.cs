@@ -159,10 +159,10 @@ namespace GameData
 			}
 			
 			if( itemCnt > 0 )
-				AchievementManager.ReportAchievement( "equipped_2", itemCnt >= ItemSlotCount ? 1f : (float)itemCnt / (float)ItemSlotCount );
+				AchievementManager.ReportAchievement( "equipped_2", itemCnt >= ItemSlotCount ? 1f : (float)itemCnt / ItemSlotCount );
 			
 			if( topClass > 0 )
-				AchievementManager.ReportAchievement( "equipped_3", topClass >= ItemSlotCount ? 1f : (float)topClass / (float)ItemSlotCount );
+				AchievementManager.ReportAchievement( "equipped_3", topClass >= ItemSlotCount ? 1f : (float)topClass / ItemSlotCount );
 		}
 		
 		public PlayerArmy GetEquippedArmy( int slot )
@@ -245,7 +245,7 @@ namespace GameData
 			int attrValue = attrValues[ (int)attr ];
 			if( attr == PlayerAttribute.Leadership )
 			{
-				var lvl = (int)Mathf.Clamp( Level, 1, 11 );
+				var lvl = Mathf.Clamp( Level, 1, 11 );
 				attrValue += GameData.Tables.Levels[ lvl ].Leadership;
 			}
 			return attrValue;
