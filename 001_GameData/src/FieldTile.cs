@@ -435,7 +435,7 @@ public class FieldTile : MonoBehaviour
 			while (true)
 			{
 				i++;
-				if (i >= 6) return false;
+				if (i >= Utilities.DirectionCount) return false;
 				tile = center.field.GetTileAtIndex(center.tileX + Utilities.Directions[i].x,
 				                                   center.tileY + Utilities.Directions[i].y);
 				if (tile != null) return true;

@@ -10,7 +10,7 @@ namespace GameData
 	{
 		public bool IsDirty = true;
 		
-		private int[] attrs = new int[ 5 ];
+		private int[] attrs = new int[ Player.AttributeCount ];
 		
 		public int this[PlayerAttribute attr]
 		{
