@@ -98,7 +98,7 @@ public class HelpState : BattleStateBase
 	
 	private void ConfigureHelp(PPButtonBase button, out string title, out string text, out PPSpriteBundle bundle, out string sprite)
 	{
-		string id = null;
+		string id;
 		bundle = scene.uiSpriteBundle;
 		
 		if (button.Index == 0) //ability
