@@ -206,14 +206,14 @@ public class HeroItemsPopup : Popup
 			return 0;
 		});
 		
-		int slot = 0;
+		int container = 0;
 		for (int i = 0; i < items.Count; i++)
 		{
 			var it = items[i];
 			var t = it.transform;
-			t.parent = this.itemContainers[slot];
+			t.parent = this.itemContainers[container];
 			t.localPosition = Vector3.zero;
-			slot++;
+			container++;
 		}
 		
 		Destroy(item.gameObject);
