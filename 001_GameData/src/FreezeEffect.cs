@@ -29,7 +29,7 @@ public class FreezeEffect : CreatureStackEffectBuilder {
 
     private class Cookie : CreatureStackEffectCookie {
         public FreezeEffect data;
-        public int turns;
+        public int turnsPassed;
 
         public override string id {
             get {
@@ -38,14 +38,14 @@ public class FreezeEffect : CreatureStackEffectBuilder {
         }
 
         public override IEnumerator OnNewTurn(AnimationSequence animationSequence) {
-            turns++;
+            turnsPassed++;
             return null;
         }
 
         public override bool IsOver() {
             // With turns = 1, the first new turn raises the count to 1 and ends the freeze; a
             // setting of 0 or less ends it before any turn passes.
-            return turns >= data.turns;
+            return turnsPassed >= data.turns;
         }
     }
 
