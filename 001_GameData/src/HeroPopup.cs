@@ -98,14 +98,14 @@ public class HeroPopup : Popup
 			{
 				if (_slots[i].slot == item.slot)
 				{
-					var slot = _slots[i].button;
-					slot.ShouldReceiveInput = true;
-					var pos = slot.transform.position;
+					var slotButton = _slots[i].button;
+					slotButton.ShouldReceiveInput = true;
+					var pos = slotButton.transform.position;
 					pos.x -= 5f;
 					var msg = (BattleTutorialMessageArrow)GameObject.Instantiate(WorldMap.current.tutorialMessagePrototype, pos, Quaternion.identity);
 					msg.right = pos.x > 0;
 					msg.text = Localization.GetMessage("Tutorial.Shop.3");
-                	while (!slot.fireAction)
+                	while (!slotButton.fireAction)
                 	{
                 		yield return null;
                 	}
@@ -117,7 +117,7 @@ public class HeroPopup : Popup
 					popup.slot = item.slot;
 					popup.gameObject.SetActive(true);
 					StartCoroutine(WaitForItems(popup));
-					slot.ShouldReceiveInput = false;
+					slotButton.ShouldReceiveInput = false;
 					break;
 				}
 			}
