@@ -134,7 +134,7 @@ public class MainMenuScreen : MonoBehaviour
 	private void OnStartTap(PPButtonBase button)
 	{
 		var hasSavedGame = false;
-		for (var slotIndex = 0; slotIndex < 3; slotIndex++)
+		for (var slotIndex = 0; slotIndex < SaveManager.SlotCount; slotIndex++)
 		{
 			var player = Save.PeekPlayerAtSlot(slotIndex);
 			if (player != null && player.DateSaved != DateTime.MinValue)
@@ -279,7 +279,7 @@ public class MainMenuScreen : MonoBehaviour
 		}
 		
 		var hasSavedGame = false;
-		for (var slotIndex = 0; slotIndex < 3; slotIndex++)
+		for (var slotIndex = 0; slotIndex < SaveManager.SlotCount; slotIndex++)
 		{
 			var player = Save.PeekPlayerAtSlot(slotIndex);
 			if (player != null && player.DateSaved != DateTime.MinValue)
