@@ -261,7 +261,7 @@ public class MainMenuScreen : MonoBehaviour
 		if (yes)
 		{
 			var slot = (MainMenuSlot)button.ComponentReference;
-			GlobalSingletonBehaviour<SaveManager>.current.Save(SaveManager.MakeSlotName("Save", slot.index), (ElementaryType)null);
+			GlobalSingletonBehaviour<SaveManager>.current.Save(SaveManager.MakeSlotName("Save", slot.index), null);
 			GlobalSingletonBehaviour<SaveManager>.current.ReloadSlotData();
 			slot.ClearSlot();
 		}
