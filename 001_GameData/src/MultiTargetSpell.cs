@@ -194,10 +194,8 @@ public abstract class MultiTargetSpell : Spell
     public override float GetAverageDamage(CreatureStack enemy)
     {
         var damageData = CreatureStack.CalculateDamageData(enemy, owner, this, damage, 1);
-        var armor = 0.5f * (damageData.minValue + damageData.maxValue);
-        var res = (1f + damage.criticalPercent * 0.01f * 0.5f) * armor;
-
-        return res;
+        var average = 0.5f * (damageData.minValue + damageData.maxValue);
+        return (1f + damage.criticalPercent * 0.01f * 0.5f) * average;
     }
 
     public override int GetDistanceToAct(FieldTile tile, out FieldTile from)
