@@ -31,10 +31,10 @@ public class MoveWave : Mover
 		// about 188 with the default 30.
 		this.totalElapsed += this.speed * this.time.dt;
 		float t = this.totalElapsed + this.Phase;
-		Vector2 posArray = new Vector2(this.basePosition.x, this.basePosition.y);
-		posArray.x += this.Ampliphy * Mathf.Sin(t / this.WaveLength) * this.ortogonal.x;
-		posArray.y += this.Ampliphy * Mathf.Sin(t / this.WaveLength) * this.ortogonal.y;
-		transform.position = new Vector3(posArray.x, posArray.y, transform.position.z);
+		Vector2 pos = new Vector2(this.basePosition.x, this.basePosition.y);
+		pos.x += this.Ampliphy * Mathf.Sin(t / this.WaveLength) * this.ortogonal.x;
+		pos.y += this.Ampliphy * Mathf.Sin(t / this.WaveLength) * this.ortogonal.y;
+		transform.position = new Vector3(pos.x, pos.y, transform.position.z);
 
 		float angle = baseAngle;
 		// The defaults give a peak tilt of 0.7 × 10 / 30 × 57.3 ≈ 13.4 degrees, reached where the
