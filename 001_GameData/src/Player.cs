@@ -27,14 +27,14 @@ public void LoadArmy() {
 		CreatureStackBuilderBase builder = builders[i];
 		if (!builder.gameObject.activeInHierarchy) continue;
 		if (!builder.Configure()) continue;
-		GameObject stackPrefab = new GameObject();
-		CreatureStack stack = stackPrefab.AddComponent<CreatureStack>();
-		stackPrefab.transform.position = builder.transform.position;
-		stackPrefab.transform.parent = builder.transform.parent;
+		GameObject stackObject = new GameObject();
+		CreatureStack stack = stackObject.AddComponent<CreatureStack>();
+		stackObject.transform.position = builder.transform.position;
+		stackObject.transform.parent = builder.transform.parent;
 		Creature creature = builder.ConfigureStack(stack);
-		stackPrefab.name = creature.GetComponent<CreatureMetadata>().className;
-		creature.transform.position = stackPrefab.transform.position;
-		creature.transform.parent = stackPrefab.transform;
+		stackObject.name = creature.GetComponent<CreatureMetadata>().className;
+		creature.transform.position = stackObject.transform.position;
+		creature.transform.parent = stackObject.transform;
 		stack.creature = creature;
 		totalArmy.Add(stack);
 	}
