@@ -54,7 +54,6 @@ public class ParticleAnimation : AnimationBase
 	{
 		if (target != null && moveToTarget)
 		{
-			Transform transform = this.transform;
 			Vector3 pos = target.transform.position;
 			pos.z = target.field.GetZForY(pos.y) - 5;
 			pos += moveOffset;
