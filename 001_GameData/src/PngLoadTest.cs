@@ -23,7 +23,7 @@ public class PngLoadTest : MonoBehaviour
 		
 		string path = Path.Combine(Application.streamingAssetsPath, "textures/texture.png");
 		
-		Texture2D texture = null;
+		Texture2D texture;
 		
 		long startMemory = System.GC.GetTotalMemory(false);
 		float startTime = Time.realtimeSinceStartup;
@@ -63,7 +63,7 @@ public class PngLoadTest : MonoBehaviour
 			return 0f;
 		if(b == 255)
 			return 1f;
-		return ((float)b) / 255f;
+		return b / 255f;
 	}
 	
 	void Update()
