@@ -42,12 +42,12 @@ public class HeroPopup : Popup
 		for (int i = 0; i < slotContainers.Length; ++i)
 		{
 			var container = slotContainers[i];
-			var item = (HeroPopupSlot)Instantiate(slotPrototype, container.position, Quaternion.identity);
-			item.transform.parent = container;
-			item.Configure((PlayerItemSlot)i, opacityController);
-			item.GetComponent<PPButtonBase>().Tap = OnSlotTap;
-			item.gameObject.SetActive(true);
-			_slots.Add(item);
+			var slot = (HeroPopupSlot)Instantiate(slotPrototype, container.position, Quaternion.identity);
+			slot.transform.parent = container;
+			slot.Configure((PlayerItemSlot)i, opacityController);
+			slot.GetComponent<PPButtonBase>().Tap = OnSlotTap;
+			slot.gameObject.SetActive(true);
+			_slots.Add(slot);
 		}
 		
 		Refresh();
