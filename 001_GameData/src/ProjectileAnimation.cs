@@ -37,7 +37,7 @@ public class ProjectileAnimation : AnimationBase
 	IEnumerator Animate ()
 	{
 		float rotation = owner.creature.isLookingLeft ? - projectileRotation : projectileRotation;
-		var origin = (Vector3) owner.transform.position;
+		var origin = owner.transform.position;
 		
 		origin.y += projectileOffset.y;
 		if (!owner.creature.isLookingLeft)
@@ -45,7 +45,7 @@ public class ProjectileAnimation : AnimationBase
 		else
 			origin.x -= projectileOffset.x;
 		
-		var destination = (Vector3) target.transform.position;
+		var destination = target.transform.position;
 		if (target.creature != null && !target.creature.isDead)
 		{
 			destination.y += projectileTargetOffset.y;
@@ -84,7 +84,7 @@ public class ProjectileAnimation : AnimationBase
 		if (alignRotationWithDirection)
 			projectileTransform.rotation = direction.RotationRightV2();
 		
-		var pos = (Vector3) origin;
+		var pos = origin;
 		pos.z = owner.tile.field.GetZForY(pos.y) - 10;
 		projectileTransform.position = pos;
 		

@@ -46,7 +46,7 @@ public class ProjectileParabolaAnimation : AnimationBase
 		else
 			origin.x -= projectileOffset.x;
 		
-		Vector2 destination = (Vector3) target.transform.position;
+		Vector2 destination = target.transform.position;
 		if (target.creature != null && !target.creature.isDead)
 		{
 			destination.y += projectileTargetOffset.y;

@@ -91,7 +91,7 @@ public class ProjectileUpDownAnimation : AnimationBase
 		
 		startY = pos.y;
 		
-		pos = (Vector3) target.transform.position;
+		pos = target.transform.position;
 		pos.z = owner.tile.field.GetZForY(pos.y) - 5;
 		
 		if (target.creature != null && !target.creature.isDead)
