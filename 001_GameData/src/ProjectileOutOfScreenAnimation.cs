@@ -41,7 +41,7 @@ public class ProjectileOutOfScreenAnimation : AnimationBase
  	
 	IEnumerator Animate ()
 	{
-		TimeController time = TimeManager.current.GetController(2); 
+		TimeController time = TimeManager.current.GetController((int)TimeGroupEnum.Game); 
 		
 		var t = projectile.transform;
 		Vector3 origin = t.position;

@@ -33,7 +33,7 @@ public class ProjectileUpDownAnimation : AnimationBase
  	
 	IEnumerator Animate ()
 	{
-		TimeController time = TimeManager.current.GetController(2); 
+		TimeController time = TimeManager.current.GetController((int)TimeGroupEnum.Game); 
 		Transform t = projectile.transform;
 		Vector3 origin = t.position;
 
