@@ -97,7 +97,7 @@ namespace RalteNex.GameCenter
 			// stats arrive.
 			if (!isInitialized)
 			{
-				this._reports.Enqueue(new Report { Id = achievement, Value2 = percentage });
+				this._reports.Enqueue(new Report { Id = achievement, Percentage = percentage });
 			}
 			else
 			{
@@ -152,7 +152,7 @@ namespace RalteNex.GameCenter
 					while (_reports.Count > 0)
 					{
 						var report = this._reports.Dequeue();
-						this.ReportAchievementInternal(report.Id, report.Value2);
+						this.ReportAchievementInternal(report.Id, report.Percentage);
 					}
 					this._reports = null;
 				}
@@ -172,7 +172,7 @@ namespace RalteNex.GameCenter
 		struct Report
 		{
 			public string Id;
-			public float Value2;
+			public float Percentage;
 		}
 
 		class UserStatsReceivedCallback
