@@ -19,8 +19,8 @@ public class SetCreatureFlag : CreatureScript {
         // With no condition flag set, the counter is always raised.
         if(!conditionFlag.IsNullOrWhiteSpace())
         {
-            var flag = Save.Current.Variables.Data.Bool(conditionFlag);
-            var enable = flag ^ flagNotSet;
+            var isSet = Save.Current.Variables.Data.Bool(conditionFlag);
+            var enable = isSet ^ flagNotSet;
 
             if (!enable)
                 return;
