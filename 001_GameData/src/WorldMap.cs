@@ -72,7 +72,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 	public InfoPopup MakeInfo(string title, string description, PPSpriteBundle iconSpriteBundle, string iconSprite)
 	{
-		var popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.title = title;
 		popup.description = description;
 		popup.iconSpriteBundle = iconSpriteBundle;
@@ -83,7 +83,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 	public ItemInfoPopup MakeItemInfo(Item item)
 	{
-		var popup = (ItemInfoPopup)Instantiate(itemInfoPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var popup = (ItemInfoPopup)Instantiate(itemInfoPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.item = item;
 		popup.gameObject.SetActive(true);
 		return popup;
@@ -91,7 +91,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 	public UnitInfoShortPopup MakeUnitShortInfo(CreatureMetadata creatureMetadata)
 	{
-		var popup = (UnitInfoShortPopup)Instantiate(unitInfoShortPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var popup = (UnitInfoShortPopup)Instantiate(unitInfoShortPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.creature = creatureMetadata;
 		popup.gameObject.SetActive(true);
 		return popup;
@@ -99,7 +99,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 	public Chat OpenChat()
 	{
-		return (Chat)Instantiate(chatPrototype, new Vector3(0, 0, 35), Quaternion.identity);
+		return (Chat)Instantiate(chatPrototype, new Vector3(0, 0, WorldMapLayers.Chat), Quaternion.identity);
 	}
 
 	public YieldInstruction ShowReward(string text, PPSpriteBundle spriteBundle, string sprite, string comment = null)
@@ -196,7 +196,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 	public YieldInstruction ShowMessage(string text)
 	{
-		return StartCoroutine(CheckObject(AlertPopup.Create(20, text)));
+		return StartCoroutine(CheckObject(AlertPopup.Create(WorldMapLayers.Popup, text)));
 	}
 
 	public YieldInstruction StepBack()
@@ -282,7 +282,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 		int levelUp = Save.Current.Player.ShouldLevelUp();
 		for(int i = 0; i < levelUp; ++i)
 		{
-			var popup = (LevelUpPopup)Instantiate(levelUpPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+			var popup = (LevelUpPopup)Instantiate(levelUpPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 			popup.gameObject.SetActive(true);
 			while (popup) yield return null;
 		}
@@ -355,7 +355,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 
 			var tr = road.transform;
 			var pos = tr.position;
-			pos.z = 110;
+			pos.z = WorldMapLayers.Roads;
 			tr.position = pos;
 
 			road.scene = this;
@@ -372,7 +372,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 			_nodeIndex[node.name] = node;
 			var tr = node.transform;
 			var pos = tr.position;
-			pos.z = 100;
+			pos.z = WorldMapLayers.Nodes;
 			tr.position = pos;
 			if (node.isStartNode)
 				_startNode = node;
@@ -503,14 +503,14 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 	private void OnHeroMenu(PPButtonBase button)
 	{
 		if (!_mapControlsEnabled) return;
-		var popup = (HeroPopup)UnityEngine.Object.Instantiate(heroPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var popup = (HeroPopup)UnityEngine.Object.Instantiate(heroPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.gameObject.SetActive(true);
 	}
 
 	private void OnSettingsMenu(PPButtonBase obj)
 	{
 		if (!_mapControlsEnabled) return;
-		var popup = SettingsPopup.Create(20);
+		var popup = SettingsPopup.Create(WorldMapLayers.Popup);
 		popup.gameObject.SetActive(true);
 	}
 
@@ -577,7 +577,7 @@ public class WorldMap : SingletonBehaviour<WorldMap>
 		while(!heroMenuButton.fireAction) yield return null;
 		heroMenuButton.ShouldReceiveInput = false;
 		msg.Close();
-		var popup = (HeroPopup)Instantiate(heroPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var popup = (HeroPopup)Instantiate(heroPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.gameObject.SetActive(true);
 		while (popup) yield return null;
 		ShopPopup.isTutorialActive = false;

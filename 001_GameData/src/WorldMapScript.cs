@@ -1443,7 +1443,7 @@ public class WorldMapScript : MonoBehaviour
 	{
 		yield return map.ShowCreatureReward(text, c, num);
 		
-		ArmyPopup popup = (ArmyPopup)Instantiate(map.armyPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		ArmyPopup popup = (ArmyPopup)Instantiate(map.armyPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		popup.gameObject.SetActive(true);
 	}
 	
