@@ -123,8 +123,8 @@ public class WaitingForPlayerActionState : BattleStateBase {
 				
 				ProcessHover();
 				
-				var v = ProcessUnitInfo();
-				while (v) { yield return null; }
+				var unitInfo = ProcessUnitInfo();
+				while (unitInfo) { yield return null; }
 			}
 			
 			if (scene.tutorial != null) {
