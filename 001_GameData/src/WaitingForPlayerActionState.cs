@@ -194,7 +194,7 @@ public class WaitingForPlayerActionState : BattleStateBase {
 	}
 	
 	void OnEscapeTap() {
-		_escape = PromptPopup.Create(20, RalteNex.Localization.GetMessage("Popups.EscapeBattlePrompt"));
+		_escape = PromptPopup.Create(BattleMapLayers.Popup, RalteNex.Localization.GetMessage("Popups.EscapeBattlePrompt"));
 		_escape.gameObject.SetActive(true);
 	}
 	
