@@ -44,19 +44,19 @@ public class WorldMapDebugPanel : MonoBehaviour
 		}
 	}
 	
-	void Save(string prefix)
+	void Save(string suffix)
 	{
-		if (!string.IsNullOrEmpty(prefix))
-			prefix = "-" + prefix;
-		GameData.SaveManager.current.Save(GameData.SaveManager.MakeSlotName("Save" + prefix, GameData.SaveManager.current.currentSlot), GameData.Save.Current.ToElementary());
+		if (!string.IsNullOrEmpty(suffix))
+			suffix = "-" + suffix;
+		GameData.SaveManager.current.Save(GameData.SaveManager.MakeSlotName("Save" + suffix, GameData.SaveManager.current.currentSlot), GameData.Save.Current.ToElementary());
 	}
 	
-	void Load(string prefix)
+	void Load(string suffix)
 	{
-		if (!string.IsNullOrEmpty(prefix))
-			prefix = "-" + prefix;
+		if (!string.IsNullOrEmpty(suffix))
+			suffix = "-" + suffix;
 		
-		GameData.Save.Current.FromElementary(GameData.SaveManager.current.Load(GameData.SaveManager.MakeSlotName("Save" + prefix, GameData.SaveManager.current.currentSlot)));
+		GameData.Save.Current.FromElementary(GameData.SaveManager.current.Load(GameData.SaveManager.MakeSlotName("Save" + suffix, GameData.SaveManager.current.currentSlot)));
 		Loader.LoadLevel(Application.loadedLevelName);
 	}
 	
