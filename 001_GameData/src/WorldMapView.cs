@@ -145,31 +145,31 @@ public class WorldMapView : MonoBehaviour
 			PPTouchInfo hover = AutoSingletonBehaviour<PPTouchManager>.current.groundLayer.Hover;
 			if(hover != null && hover.State != PPTouchState.Ended && hover.State != PPTouchState.Cancelled)
 			{
-				Vector2 draft = Vector2.zero;
+				Vector2 scrollDirection = Vector2.zero;
 				Vector2 hoverPos = hover.ScreenPosition;
 				
 				if(hoverPos.x < scrollRadius)
 				{
-					draft.x = -1f;
+					scrollDirection.x = -1f;
 				}
 				else if(hoverPos.x > Screen.width - scrollRadius)
 				{
-					draft.x = 1f;
+					scrollDirection.x = 1f;
 				}
 				
 				if(hoverPos.y < scrollRadius)
 				{
-					draft.y = -1f;
+					scrollDirection.y = -1f;
 				}
 				else if(hoverPos.y > Screen.height - scrollRadius)
 				{
-					draft.y = 1f;
+					scrollDirection.y = 1f;
 				}
 				
-				if(draft != Vector2.zero)
+				if(scrollDirection != Vector2.zero)
 				{
 					_move = false;
-					AdjustCamera(draft * (scrollSpeed * Time.deltaTime));
+					AdjustCamera(scrollDirection * (scrollSpeed * Time.deltaTime));
 				}
 			}
 		}
