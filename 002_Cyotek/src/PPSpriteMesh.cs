@@ -27,8 +27,7 @@ public static class PPSpriteMeshFactory
 	public static PPSpriteMesh Acquire(Rect spriteArea, Vector2 scale, Vector2 offset, Rect uvArea, Component owner)
 	{
 		loadedMeshes++;
-		var x = new PPSpriteMesh(spriteArea, scale, offset, uvArea, new Color32(255, 255, 255, 255));
-		return x;
+		return new PPSpriteMesh(spriteArea, scale, offset, uvArea, new Color32(255, 255, 255, 255));
 	}
 	
 	/// <summary>
