@@ -54,14 +54,14 @@ public abstract class PPButtonBase : MonoBehaviour
 	public bool fireAction { get; protected set; }
 	
 	Rect _rect;
-	int _lastRect;
+	int _rectFrame;
 	public bool CheckPosition(Vector2 p)
 	{
 		// Rebuilt once per frame from world position and lossyScale, with rotation ignored:
 		// position (2,1), area (-0.5,-0.5,1,1) and scale 2 give x 1 to 3 and y 0 to 2.
-		if (_lastRect != Time.frameCount)
+		if (_rectFrame != Time.frameCount)
 		{
-			_lastRect = Time.frameCount;
+			_rectFrame = Time.frameCount;
 			var pos = transform.position;
 			var scale = transform.lossyScale;
 			_rect.Set(pos.x + TouchArea.x * scale.x, pos.y + TouchArea.y * scale.y, TouchArea.width * scale.x, TouchArea.height * scale.y);
