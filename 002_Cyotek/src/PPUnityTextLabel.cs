@@ -201,7 +201,7 @@ public class PPUnityTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 			_rebuilding = false;
 		}
 
-		bool first = false;
+		bool hasPrevious = false;
 		var previous = default(CharacterInfo);
 		float origX = 0f, origWidth = 0f;
 		Vector2 off = this.offset;
@@ -212,13 +212,13 @@ public class PPUnityTextLabel : MonoBehaviour, IPPOpacityControllable, IPPOpaque
 			if(!font.GetCharacterInfo(c, out charInfo, startSize)) {
 				continue;
 			}
-			if(first) {
+			if(hasPrevious) {
 				origWidth += previous.width - previous.vert.width;
 			}
 			origWidth += charInfo.vert.x + charInfo.vert.width;
-			if(!first) {
+			if(!hasPrevious) {
 				origX += charInfo.vert.x;
-				first = true;
+				hasPrevious = true;
 			}
 			if(!char.IsWhiteSpace(c)) {
 				count++;
