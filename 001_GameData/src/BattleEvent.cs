@@ -58,7 +58,7 @@ public class BattleEvent : NodeEvent
 			}
 			if (GameData.Save.Current.Progress.difficulty > 0 && losses > 0 && losses % 2 == 0)
 			{
-				PromptPopup prompt = PromptPopup.Create(20, Localization.GetMessage("Popups.DifficultyFallback"));
+				PromptPopup prompt = PromptPopup.Create(WorldMapLayers.Popup, Localization.GetMessage("Popups.DifficultyFallback"));
 				bool yes = false;
 				while (true)
 				{
@@ -98,7 +98,7 @@ public class BattleEvent : NodeEvent
 				if (full)
 				{
 					shown = true;
-					AlertPopup popup = AlertPopup.Create(20, Localization.GetMessage("Popups.ReorganizeArmy"));
+					AlertPopup popup = AlertPopup.Create(WorldMapLayers.Popup, Localization.GetMessage("Popups.ReorganizeArmy"));
 					while (popup)
 						yield return null;
 				}
@@ -107,7 +107,7 @@ public class BattleEvent : NodeEvent
 			if (!shown && !skipToCompensation && GameData.Save.Current.Player.Gold >= 1000)
 			{
 				shown = true;
-				AlertPopup popup = AlertPopup.Create(20, Localization.GetMessage("Popups.SpendGold"));
+				AlertPopup popup = AlertPopup.Create(WorldMapLayers.Popup, Localization.GetMessage("Popups.SpendGold"));
 				while (popup)
 					yield return null;
 			}
@@ -115,7 +115,7 @@ public class BattleEvent : NodeEvent
 			if (!shown && (notification.Int("gold") == 0 || (!skipToCompensation && (notification.Int("round") < 2))))
 			{
 				shown = true;
-				AlertPopup popup = AlertPopup.Create(20, Localization.GetMessage("Popups.RunTooSoon"));
+				AlertPopup popup = AlertPopup.Create(WorldMapLayers.Popup, Localization.GetMessage("Popups.RunTooSoon"));
 				while (popup)
 					yield return null;
 			}
@@ -124,7 +124,7 @@ public class BattleEvent : NodeEvent
 			{
 				GameData.Save.Current.Player.AddGold(notification.Int("gold"));
 				GameData.Save.Current.Store();
-				AlertPopup popup = AlertPopup.Create(20, string.Format(Localization.GetMessage("Popups.GoldCompensation"), (notification.Int("gold").ToString())));
+				AlertPopup popup = AlertPopup.Create(WorldMapLayers.Popup, string.Format(Localization.GetMessage("Popups.GoldCompensation"), (notification.Int("gold").ToString())));
 				while (popup)
 					yield return null;
 			}

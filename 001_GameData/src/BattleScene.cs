@@ -977,7 +977,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
     public InfoPopup ShowInfo(string title, string text, PPSpriteBundle iconSpriteBundle, String iconSprite)
     {
-        var popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+        var popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0, 0, BattleMapLayers.Popup), Quaternion.identity);
         popup.title = title;
         popup.description = text;
         popup.iconSpriteBundle = iconSpriteBundle;
@@ -1811,7 +1811,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
             }
         }
 
-        winPopup.transform.position = new Vector3(0, 0, 20);
+        winPopup.transform.position = new Vector3(0, 0, BattleMapLayers.Popup);
         winPopup.OK = () => {
                           if (script != null) {
                               var y = script.DoReturnToWorldMap();
@@ -2030,7 +2030,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
     void OnButtonSettingsTap()
     {
-        var popup = SettingsPopup.Create(20f);
+        var popup = SettingsPopup.Create(BattleMapLayers.Popup);
         popup.disableDifficulty = true;
         popup.gameObject.SetActive(true);
     }

@@ -43,7 +43,7 @@ public class ShopEvent : NodeEvent
 
 	public override IEnumerator Fire()
 	{
-		ShopPopup shopPopup = (ShopPopup)Instantiate(node.map.shopPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		ShopPopup shopPopup = (ShopPopup)Instantiate(node.map.shopPopupPrototype, new Vector3(0, 0, WorldMapLayers.Popup), Quaternion.identity);
 		foreach (ShopItem i in _items)
 		{
 			if (i.isEnabled)
